@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Battle.Pachinko.BallBehaviours
+{
+  public class ShuffleSpecialPegsOnDiscard : MonoBehaviour
+  {
+  }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Battle.Pachinko
+{
+    /// <summary>
+    /// An empty marker component.
+    /// </summary>
+    public class EggPachinko : MonoBehaviour
+    {
+
+    }
+}

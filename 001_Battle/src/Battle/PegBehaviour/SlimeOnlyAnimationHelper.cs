@@ -1,0 +1,19 @@
+using UnityEngine;
+using DG.Tweening;
+using I2.Loc;
+using NaughtyAttributes;
+
+
+namespace Battle.PegBehaviour
+{
+    /// <summary>
+    /// Gives an empty SlimeOffFinished so an animation event calling that name has a receiver on
+    /// objects that need no cleanup.
+    /// </summary>
+    public class SlimeOnlyAnimationHelper : MonoBehaviour
+    {
+        public void SlimeOffFinished()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Data.Deck
+{
+    /// <summary>
+    /// Marker component with no members; it carries no logic of its own.
+    /// </summary>
+    public class CompleteDeckOrbContainer : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using BoardCreation;
+using Globals;
+using UnityEngine;
+
+/// <summary>
+/// No behaviour of its own.
+/// </summary>
+public class DetonateBomb : MonoBehaviour
+{
+}

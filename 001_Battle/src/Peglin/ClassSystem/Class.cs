@@ -1,0 +1,12 @@
+namespace Peglin.ClassSystem
+{
+    /// <summary>
+    /// Peglin is the first member and so the default value.
+    /// </summary>
+    public enum Class
+    {
+        Peglin,
+        Balladin,
+        Roundrel
+    }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Peglin.API;
+using SaveFile;
+using Peglin.StaticClasses;
+
+/// <summary>
+/// Its Start and Update do nothing.
+/// </summary>
+public class SaveCorruptionChecker : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// NONE is the first member and so the default value.
+/// </summary>
+public enum SceneType
+{
+    NONE,
+    BATTLE,
+    TREASURE,
+    STORE,
+    SCENARIO,
+    PEG_MINIGAME
+}
