@@ -98,7 +98,7 @@ public class Attack : MonoBehaviour
             {
                 // Parameters are allowed and the orb's own object is passed, so a
                 // LocalizationParamsManager on it can fill values into the text.
-                string translation = LocalizationManager.GetTranslation("Orbs/" + term, FixForRTL: true, 0, AllowParameters: true, Localize: true, base.gameObject);
+                string translation = LocalizationManager.GetTranslation("Orbs/" + term, true, 0, true, true, base.gameObject);
                 text = text + "<sprite name=\"BULLET\"><indent=8%>" + translation + "</indent>\n";
             }
 
@@ -115,7 +115,7 @@ public class Attack : MonoBehaviour
             foreach (string term in array)
             {
                 // Same as Description but pinned to English, whatever the current language is.
-                string translation = LocalizationManager.GetTranslation("Orbs/" + term, FixForRTL: true, 0, AllowParameters: true, Localize: true, base.gameObject, "English");
+                string translation = LocalizationManager.GetTranslation("Orbs/" + term, true, 0, true, true, base.gameObject, "English");
                 text = text + "<sprite name=\"BULLET\"><indent=8%>" + translation + "</indent>\n";
             }
 

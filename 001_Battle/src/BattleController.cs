@@ -13,6 +13,7 @@ using UI.OrbDisplay;
 using System;
 using Battle.StatusEffects;
 using Relics;
+using BallBehaviours = Battle.Pachinko.BallBehaviours;
 
 /// <summary>
 /// Awake pulls both required components with GetComponent and uses them straight away, so they must
@@ -918,7 +919,7 @@ public class BattleController : MonoBehaviour
     {
         if (_relicManager.AttemptUseRelic(RelicEffect.REFRESH_BOARD_ON_RELOAD))
         {
-            _pegManager.ResetPegs();
+            _pegManager.ResetPegs(false);
         }
 
         if (_relicManager.AttemptUseRelic(RelicEffect.STR_ON_RELOAD))

@@ -1,5 +1,3 @@
-using BoardCreation;
-using Globals;
 using UnityEngine;
 
 /// <summary>

@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public enum SceneType
-{
-    BATTLE = 0,
-    TREASURE = 1,
-    PEG_MINIGAME = 2
-}
-
 public abstract class MapData : ScriptableObject
 {
     public GameObject backgroundOverride;

@@ -3,7 +3,7 @@ using I2.Loc;
 using NaughtyAttributes;
 using Rewired;
 using Rewired.Integration.UnityUI;
-using SaveManager;
+using static SaveManager;
 using ToolBox.Serialization;
 using UI.ControllerSupport;
 using UnityEngine.Events;
@@ -77,7 +77,7 @@ public class RestartOnClick : MonoBehaviour
 
     private void OnEnable()
     {
-        if (SaveManager.SaveManager.Instance.HasSaveData())
+        if (SaveManager.Instance.HasSaveData())
         {
             // The result is null when the saved object is not map controller data, which makes
             // ButtonClicked treat it as no save.
@@ -147,7 +147,7 @@ public class RestartOnClick : MonoBehaviour
     {
         // The save is deleted before the new-game data is set up and the scene loads, so the next
         // scene finds no saved map.
-        SaveManager.SaveManager.RequestDelete();
+        SaveManager.RequestDelete();
         SetUpNewGameOnLoadMapData();
         Load();
     }

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Peglin.API;
-using SaveFile;
-using Peglin.StaticClasses;
 
 /// <summary>
 /// Its Start and Update do nothing.

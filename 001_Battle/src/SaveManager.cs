@@ -84,7 +84,7 @@ public class SaveManager : MonoBehaviour
 	public bool HasSaveData()
 	{
 		// Any entry stored under the MapController key counts as existing save data.
-		return DataSerializer.HasKey(nameof(MapController)); 
+		return DataSerializer.HasKey("MapController"); 
 	}
 
 	private void CheckSaveVersion()

@@ -2,7 +2,6 @@ using UnityEngine;
 using Rewired.Integration.UnityUI;
 using UI;
 using UI.ControllerSupport;
-using UI.Menus;
 
 
 /// <summary>

@@ -133,8 +133,8 @@ public class TargetedAttack : Attack
         enemy.DamageWithTypeMods(_hitDamage, enemy.spellAttackDamageMod);
 
         foreach (var status in GetStatusEffects()) {
-            // Attacks can't do NEGATIVE status effects.
-            if (status.EffectType != Battle.StatusEffects.StatusEffectType.NEGATIVE)
+            // Skip empty (None) status effects.
+            if (status.EffectType != Battle.StatusEffects.StatusEffectType.None)
                 enemy.ApplyStatusEffect(status);
         }
             

@@ -6,7 +6,6 @@ using TMPro;
 using PeglinUI.PostBattle;
 using PeglinUI.OrbDisplay;
 using Cruciball;
-using Overworld;
 using Relics;
 
 /// <summary>

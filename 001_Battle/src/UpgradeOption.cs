@@ -1,4 +1,3 @@
-using Peglin.UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,4 +1,4 @@
-using Map;
+using MinimapView = Map.MinimapView;
 using Scenarios;
 using Tutorial;
 

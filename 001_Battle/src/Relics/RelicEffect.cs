@@ -94,6 +94,7 @@ namespace Relics
         HEDGE_BETS,
         ALL_IN_RELIC,
         PORTAL_SLOT,
-        ADD_ORBS_AND_UPGRADE
+        ADD_ORBS_AND_UPGRADE,
+        HEAL_ON_NEXT_BRAMBLE_NO_CONDITION
     }
 }

@@ -493,6 +493,16 @@ namespace Relics {
         }
 
         /// <summary>
+        /// The owned relic with this effect, or null when none is owned.
+        /// </summary>
+        public Relic GetFirstRelicWithEffect(RelicEffect re) {
+            if (_ownedRelics != null && _ownedRelics.TryGetValue(re, out Relic relic)) {
+                return relic;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Countdown relics return true only on the trigger that reaches zero, then rearm.
         /// Per-battle relics return true while uses remain. Other owned relics always return true.
         /// </summary>

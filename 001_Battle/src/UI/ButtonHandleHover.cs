@@ -3,9 +3,7 @@ using UI.UIUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Zones;
 using PixelCrushers.DialogueSystem;
-using PixelCrushers.DialogueSystem.Wrappers;
 using Rewired.Integration.UnityUI;
 
 namespace UI

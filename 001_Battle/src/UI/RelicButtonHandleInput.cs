@@ -5,7 +5,6 @@ using UI.UIUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Zones.CardSelect;
 
 namespace UI
 {

@@ -4,16 +4,6 @@ using Rewired.Integration.UnityUI;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
-using Zones;
-
-[System.Serializable]
-public class Tab
-{
-    public Button TabButton;
-    public GameObject TabContent;
-    public Image TabBackground;
-    public Image TabContentBackground;
-}
 
 namespace UI
 {

@@ -337,7 +337,7 @@ _renderer = GetComponent<SpriteRenderer>();
 
         public void ApplyStatusEffect(StatusEffect statusEffect)
         {
-            if (statusEffect.EffectType == StatusEffectType.Null) return;
+            if (statusEffect.EffectType == StatusEffectType.None) return;
 
             if (_statusEffectImmunities != null)
             {

@@ -1,4 +1,3 @@
-using Battle.Attachments;
 using UnityEngine;
 using Battle.StatusEffects;
 using MoreMountains.Feedbacks;

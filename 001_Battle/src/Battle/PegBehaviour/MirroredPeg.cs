@@ -79,7 +79,7 @@ namespace Battle.PegBehaviour
             if (!_hit && !_peg.IsDisabled())
             {
                 // The partner activates as auto-activated, which raises OnPegHit again for it.
-                _peg.PegActivated(autoActivated: true);
+                _peg.PegActivated(true);
             }
         }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using MoreMountains.Feedbacks;
+using Battle.Enemies;
 
 namespace Battle.PegBehaviour
 {

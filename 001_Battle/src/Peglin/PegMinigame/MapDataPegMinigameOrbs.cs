@@ -22,7 +22,7 @@ namespace Peglin.PegMinigame
 
             // May return fewer than numberOfRewards if the pool is small; one reward per orb
             // returned.
-            List<GameObject> rewards = orbPool.GetRandomOrbs(numberOfRewards);
+            GameObject[] rewards = orbPool.GetRandomOrbs(numberOfRewards);
 
             foreach (GameObject reward in rewards)
             {

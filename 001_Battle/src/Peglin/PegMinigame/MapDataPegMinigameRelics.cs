@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Peglin.Relics;
+using Relics;
 using UnityEngine;
 
 namespace Peglin.PegMinigame
@@ -20,7 +20,7 @@ namespace Peglin.PegMinigame
             Rewards = new List<Reward>();
 
             // The true flag is passed through to the relic manager; its meaning is defined there.
-            List<Relic> relics = relicManager.GetMultipleRelicsOfRarity(numberOfRewards, rarity, true);
+            Relic[] relics = relicManager.GetMultipleRelicsOfRarity(numberOfRewards, rarity, true);
 
             foreach (Relic relic in relics)
             {

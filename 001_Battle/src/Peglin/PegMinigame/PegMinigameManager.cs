@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using MoreMountains.Feedbacks;
-using Peglin.Pauses;
 using Relics;
 using UI.PostBattle;
 using UnityEngine;

@@ -74,7 +74,7 @@ namespace PeglinUI.MainMenu
             {
                 foreach (RandomPegField rpf in _pegFields)
                 {
-                    rpf.ResetAllPegs(includeCritAdjacentPegs: false);
+                    rpf.ResetAllPegs(false);
                     if (rpf.ContainsPeg(peg))
                     {
                         rpf.ConvertRandomPegToReset();

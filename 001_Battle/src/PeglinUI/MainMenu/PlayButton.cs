@@ -1,6 +1,5 @@
 using I2.Loc;
-using PeglinUI.UI;
-using PeglinUI.UI.ControllerSupport;
+using UI.ControllerSupport;
 using Rewired.Integration.UnityUI;
 using Saving;
 using UnityEngine;

@@ -1,0 +1,169 @@
+// The treasure room's driver: sets up the room from its MapDataTreasure, offers the chest's relic when the chest is opened, then returns to the map.
+using DG.Tweening;
+using Relics;
+using Scenarios;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class ChestScenarioController : MonoBehaviour
+{
+    private const string CURTAIN_TAG = "Curtain";
+    private const string FALLBACK_MAP_SCENE = "ForestMap";
+
+    /// <summary>
+    /// Bomb chests opened this run; the map saves and restores it.
+    /// </summary>
+    public static int bombChestsOpened;
+
+    [Tooltip("Used when the scene is started without treasure data from the map.")]
+    [SerializeField] private MapDataTreasure _debugData;
+    [SerializeField] private RelicManager _relicManager;
+    [Tooltip("Offers the relic (accept or skip); when missing, the relic is given at once.")]
+    [SerializeField] private TextScenarioInteractions _relicOffer;
+    [SerializeField] private float _fadeTime = 0.6f;
+
+    private MapDataTreasure _data;
+    private bool _opened;
+    private bool _leaving;
+
+    private void OnEnable()
+    {
+        TextScenarioInteractions.OnInteractionComplete += HandleRewardTaken;
+    }
+
+    private void OnDisable()
+    {
+        TextScenarioInteractions.OnInteractionComplete -= HandleRewardTaken;
+    }
+
+    private void Start()
+    {
+        _data = StaticGameData.dataToLoad as MapDataTreasure;
+        if (_data == null)
+        {
+            _data = _debugData;
+        }
+        if (_data != null)
+        {
+            if (_data.background != null)
+            {
+                Instantiate(_data.background);
+            }
+            if (_data.pegboardFrame != null)
+            {
+                Instantiate(_data.pegboardFrame);
+            }
+            foreach (GameObject doodad in _data.scenarioDoodads ?? new GameObject[0])
+            {
+                if (doodad != null)
+                {
+                    Instantiate(doodad);
+                }
+            }
+        }
+        FadeCurtain(1f, 0f, null);
+    }
+
+    /// <summary>
+    /// Called by the chest's button. Rare with the room's rareChance (RelicManager.CHEST_RARE_CHANCE
+    /// without room data), common otherwise.
+    /// </summary>
+    public void OpenChest()
+    {
+        if (_opened || _leaving)
+        {
+            return;
+        }
+        _opened = true;
+
+        float rareChance = _data != null ? _data.rareChance : RelicManager.CHEST_RARE_CHANCE;
+        RelicRarity rarity = Random.value < rareChance ? RelicRarity.RARE : RelicRarity.COMMON;
+        Relic relic = _relicManager != null ? _relicManager.GetRelicOfRarity(rarity) : null;
+        if (relic == null && _relicManager != null)
+        {
+            relic = _relicManager.consolationPrize;
+        }
+
+        if (relic == null)
+        {
+            Debug.LogWarning("ChestScenarioController: no relic to give.");
+            ReturnToMap();
+        }
+        else if (_relicOffer != null)
+        {
+            _relicOffer.gameObject.SetActive(true);
+            _relicOffer.OfferSpecificRelic(relic);
+        }
+        else
+        {
+            _relicManager.AddRelic(relic);
+            ReturnToMap();
+        }
+    }
+
+    /// <summary>
+    /// Called by a bomb chest's button: counted for the run, then opened like any chest.
+    /// </summary>
+    public void OpenBombChest()
+    {
+        if (_opened || _leaving)
+        {
+            return;
+        }
+        bombChestsOpened++;
+        OpenChest();
+    }
+
+    private void HandleRewardTaken()
+    {
+        if (_opened)
+        {
+            ReturnToMap();
+        }
+    }
+
+    /// <summary>
+    /// No navigation shot here: the map goes on to the current node's first child.
+    /// </summary>
+    private void ReturnToMap()
+    {
+        if (_leaving)
+        {
+            return;
+        }
+        _leaving = true;
+        StaticGameData.dataToLoad = null;
+        StaticGameData.chosenNextNodeIndex = 0;
+        FadeCurtain(0f, 1f, LoadMapScene);
+    }
+
+    private void LoadMapScene()
+    {
+        string mapScene = string.IsNullOrEmpty(StaticGameData.activeMapScene) ? FALLBACK_MAP_SCENE : StaticGameData.activeMapScene;
+        SceneManager.LoadScene(mapScene);
+    }
+
+    /// <summary>
+    /// Fades the full-screen curtain from one alpha to another while pausing is blocked; without a
+    /// curtain the callback runs at once.
+    /// </summary>
+    private void FadeCurtain(float from, float to, TweenCallback onComplete)
+    {
+        Image curtain = GameObject.FindGameObjectWithTag(CURTAIN_TAG)?.GetComponent<Image>();
+        if (curtain == null)
+        {
+            onComplete?.Invoke();
+            return;
+        }
+        curtain.enabled = true;
+        curtain.DOKill();
+        PauseMenu.PauseBlock = true;
+        curtain.DOFade(to, _fadeTime).From(from).onComplete += () =>
+        {
+            PauseMenu.PauseBlock = false;
+            curtain.enabled = to > 0f;
+            onComplete?.Invoke();
+        };
+    }
+}

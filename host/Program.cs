@@ -1,0 +1,30 @@
+// The host: plays Unity's part. It registers the scenes and assets, starts the boot scene, runs frames
+// at a fixed 1/60 s and reads typed commands from standard input, one a line.
+using System;
+using System.IO;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--data") Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath(args[i + 1]));
+            }
+            Session session = Session.Start();
+            session.Frames(1);
+            Console.WriteLine("Commands: show, click NAME, key KEY, action NAME, aim X Y, hit NAME, wait SECONDS, quit");
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                if (!session.Run(line)) break;
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,177 @@
+// The host's commands: what a player does, applied to the engine stand-in between frames.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using DG.Tweening;
+using I2.Loc;
+using Rewired;
+using ToolBox.Serialization;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    internal sealed class Session
+    {
+        public const float FrameTime = 1f / 60f;
+
+        /// <summary>Resets the engine, registers the game's scenes and assets and loads the boot scene (build index 0).</summary>
+        public static Session Start()
+        {
+            Runtime.Reset();
+            DOTween.Clear();
+            LocalizationManager.Reset();
+            DataSerializer.Reload();
+            Scenes.Register();
+            SceneManager.LoadNow(SceneManager.BuildSceneNames[0]);
+            return new Session();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++) Runtime.Frame(FrameTime);
+        }
+
+        public void Wait(float seconds) => Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime)));
+
+        /// <summary>Runs one command; false on quit.</summary>
+        public bool Run(string line)
+        {
+            string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "quit":
+                    return false;
+                case "show":
+                    Console.Write(Show());
+                    break;
+                case "wait":
+                    Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "click":
+                    Click(arg);
+                    break;
+                case "key":
+                    Key(arg);
+                    break;
+                case "action":
+                    Action(arg);
+                    break;
+                case "aim":
+                    string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Aim(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                    break;
+                case "hit":
+                    Hit(arg);
+                    break;
+                default:
+                    Console.WriteLine($"unknown command '{parts[0]}'");
+                    break;
+            }
+            return true;
+        }
+
+        public static GameObject Find(string name)
+        {
+            return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name)
+                ?? Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public bool Click(string name)
+        {
+            GameObject target = Find(name);
+            if (target == null)
+            {
+                Console.WriteLine($"no active object named '{name}'");
+                return false;
+            }
+            bool handled = PointerInput.Click(target);
+            if (!handled) Console.WriteLine($"'{name}' did not take the click");
+            Frames(1);
+            return handled;
+        }
+
+        public void Key(string name)
+        {
+            KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+            Input.Press(key);
+            Frames(1);
+            Input.Release(key);
+            Frames(1);
+        }
+
+        public void Action(string name)
+        {
+            Player player = ReInput.players.GetPlayer(0);
+            player.Press(name);
+            Frames(1);
+            player.Release(name);
+            Frames(1);
+        }
+
+        /// <summary>Moves the mouse to a world point (through the main camera).</summary>
+        public void Aim(float x, float y)
+        {
+            Camera cam = Camera.main;
+            Input.mousePosition = cam != null ? cam.WorldToScreenPoint(new Vector3(x, y, 0f)) : new Vector3(x, y, 0f);
+            Frames(1);
+        }
+
+        /// <summary>The physics stand-in: every live ball collides with the named object.</summary>
+        public int Hit(string name)
+        {
+            GameObject target = Find(name);
+            Collider2D other = target != null ? target.GetComponentInChildren<Collider2D>() : null;
+            if (other == null)
+            {
+                Console.WriteLine($"no active collider named '{name}'");
+                return 0;
+            }
+            int count = 0;
+            foreach (PachinkoBall ball in Object.FindObjectsOfType<PachinkoBall>())
+            {
+                Collider2D own = ball.GetComponent<Collider2D>();
+                if (own == null || ball.IsDummy) continue;
+                Physics2D.Collide(own, other);
+                count++;
+            }
+            if (count == 0) Console.WriteLine("no ball in play");
+            Frames(1);
+            return count;
+        }
+
+        /// <summary>The active scene and what the player can see of the UI.</summary>
+        public static string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine($"scene: {SceneManager.GetActiveScene().name}  time: {Time.time:F2}s  timeScale: {Time.timeScale:0.##}");
+            foreach (Selectable s in Object.FindObjectsOfType<Selectable>())
+            {
+                string state = s switch
+                {
+                    Toggle t => t.isOn ? "on" : "off",
+                    Slider sl => sl.value.ToString("0.##", CultureInfo.InvariantCulture),
+                    _ => ""
+                };
+                string kind = s.GetType().Name.ToLowerInvariant();
+                sb.AppendLine($"  [{kind}] {s.name}{(state.Length > 0 ? " = " + state : "")}{(s.IsInteractable() ? "" : " (disabled)")}");
+            }
+            foreach (TMP_Text t in Object.FindObjectsOfType<TMP_Text>())
+            {
+                if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
+            }
+            foreach (Text t in Object.FindObjectsOfType<Text>())
+            {
+                if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
+            }
+            return sb.ToString();
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Each test starts the game afresh through the host, with its own data folder.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected GameTest()
+        {
+            Application.DataPath = DataDir;
+            Debug.Errors.Clear();
+            Debug.Verbose = false;
+        }
+
+        internal Session Session { get; private set; }
+
+        internal Session Start()
+        {
+            Session = Session.Start();
+            return Session;
+        }
+
+        public void Dispose()
+        {
+            Runtime.Reset();
+            try
+            {
+                Directory.Delete(DataDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
