@@ -28,6 +28,7 @@ namespace Host
             DOTween.Clear();
             LocalizationManager.Reset();
             DataSerializer.Reload();
+            GameAssets.Create();
             Scenes.Register();
             SceneManager.LoadNow(SceneManager.BuildSceneNames[0]);
             return new Session();

@@ -1,0 +1,10 @@
+// The battle scene.
+namespace Host
+{
+    internal static partial class Scenes
+    {
+        private static void Battle()
+        {
+        }
+    }
+}
