@@ -39,6 +39,17 @@ namespace Host
         public AudioClip GameOverMusic;
         public LanguageSourceData Language;
 
+        // Filled by the parts that make them (orbs, pegs, enemies and battles), read by every scene.
+        public readonly List<GameObject> Orbs = new List<GameObject>();
+        public GameObject RegularPeg;
+        public GameObject LongPeg;
+        public GameObject SlimeOnlyPeg;
+        public GameObject BombPeg;
+        public readonly List<MapDataBattle> EasyBattles = new List<MapDataBattle>();
+        public readonly List<MapDataBattle> RandomBattles = new List<MapDataBattle>();
+        public readonly List<MapDataBattle> EliteBattles = new List<MapDataBattle>();
+        public readonly List<MapDataBattle> BossBattles = new List<MapDataBattle>();
+
         public static GameAssets Create()
         {
             Current = new GameAssets();
