@@ -1,5 +1,4 @@
 using PixelCrushers.DialogueSystem;
-using PixelCrushers.DialogueSystem.SequencerCommands;
 using Rewired.Integration.UnityUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
