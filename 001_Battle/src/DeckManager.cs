@@ -270,6 +270,7 @@ public class DeckManager : ScriptableObject
     /// </summary>
     public void ClearCurrentPersistCharges(Battle.Pachinko.PersistentOrb currentPersist)
     {
+        if (currentPersist == null) return;
         if (shuffledDeck.Count > 0)
         {
             var remainingPersist = currentPersist.remainingPersistence;

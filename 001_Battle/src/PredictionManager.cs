@@ -441,6 +441,7 @@ public class PredictionManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        Physics2D.autoSimulation = true;
         KillAllPegs();
     }
 }

@@ -22,6 +22,7 @@ public class SaveManager : MonoBehaviour
 				// AddComponent runs Awake, which already checks the version, so an instance
 				// created here runs the check twice.
 				_instance = new GameObject(nameof(SaveManager)).AddComponent<SaveManager>();
+				DontDestroyOnLoad(_instance.gameObject);
 				_instance.CheckSaveVersion();
 			}
 
@@ -76,6 +77,8 @@ public class SaveManager : MonoBehaviour
 
 	public void Awake()
 	{
+		if (_instance == null)
+			_instance = this;
 		CheckSaveVersion();
 		// The event is static, so OnDisable removes this handler again.
 		OnDeleteRequested += DeleteRunData;

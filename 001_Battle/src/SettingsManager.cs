@@ -24,6 +24,7 @@ public class SettingsManager : MonoBehaviour
     private const string KEY_VIGNETTE_INTENSITY = "VignetteIntensity";
     private const string KEY_SPEEDUP_LEVEL = "SpeedupLevel";
     private const string KEY_SPEEDUP_TOGGLE = "SpeedupToggle";
+    private const string KEY_TARGET_FRAMERATE = "TargetFramerate";
     private static SettingsManager _instance;
     private Resolution _resolution;
     private FullScreenMode _screenMode;
@@ -133,8 +134,9 @@ public class SettingsManager : MonoBehaviour
 
         SetResolutionIfNeeded();
         ClickToAim = PlayerPrefs.GetInt(KEY_CLICK_TO_AIM, 0) == 1;
+        TargetFramerate = PlayerPrefs.GetInt(KEY_TARGET_FRAMERATE, GetReportedRefreshRate(Screen.currentResolution));
         // -1 leaves the frame rate uncapped, so vsync alone limits it.
-        Application.targetFrameRate = -1;
+        Application.targetFrameRate = vsync == 1 ? -1 : TargetFramerate;
         Vsync = vsync == 1;
         QualitySettings.vSyncCount = vsync;
         ScreenshakeInstensity = screenshakeIntensity;
@@ -234,6 +236,7 @@ public class SettingsManager : MonoBehaviour
         _screenMode = ScreenMode;
         Screen.fullScreenMode = ScreenMode;
         QualitySettings.vSyncCount = this.Vsync? 1 : 0;
+        Application.targetFrameRate = Vsync ? -1 : TargetFramerate;
         ControllerInputManager.RequireConfirmationToFireSetting = ClickToAim;
         LocalizationManager.SetLanguageAndCode(this.Language, LocalizationManager.GetLanguageCode(this.Language), true);
         SetResolutionIfNeeded();
@@ -247,6 +250,7 @@ public class SettingsManager : MonoBehaviour
         PlayerPrefs.SetInt(KEY_RES_Y, this.Resolution.height);
         PlayerPrefs.SetInt(KEY_SCREEN_MODE, (int)_screenMode);
         PlayerPrefs.SetInt(KEY_VSYNC, this.Vsync? 1 : 0 );
+        PlayerPrefs.SetInt(KEY_TARGET_FRAMERATE, TargetFramerate);
         PlayerPrefs.SetInt(KEY_CLICK_TO_AIM, _clickToAim? 1 : 0);
         PlayerPrefs.SetFloat(KEY_SFX_VOL, _sfxVol);
         PlayerPrefs.SetFloat(KEY_BGM_VOL, _bgmVol);
@@ -276,6 +280,7 @@ public class SettingsManager : MonoBehaviour
         // matches what is actually showing.
         _lastScreenModeUsed = Screen.fullScreenMode;
         _lastClickToAimUsed = ClickToAim;
+        _lastTargetFramerateUsed = TargetFramerate;
         _lastLanguageUsed = Language;
         _lastBGMVol = BgmVol;
         _lastSFXVol = SfxVol;

@@ -62,10 +62,10 @@ namespace Host
             CreateLayers();
             CreateLocalization();
             CreateCore();
+            CreateRelics();
             CreateOrbs();
             CreatePegs();
             CreateEnemies();
-            CreateRelics();
             CreateMapData();
             CreateMenuPrefabs();
             CreateBattlePrefabs();
@@ -101,8 +101,8 @@ namespace Host
             OrbPool = Make.Asset<OrbPool>("OrbPool", "AvailableOrbs", new GameObject[0]);
             StartingDeck = Make.Asset<DeckData>("StartingDeck", "Balls", new List<GameObject>());
             Deck = Make.Asset<DeckManager>("DeckManager",
-                "completeDeckOrbContainerPrefab", Make.Prefab("CompleteDeck", go => go.AddComponent<CompleteDeckOrbContainer>()).GetComponent<CompleteDeckOrbContainer>(),
-                "battleDeckOrbContainerPrefab", Make.Prefab("BattleDeck", go => go.AddComponent<BattleDeckOrbContainer>()).GetComponent<BattleDeckOrbContainer>(),
+                "completeDeckOrbContainerPrefab", Make.Prefab("CompleteDeck", DeckContainer<CompleteDeckOrbContainer>).GetComponent<CompleteDeckOrbContainer>(),
+                "battleDeckOrbContainerPrefab", Make.Prefab("BattleDeck", DeckContainer<BattleDeckOrbContainer>).GetComponent<BattleDeckOrbContainer>(),
                 "OrbPool", OrbPool,
                 "_debugDeck", StartingDeck);
             Cruciball = Make.Asset<CruciballManager>("CruciballManager");
@@ -128,6 +128,13 @@ namespace Host
             MapMusic = Art.Sound("map_music", 120f);
             BattleMusic = Art.Sound("battle_music", 120f);
             GameOverMusic = Art.Sound("game_over_music", 60f);
+        }
+
+        /// <summary>The deck's orbs are kept in an inactive container: they are data for the battle, not orbs in play.</summary>
+        private static void DeckContainer<T>(GameObject go) where T : Component
+        {
+            go.AddComponent<T>();
+            go.SetActive(false);
         }
 
         /// <summary>A few relics of each rarity; each relic's name and description are localization terms.</summary>

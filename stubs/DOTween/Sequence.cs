@@ -8,6 +8,8 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         private readonly List<(float start, Tween tween)> _children = new List<(float, Tween)>();
+        private readonly List<(float at, TweenCallback callback)> _callbacks = new List<(float, TweenCallback)>();
+        private int _nextCallback;
         private float _duration;
         private float _lastStart;
         private float _time;
@@ -36,6 +38,13 @@ namespace DG.Tweening
             return this;
         }
 
+        /// <summary>A callback at the current end of the sequence, called when the sequence reaches it.</summary>
+        public Sequence AppendCallback(TweenCallback callback)
+        {
+            _callbacks.Add((_duration, callback));
+            return this;
+        }
+
         public Sequence AppendInterval(float interval)
         {
             _duration += interval;
@@ -60,6 +69,7 @@ namespace DG.Tweening
                 if (_time < end && time >= end) DOTween.SafeCall(tween.onComplete);
             }
             _time = time;
+            while (_nextCallback < _callbacks.Count && _callbacks[_nextCallback].at <= time) DOTween.SafeCall(_callbacks[_nextCallback++].callback);
         }
 
         internal override void Deactivate()

@@ -1,5 +1,6 @@
-// Stand-in for Unity UI's selectable controls: Selectable, Navigation, Button, Toggle, Slider and Scrollbar (state and events, no visuals).
+// Stand-in for Unity UI's selectable controls: Selectable, Navigation, Button, Toggle (and ToggleGroup), Slider and Scrollbar (state and events, no visuals).
 using System;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -167,8 +168,16 @@ namespace UnityEngine.UI
 
         [SerializeField]
         private bool m_IsOn;
+        [SerializeField]
+        private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set => m_Group = value;
+        }
 
         public bool isOn
         {
@@ -192,9 +201,38 @@ namespace UnityEngine.UI
 
         private void Set(bool value, bool notify)
         {
+            // In a group that may not be switched off, the last toggle on stays on.
+            if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
             if (m_IsOn == value) return;
             m_IsOn = value;
+            if (value && m_Group != null) m_Group.TurnOthersOff(this, notify);
             if (notify) onValueChanged.Invoke(m_IsOn);
+        }
+    }
+
+    /// <summary>Radio buttons: turning one of its toggles on turns the others off.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField]
+        private bool m_AllowSwitchOff;
+
+        public bool allowSwitchOff
+        {
+            get => m_AllowSwitchOff;
+            set => m_AllowSwitchOff = value;
+        }
+
+        private Toggle[] Toggles => FindObjectsOfType<Toggle>(true).Where(t => t.group == this).ToArray();
+
+        internal bool AnyOtherOn(Toggle toggle) => Toggles.Any(t => t != toggle && t.isOn);
+
+        internal void TurnOthersOff(Toggle toggle, bool notify)
+        {
+            foreach (Toggle t in Toggles.Where(t => t != toggle))
+            {
+                if (notify) t.isOn = false;
+                else t.SetIsOnWithoutNotify(false);
+            }
         }
     }
 

@@ -132,7 +132,8 @@ namespace UnityEngine
                 mb._awoken = true;
                 SendLifecycle(mb, "Awake");
             }
-            if (mb.enabled && !mb._enabledState && !mb._destroyed && mb.gameObject.activeInHierarchy)
+            // An object that destroyed itself in Awake gets no OnEnable or Start, as in Unity.
+            if (mb.enabled && !mb._enabledState && !mb._destroyed && !mb.gameObject._destroyPending && mb.gameObject.activeInHierarchy)
             {
                 mb._enabledState = true;
                 SendLifecycle(mb, "OnEnable");
@@ -416,6 +417,8 @@ namespace UnityEngine
         /// <summary>Forgets every object and pending call (tests start each case from here).</summary>
         internal static void Reset()
         {
+            // Play stops as in Unity: live objects get OnDisable and OnDestroy, so static events drop their handlers.
+            foreach (GameObject root in LiveRoots().ToArray()) DestroyNow(root);
             foreach (GameObject go in _all.ToArray()) go._destroyed = true;
             _all.Clear();
             _pendingStart.Clear();

@@ -44,6 +44,10 @@ namespace PeglinUI
 
         void Update()
         {
+            if (EventSystem.current.currentSelectedGameObject != _slider.gameObject)
+            {
+                return;
+            }
             float h = _player.GetAxis("UIHorizontal");
             if (h != 0.0f)
             {

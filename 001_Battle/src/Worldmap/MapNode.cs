@@ -249,8 +249,8 @@ namespace Worldmap
         }
 
         /// <summary>
-        /// Draws lines to at most two children, _childNodes[0] and [1]; a third child gets no line
-        /// here.
+        /// Draws the left line to _childNodes[0] and the right line to the last child; with three
+        /// children the middle line goes to _childNodes[1].
         /// </summary>
         private void DrawLinesToChildren()
         {
@@ -277,25 +277,25 @@ namespace Worldmap
                     _leftRenderer.endColor = endColor;
                 }
 
-                int idx = 1;
-                if (ChildNodes.Length > 1)
+                for (int idx = 1; idx < ChildNodes.Length; idx++)
                 {
+                    LineRenderer line = idx == 1 && ChildNodes.Length == 3 ? _middleRenderer : _rightRenderer;
                     endPos = _childNodes[idx].transform.position + Vector3.up * lineOffset;
-                    _rightRenderer.gameObject.SetActive(true);
-                    _rightRenderer.SetPosition(0, startPos);
-                    _rightRenderer.SetPosition(1, endPos);
+                    line.gameObject.SetActive(true);
+                    line.SetPosition(0, startPos);
+                    line.SetPosition(1, endPos);
 
                     if (_roomStatus != RoomState.NEXT && _roomStatus != RoomState.PREVIOUS)
                     {
-                        _rightRenderer.startColor = _unavailableColor;
-                        _rightRenderer.endColor = _unavailableColor;
+                        line.startColor = _unavailableColor;
+                        line.endColor = _unavailableColor;
                     }
                     else
                     {
-                        _rightRenderer.startColor = GetColorForNodeType(this.RoomType);
+                        line.startColor = GetColorForNodeType(this.RoomType);
                         endColor = GetColorForNodeType(_childNodes[idx].RoomType);
                         endColor.a = _endColorAlpha;
-                        _rightRenderer.endColor = endColor;
+                        line.endColor = endColor;
                     }
                 }
             }
@@ -381,7 +381,7 @@ namespace Worldmap
                 // Winning the boss moves on to the next scene in the build order.
                 StaticGameData.loadNextSceneIndex = SceneManager.GetActiveScene().buildIndex + 1;
             }
-            else if(RoomType == RoomType.BATTLE || RoomType == RoomType.MINI_BOSS || (RoomType == RoomType.UNKNOWN && IsMapDataBattleType(MapDataType)))
+            else if(RoomType == RoomType.BATTLE || RoomType == RoomType.MINI_BOSS || ((RoomType == RoomType.UNKNOWN || RoomType == RoomType.SCENARIO) && IsMapDataBattleType(MapDataType)))
             {
                 // Battles return to this map scene after a win.
                 StaticGameData.battleVictorySceneOverride = SceneManager.GetActiveScene().name;

@@ -130,9 +130,7 @@ namespace Battle.StatusEffects
                         }
                     }
 
-                    // The passed instance itself is stored, so later stacking and decay change
-                    // that caller's object.
-                    _statusEffects.Add(statusEffect);
+                    _statusEffects.Add(new StatusEffect(statusEffect.EffectType, statusEffect.Intensity));
                     _statusEffectUI.UpdateStatusEffects(_statusEffects.ToArray());
                     UpdateRelicManagerOnStatus();
                     break;
@@ -197,7 +195,7 @@ namespace Battle.StatusEffects
             // Reduce the intensity of perishable effects
             foreach (StatusEffect effect in _statusEffects)
             {
-                // Only Reflect, Stunned and Confusion decay. Other effects, such as Strength, keep
+                // Only Reflect, Stunned, Confusion and Thorned decay. Other effects, such as Strength, keep
                 // their intensity until something else changes them.
                 if (StatusEffect.IsStatusEffectPerishable(effect.EffectType))
                 {
@@ -274,7 +272,7 @@ namespace Battle.StatusEffects
         public static bool IsStatusEffectPerishable(StatusEffectType type)
         {
             // Perishable effects lose 1 intensity each time ResolveStatusEffects runs.
-            if (type == StatusEffectType.Reflect || type == StatusEffectType.Stunned || type == StatusEffectType.Confusion)
+            if (type == StatusEffectType.Reflect || type == StatusEffectType.Stunned || type == StatusEffectType.Confusion || type == StatusEffectType.Thorned)
             {
                 return true;
             }

@@ -111,7 +111,7 @@ namespace PeglinUI.MainMenu
             Sequence sequence = DOTween.Sequence();
             // The canvas swap runs when the fade step completes, before the camera move that
             // follows in the sequence.
-            sequence.Append(_mainCanvasGroup.DOFade(0f, canvasFadeTime)).onComplete += SwitchToRunConfigCanvas;
+            sequence.Append(_mainCanvasGroup.DOFade(0f, canvasFadeTime)).AppendCallback(SwitchToRunConfigCanvas);
             sequence.Append(Camera.main.transform.DOMoveY(characterSelectCameraY, cameraMoveTime));
             sequence.Play();
         }
@@ -119,7 +119,7 @@ namespace PeglinUI.MainMenu
         public void ReturnFromCharacterSelect()
         {
             Sequence sequence = DOTween.Sequence();
-            sequence.Append(_characterSelectGroup.DOFade(0f, characterSelectFadeTime)).onComplete += SwitchToMainCanvas;
+            sequence.Append(_characterSelectGroup.DOFade(0f, characterSelectFadeTime)).AppendCallback(SwitchToMainCanvas);
             sequence.Append(Camera.main.transform.DOMoveY(_mainCanvasCameraY, cameraMoveTime));
             sequence.Play();
         }
