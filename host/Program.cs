@@ -2,6 +2,7 @@
 // at a fixed 1/60 s and reads typed commands from standard input, one a line.
 using System;
 using System.IO;
+using UnityEngine;
 
 namespace Host
 {
@@ -15,15 +16,16 @@ namespace Host
             }
             Session session = Session.Start();
             session.Frames(1);
-            Console.WriteLine("Commands: show, click NAME, key KEY, action NAME, aim X Y, hit NAME, wait SECONDS, quit");
+            Console.WriteLine("Commands: show, click NAME, key KEY, action NAME [VALUE], aim X Y, hit NAME, wait SECONDS, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 Console.WriteLine("> " + line);
-                if (!session.Run(line)) break;
+                if (!session.Run(line) || Application.QuitRequested) break;
             }
+            if (!Application.QuitRequested) Application.Quit();
             return 0;
         }
     }

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using DG.Tweening;
 using I2.Loc;
@@ -25,6 +27,7 @@ namespace Host
         public static Session Start()
         {
             Runtime.Reset();
+            ResetStatics();
             DOTween.Clear();
             LocalizationManager.Reset();
             DataSerializer.Reload();
@@ -32,6 +35,29 @@ namespace Host
             Scenes.Register();
             SceneManager.LoadNow(SceneManager.BuildSceneNames[0]);
             return new Session();
+        }
+
+        private static readonly string[] StandInNamespaces = { "UnityEngine", "DG", "TMPro", "I2", "Rewired", "ToolBox", "Steamworks", "NaughtyAttributes", "MoreMountains", "Coffee", "RuntimeBuildscenes" };
+        private static Dictionary<FieldInfo, object> _initialStatics;
+
+        /// <summary>A start is a new process: the game's static fields go back to the values they had at the first start.</summary>
+        private static void ResetStatics()
+        {
+            if (_initialStatics != null)
+            {
+                foreach (KeyValuePair<FieldInfo, object> f in _initialStatics) f.Key.SetValue(null, f.Value);
+                return;
+            }
+            _initialStatics = new Dictionary<FieldInfo, object>();
+            foreach (Type t in typeof(GameInit).Assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters || t.IsDefined(typeof(CompilerGeneratedAttribute), false)) continue;
+                if (t.Namespace != null && StandInNamespaces.Any(n => t.Namespace == n || t.Namespace.StartsWith(n + "."))) continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsLiteral && !f.IsInitOnly) _initialStatics[f] = f.GetValue(null);
+                }
+            }
         }
 
         public void Frames(int count)
@@ -63,7 +89,8 @@ namespace Host
                     Key(arg);
                     break;
                 case "action":
-                    Action(arg);
+                    string[] av = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Action(av[0], av.Length > 1 ? float.Parse(av[1], CultureInfo.InvariantCulture) : 1f);
                     break;
                 case "aim":
                     string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -108,12 +135,15 @@ namespace Host
             Frames(1);
         }
 
-        public void Action(string name)
+        /// <summary>Presses a Rewired action for one frame; as an axis it reads the given value (1 by default).</summary>
+        public void Action(string name, float value = 1f)
         {
             Player player = ReInput.players.GetPlayer(0);
             player.Press(name);
+            player.SetAxis(name, value);
             Frames(1);
             player.Release(name);
+            player.SetAxis(name, 0f);
             Frames(1);
         }
 
@@ -155,6 +185,7 @@ namespace Host
             sb.AppendLine($"scene: {SceneManager.GetActiveScene().name}  time: {Time.time:F2}s  timeScale: {Time.timeScale:0.##}");
             foreach (Selectable s in Object.FindObjectsOfType<Selectable>())
             {
+                if (!Visible(s)) continue;
                 string state = s switch
                 {
                     Toggle t => t.isOn ? "on" : "off",
@@ -166,13 +197,37 @@ namespace Host
             }
             foreach (TMP_Text t in Object.FindObjectsOfType<TMP_Text>())
             {
-                if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
+                if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
             }
             foreach (Text t in Object.FindObjectsOfType<Text>())
             {
-                if (t.enabled && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
+                if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
             }
+            BattleController battle = Object.FindObjectOfType<BattleController>();
+            if (battle != null) BattleStatus(sb, battle);
             return sb.ToString();
+        }
+
+        /// <summary>Hidden when a CanvasGroup above it is fully transparent.</summary>
+        private static bool Visible(Component c) => c.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0f);
+
+        /// <summary>What a battle shows only in pictures: the enemies, the orb in hand and the special pegs.</summary>
+        private static void BattleStatus(StringBuilder sb, BattleController battle)
+        {
+            Battle.Enemies.Enemy target = battle.GetComponent<Battle.TargetingManager>().currentTarget;
+            foreach (Battle.Enemies.Enemy e in Object.FindObjectsOfType<Battle.Enemies.Enemy>())
+            {
+                string effects = string.Concat(e.StatusEffects.Select(x => $" {x.EffectType} {x.Intensity}"));
+                sb.AppendLine($"  enemy {e.name.Replace("(Clone)", "")} {e.CurrentHealth}/{e.maxHealth} at x {e.transform.position.x:0.#}{effects}{(e == target ? " (target)" : "")}");
+            }
+            PachinkoBall ball = battle.pachinkoBall != null ? battle.pachinkoBall.GetComponent<PachinkoBall>() : null;
+            if (ball != null && ball.available) sb.AppendLine($"  orb in hand: {ball.GetComponent<Attack>().GetNameWithLevel()}");
+            Peg[] pegs = Object.FindObjectsOfType<Peg>().Where(p => p.gameObject.scene == battle.gameObject.scene && !p.IsDisabled()).ToArray();
+            foreach ((Peg.PegType type, string label) in new[] { (Peg.PegType.CRIT, "crit pegs"), (Peg.PegType.RESET, "refresh pegs"), (Peg.PegType.BOMB, "bombs") })
+            {
+                string names = string.Join(" ", pegs.Where(p => p.pegType == type).Select(p => p.name.Replace("(Clone)", "")));
+                if (names.Length > 0) sb.AppendLine($"  {label}: {names}");
+            }
         }
     }
 }

@@ -1,97 +1,258 @@
-using System;
-using System.IO;
 using System.Linq;
+using Battle.Enemies;
+using Battle.StatusEffects;
 using Host;
+using Relics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
     public class BattleTests : GameTest
     {
-        private readonly ITestOutputHelper _out;
+        private static GameAssets A => GameAssets.Current;
 
-        public BattleTests(ITestOutputHelper output)
+        /// <summary>Enters a battle as the map does: the deck, the battle's data and the board frame, then the scene.</summary>
+        private BattleController Battle(MapDataBattle data, string orb, int count = 4)
         {
-            _out = output;
+            Random.InitState(1);
+            A.Deck.InstantiateDeck(Enumerable.Repeat(A.Orbs.First(o => o.name == orb), count).ToList());
+            data.pegboardFrame = A.PegboardFrame;
+            StaticGameData.dataToLoad = data;
+            SceneManager.LoadNow("Battle");
+            Session.Wait(3f);
+            return Object.FindObjectOfType<BattleController>();
+        }
+
+        /// <summary>Fires the orb in hand, lets it hit the named pegs, drops it out of the board and waits out the turn.</summary>
+        private void Turn(params string[] pegs)
+        {
+            Session.Aim(0f, 0f);
+            Session.Click("Playfield");
+            foreach (string peg in pegs)
+            {
+                Session.Hit(peg);
+            }
+            Session.Hit("Destroyer");
+            for (int i = 0; i < 20 && !Ready(); i++)
+            {
+                Session.Wait(0.5f);
+            }
+        }
+
+        /// <summary>The next orb is drawn and can be aimed (and discarded): the enemies' turn is over.</summary>
+        private static bool Ready()
+        {
+            BattleController battle = Object.FindObjectOfType<BattleController>();
+            return battle != null && battle.pachinkoBall != null && battle.pachinkoBall.GetComponent<PachinkoBall>().IsAiming() && !DeckInfoManager.populatingDisplayOrb;
+        }
+
+        /// <summary>Names of the board's pegs (regular and long) of a type that are still up.</summary>
+        private static string[] Pegs(Peg.PegType type, int count) => Object.FindObjectsOfType<Peg>()
+            .Where(p => p.gameObject.scene.name == "Battle" && !(p is SlimeOnlyPeg) && !(p is Bomb) && p.pegType == type && !p.IsDisabled())
+            .Select(p => p.name).Take(count).ToArray();
+
+        private static bool Up(string peg) => Object.FindObjectsOfType<Peg>().Any(p => p.name == peg && p.gameObject.scene.name == "Battle" && !p.IsDisabled());
+
+        private static Enemy[] Enemies() => Object.FindObjectsOfType<Enemy>().OrderBy(e => e.transform.position.x).ToArray();
+
+        [Fact]
+        public void ATurnAimsFiresScoresThePegsAndLetsTheEnemiesAct()
+        {
+            Start();
+            BattleController battle = Battle(A.EasyBattles[0], "StoneOrb");
+            PachinkoBall ball = battle.pachinkoBall.GetComponent<PachinkoBall>();
+            Session.Aim(4f, 0f);
+            Session.Action("MouseMove");
+            Vector2 mouseAim = ball.aimVector;
+            Assert.True(mouseAim.x > 0.5f);
+            LineRenderer aimLine = Object.FindObjectOfType<PredictionManager>().GetComponent<LineRenderer>();
+            Assert.True(aimLine.enabled && aimLine.GetPosition(10).x > ball.transform.position.x);
+            Session.Action("Horizontal", 1f);
+            Assert.NotEqual(mouseAim, ball.aimVector);
+
+            Enemy slime = Enemies()[0];
+            Session.Action("Confirm");
+            Assert.True(ball.IsFiring());
+            foreach (string peg in Pegs(Peg.PegType.REGULAR, 3))
+            {
+                Session.Hit(peg);
+            }
+            Session.Hit("Destroyer");
+            Session.Action("Speedup");
+            Assert.True(Time.timeScale > 1f);
+            Session.Wait(5f);
+            Assert.Equal(24f, slime.CurrentHealth);
+            Assert.Equal(-1f, slime.transform.position.x);
+            Assert.Equal(2, Enemies().Length);
+            Assert.True(battle.pachinkoBall.GetComponent<PachinkoBall>().IsAiming());
+            Assert.Empty(Debug.Errors);
         }
 
         [Fact]
-        public void Explore()
+        public void ThePlayerHealsTakesDamageAndDiesIntoTheLoseScreen()
         {
-            StringWriter w = new StringWriter();
-            TextWriter old = Console.Out;
-            Console.SetOut(w);
-            Debug.Verbose = true;
-            try
-            {
-                Start();
-                GameAssets.Current.Deck.InstantiateDeck(GameAssets.Current.StartingDeck.Balls);
-                foreach (string line in File.ReadAllLines("/tmp/bt/cmds.txt"))
-                {
-                    if (line.Trim().Length == 0 || line.StartsWith("#")) continue;
-                    Console.WriteLine("> " + line);
-                    if (line.StartsWith("!enemies"))
-                    {
-                        foreach (var e in UnityEngine.Object.FindObjectsOfType<Battle.Enemies.Enemy>()) Console.WriteLine(e.name + " " + e.CurrentHealth + "/" + e.maxHealth + " at " + e.transform.position + " " + string.Join(",", e.StatusEffects.Select(x => x.EffectType + ":" + x.Intensity)));
-                        var pse = UnityEngine.Object.FindObjectOfType<Battle.StatusEffects.PlayerStatusEffectController>();
-                        Console.WriteLine("player blind " + pse.EffectStrength(Battle.StatusEffects.StatusEffectType.Blind));
-                        continue;
-                    }
-                    if (line.StartsWith("!battle"))
-                    {
-                        string[] a = line.Split(' ');
-                        if (a.Length > 1) StaticGameData.dataToLoad = GameAssets.Current.EasyBattles.Concat(GameAssets.Current.RandomBattles).Concat(GameAssets.Current.EliteBattles).Concat(GameAssets.Current.BossBattles).First(b => b.name == a[1]);
-                        if (a.Length > 2) GameAssets.Current.Deck.InstantiateDeck(a.Skip(2).Select(n => GameAssets.Current.Orbs.First(o => o.name == n)).ToList());
-                        SceneManager.LoadNow("Battle");
-                        continue;
-                    }
-                    if (line.StartsWith("!axis "))
-                    {
-                        string[] a = line.Split(' ');
-                        Rewired.ReInput.players.GetPlayer(0).SetAxis(a[1], float.Parse(a[2]));
-                        continue;
-                    }
-                    if (line.StartsWith("!aimvec"))
-                    {
-                        var b = UnityEngine.Object.FindObjectOfType<BattleController>().pachinkoBall.GetComponent<PachinkoBall>();
-                        var lr = UnityEngine.Object.FindObjectOfType<PredictionManager>().GetComponent<LineRenderer>();
-                        Console.WriteLine("aim " + b.aimVector + " line " + lr.enabled + " " + lr.positionCount + " p5 " + (lr.positionCount > 5 ? lr.GetPosition(5).ToString() : ""));
-                        continue;
-                    }
-                    if (line.StartsWith("!hp "))
-                    {
-                        GameAssets.Current.PlayerHealth.Set(float.Parse(line.Substring(4)));
-                        continue;
-                    }
-                    if (line.StartsWith("!state"))
-                    {
-                        var bc = UnityEngine.Object.FindObjectOfType<BattleController>();
-                        var st = typeof(BattleController).GetField("_battleState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-                        Console.WriteLine("state " + st + " ball " + (bc.pachinkoBall == null ? "none" : bc.pachinkoBall.name + " aiming " + bc.pachinkoBall.GetComponent<PachinkoBall>().IsAiming()) + " deck " + GameAssets.Current.Deck.shuffledDeck.Count + " hp " + GameAssets.Current.PlayerHealth.Value);
-                        continue;
-                    }
-                    if (line.StartsWith("!balls"))
-                    {
-                        Console.WriteLine("balls " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<PachinkoBall>().Select(b => b.name + (b.IsFiring() ? " firing" : "") + " " + b.transform.position)));
-                        continue;
-                    }
-                    if (line.StartsWith("!pegs"))
-                    {
-                        foreach (var p in UnityEngine.Object.FindObjectsOfType<Peg>().Where(p => p.gameObject.scene.name == "Battle")) if (p.pegType != Peg.PegType.REGULAR || p.IsDisabled()) Console.WriteLine(p.name + " " + p.pegType + (p.IsDisabled() ? " off" : ""));
-                        continue;
-                    }
-                    Session.Run(line);
-                }
-            }
-            finally
-            {
-                Console.SetOut(old);
-                _out.WriteLine(w.ToString());
-                _out.WriteLine("ERRORS:\n" + string.Join("\n", Debug.Errors));
-            }
+            Start();
+            A.PlayerHealth.Set(6f);
+            Battle(A.RandomBattles[1], "HealOrb");
+            Turn(Pegs(Peg.PegType.REGULAR, 2));
+            Assert.Equal(8f, A.PlayerHealth.Value);
+            Turn();
+            Assert.Equal(5f, A.PlayerHealth.Value);
+            Turn();
+            Assert.True(A.PlayerHealth.Value <= 0f);
+            Assert.Equal("LoseScene", SceneManager.GetActiveScene().name);
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void AGainedRelicShowsInTheBarAndChangesTheBattle()
+        {
+            Start();
+            BattleController battle = Battle(A.EasyBattles[0], "StoneOrb");
+            A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.ADDITIONAL_DISCARD]);
+            RelicIcon icon = Object.FindObjectOfType<RelicIcon>();
+            Session.Click(icon.name);
+            Session.Wait(0.5f);
+            Assert.Contains("Open Palm", Session.Show());
+            Session.Click("DiscardButton");
+            Session.Wait(1f);
+            Session.Click("DiscardButton");
+            Session.Wait(1f);
+            Assert.Equal(2, battle.NumShotsDiscarded);
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void AnOrbWithATutorialPausesTheBattleUntilItIsRead()
+        {
+            Start();
+            BattleController battle = Battle(A.EasyBattles[0], "MultiOrb", 2);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("Some orbs split", Session.Show());
+            Session.Click("NextPage");
+            Session.Click("FinishTutorial");
+            Session.Wait(1f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(PlayerPrefs.HasKey("tutorial_multiball"));
+            Assert.True(battle.pachinkoBall.GetComponent<PachinkoBall>().IsAiming());
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void CruciballLevelsToughenEnemiesAndThinTheSpecialPegs()
+        {
+            Start();
+            A.Cruciball.currentCruciballLevel = 5;
+            Battle(A.EasyBattles[0], "StoneOrb");
+            Assert.Equal(45f, Enemies()[0].CurrentHealth);
+            Assert.Single(Pegs(Peg.PegType.CRIT, 9));
+            Assert.Single(Pegs(Peg.PegType.RESET, 9));
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void CritsMultiplyThePegDamageAndStackWithTheirRelic()
+        {
+            Start();
+            Battle(A.EasyBattles[0], "StoneOrb");
+            Enemy slime = Enemies()[0];
+            Turn(Pegs(Peg.PegType.REGULAR, 2).Concat(Pegs(Peg.PegType.CRIT, 1)).ToArray());
+            Assert.Equal(30f - 2 * 4f, slime.CurrentHealth);
+            A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.CRITS_STACK]);
+            Turn(Pegs(Peg.PegType.REGULAR, 2).Concat(Pegs(Peg.PegType.CRIT, 2)).ToArray());
+            Assert.Equal(22f - Mathf.Floor(2 * 4f * RelicManager.CRIT_STACK_DAMAGE_MOD), slime.CurrentHealth);
+        }
+
+        [Fact]
+        public void RefreshesBringThePoppedPegsBack()
+        {
+            Start();
+            Battle(A.EasyBattles[0], "RefreshOrb");
+            string[] popped = Pegs(Peg.PegType.REGULAR, 2);
+            string refresh = Pegs(Peg.PegType.RESET, 1)[0];
+            Turn(popped.Append(refresh).ToArray());
+            Assert.True(Up(popped[0]) && Up(popped[1]) && !Up(refresh));
+            Session.Click("DiscardButton");
+            Session.Wait(1f);
+            Assert.True(Up(refresh));
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void BombsHitEveryEnemyForTheirDamagePlusRelics()
+        {
+            Start();
+            A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.ADDITIONAL_BOMB_DAMAGE]);
+            Battle(A.BossBattles[0], "StoneOrb");
+            Turn("Bomb1", "Bomb1");
+            Assert.Equal(120f - 60f, Enemies()[0].CurrentHealth);
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void OnlyOneOrbCanBeDiscardedPerTurn()
+        {
+            Start();
+            BattleController battle = Battle(A.EasyBattles[0], "SpellOrb");
+            GameObject first = battle.pachinkoBall;
+            Session.Click("DiscardButton");
+            Session.Wait(1f);
+            GameObject second = battle.pachinkoBall;
+            Session.Click("DiscardButton");
+            Session.Wait(1f);
+            Assert.NotEqual(first, second);
+            Assert.Equal(second, battle.pachinkoBall);
+            Assert.Equal(1, battle.NumShotsDiscarded);
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void BramblesHoldAnEnemyForTheirTurnsThenWearOff()
+        {
+            Start();
+            Battle(A.EasyBattles[0], "BrambleOrb");
+            Enemy slime = Enemies()[0];
+            Turn(Pegs(Peg.PegType.REGULAR, 1));
+            Assert.Equal(1, slime.GetEffect(StatusEffectType.Thorned).Intensity);
+            Turn();
+            Assert.Equal(1f, slime.transform.position.x);
+            Assert.False(slime.HasEffect(StatusEffectType.Thorned));
+            Turn();
+            Assert.Equal(-1f, slime.transform.position.x);
+        }
+
+        [Fact]
+        public void EnemiesMoveByTheirSpeedAndAttackFromTheirRange()
+        {
+            Start();
+            Battle(A.RandomBattles[1], "SpellOrb", 5);
+            Enemy bat = Enemies().First(e => e.IsFlying), archer = Enemies().First(e => !e.IsFlying);
+            Turn();
+            Assert.Equal((-5f, 1f), (bat.transform.position.x, archer.transform.position.x));
+            Turn();
+            Assert.Equal(-1f, archer.transform.position.x);
+            Assert.Equal(97f, A.PlayerHealth.Value);
+            Turn();
+            Assert.Equal(-1f, archer.transform.position.x);
+            Assert.Equal(91f, A.PlayerHealth.Value);
+            Turn();
+            Assert.Equal(3, Object.FindObjectOfType<PlayerStatusEffectController>().EffectStrength(StatusEffectType.Blind));
+        }
+
+        [Fact]
+        public void TheLastWaveBeatenWinsTheBattle()
+        {
+            Start();
+            Battle(A.EasyBattles[0], "SpellOrb");
+            Turn(Pegs(Peg.PegType.REGULAR, 10));
+            Assert.Single(Enemies());
+            Assert.Null(GameObject.Find("PostBattle"));
+            Turn(Pegs(Peg.PegType.REGULAR, 10));
+            Assert.Empty(Enemies());
+            Assert.Contains("SkipButton", Session.Show());
+            Assert.Empty(Debug.Errors);
         }
     }
 }

@@ -144,10 +144,11 @@ namespace Tests
         [Fact]
         public void CruciballLevelsFollowTheClassesUnlocks()
         {
+            Start();
             PersistentPlayerData.Instance.CruciballLevels[Class.Peglin] = 2;
             try
             {
-                StartAtMenu();
+                Session.Wait(0.1f);
                 Session.Click("PlayButton");
                 Session.Wait(0.7f);
                 CruciballManager cruciball = GameAssets.Current.Cruciball;
@@ -176,8 +177,6 @@ namespace Tests
         [Fact]
         public void CharactersDropRealOrbsOntoThePegField()
         {
-            // On at launch; an earlier battle test leaves it off (S28).
-            Physics2D.autoSimulation = true;
             StartAtMenu();
             Session.Wait(1f);
             PachinkoBall orb = Object.FindObjectOfType<PachinkoBall>();

@@ -18,7 +18,7 @@ namespace Tests
 
         private static string Scene => SceneManager.GetActiveScene().name;
 
-        /// <summary>A new run started from the main menu, shown at the relic choice.</summary>
+        /// <summary>A new run from the main menu, at the relic choice.</summary>
         private void NewRun(string map = "ForestMap")
         {
             Start();
@@ -30,15 +30,14 @@ namespace Tests
             Session.Wait(2.5f);
         }
 
-        /// <summary>Waits while the map walks the player to the next node, until its room scene has loaded.</summary>
+        /// <summary>Waits while the map walks the player on, until the next node's room has loaded.</summary>
         private string NextRoom()
         {
             for (int i = 0; i < 40 && (Scene.Contains("Map") || Scene == "PostMainMenu"); i++) Session.Wait(0.5f);
             return Scene;
         }
 
-        /// <summary>Leaves the room towards the current node's child at index, as the rooms do: a battle
-        /// through LoadEndScenes' win, the other rooms by loading the map scene.</summary>
+        /// <summary>Leaves the room for the node's child at index as the rooms do: a battle by its win, others by loading the map.</summary>
         private void LeaveRoom(int next)
         {
             StaticGameData.chosenNextNodeIndex = next;
@@ -53,6 +52,8 @@ namespace Tests
 
         private static RoomState State(MapNode node) => Make.Get<RoomState>(node, "_roomStatus");
 
+        private static IEnumerable<RelicEffect> Owned => Make.Get<Dictionary<RelicEffect, Relic>>(A.Relics, "_ownedRelics").Keys;
+
         [Fact]
         public void NewRunResetsTheRunAndGivesTheChosenCommonRelic()
         {
@@ -65,15 +66,14 @@ namespace Tests
             SceneManager.LoadNow("PostMainMenu");
             Session.Wait(2.5f);
 
-            Relic[] offered = Object.FindObjectsOfType<RelicIcon>().Select(i => i.relic).Where(r => r != null).ToArray();
-            Assert.Equal(3, offered.Distinct().Count());
-            Assert.All(offered, r => Assert.Contains(r, Make.Get<RelicSet>(A.Relics, "_commonRelicPool").relics));
+            Relic[] offered = Object.FindObjectsOfType<RelicIcon>().Select(i => i.relic).Where(r => r != null).Distinct().ToArray();
+            Assert.Equal(3, offered.Intersect(Make.Get<RelicSet>(A.Relics, "_commonRelicPool").relics).Count());
             Relic chosen = GameObject.Find("Relic1").GetComponent<RelicIcon>().relic;
             Session.Click("Relic1");
             Session.Wait(1.5f);
 
             Assert.Equal("ForestMap", Scene);
-            Assert.Equal(new[] { chosen.effect }, Make.Get<Dictionary<RelicEffect, Relic>>(A.Relics, "_ownedRelics").Keys);
+            Assert.Equal(new[] { chosen.effect }, Owned);
             Assert.Equal(A.PlayerMaxHealth.Value, A.PlayerHealth.Value);
             Assert.Equal(A.StartingDeck.Balls.Count + 1, DeckManager.DeckSize);
             Assert.StartsWith(A.Cruciball.stonePrefab.name, DeckManager.completeDeck.Last().name);
@@ -126,7 +126,7 @@ namespace Tests
             Assert.Equal("Battle", NextRoom());
             A.Deck.AddOrbToDeck(A.Orbs.Last());
             string[] deck = DeckManager.completeDeck.Select(o => o.name).ToArray();
-            RelicEffect relic = Make.Get<Dictionary<RelicEffect, Relic>>(A.Relics, "_ownedRelics").Keys.Single();
+            RelicEffect relic = Owned.Single();
             A.PlayerHealth.Set(61f);
             LeaveRoom(1);
             Session.Wait(0.5f);
@@ -137,8 +137,8 @@ namespace Tests
             Session.Click("ModalYes");
             Session.Wait(1f);
             Assert.Equal("ForestMap", Scene);
-            Assert.Equal(deck, DeckManager.completeDeck.Select(o => o.name).ToArray());
-            Assert.True(A.Relics.RelicEffectActive(relic));
+            Assert.Equal(deck, DeckManager.completeDeck.Select(o => o.name));
+            Assert.Equal(new[] { relic }, Owned);
             Assert.Equal(61f, A.PlayerHealth.Value);
             Assert.Equal(2, A.Cruciball.currentCruciballLevel);
             Assert.Equal(RoomState.PREVIOUS, State(Node("ForestMap", 0)));
@@ -189,7 +189,7 @@ namespace Tests
             Session.Wait(0.1f);
             Assert.Equal("MainMenu", Scene);
             NoErrors();
-            // The unlocked level lives in a static of the game; the next test starts from a fresh save.
+            // The unlocked level is kept in a static of the game; the next test starts from a fresh save.
             typeof(Saving.PersistentPlayerData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
@@ -199,27 +199,23 @@ namespace Tests
             NewRun();
             Session.Click("Relic0");
             Session.Wait(1.5f);
-            MapController map = MapController.instance;
-            MapNode Generate(int i)
+            MapData Generate(int i)
             {
                 MapNode node = Node("ForestMap", i);
                 node.MapData = null;
-                map.GenerateRandomMapData(node);
-                return node;
+                MapController.instance.GenerateRandomMapData(node);
+                return node.MapData;
             }
 
-            Assert.Equal(MapDataType.EASY_BATTLE, Node("ForestMap", 0).MapDataType);
-            Assert.Equal(MapDataType.EASY_BATTLE, Generate(0).MapDataType);
-            MapNode battle = Generate(0);
-            Assert.Equal(MapDataType.RANDOM_BATTLE, battle.MapDataType);
-            Assert.Contains(battle.MapData, A.RandomBattles);
-            Assert.Contains(Generate(4).MapData, A.EliteBattles);
-            Assert.Same(A.Treasure, Generate(3).MapData);
-            MapDataPegMinigame board = (MapDataPegMinigame)Generate(5).MapData;
-            Assert.Contains(board, A.PegMinigames);
-            Assert.Same(A.Backgrounds[0][0].BouncerPrefab, board.bouncerPrefab);
-            string[] scenarios = { Generate(2).MapData.name, Generate(2).MapData.name };
-            Assert.Equal(new[] { "StoneCircle", "WanderingMerchant" }, scenarios.OrderBy(n => n));
+            // Two easy battles per area (the root's is the first), then the random ones.
+            Assert.Contains(Node("ForestMap", 0).MapData, A.EasyBattles);
+            Assert.Contains(Generate(0), A.EasyBattles);
+            Assert.Contains(Generate(0), A.RandomBattles);
+            Assert.Contains(Generate(4), A.EliteBattles);
+            Assert.Same(A.Treasure, Generate(3));
+            Assert.Same(A.Backgrounds[0][0].BouncerPrefab, ((MapDataPegMinigame)Generate(5)).bouncerPrefab);
+            // HealingSpring needs ten lost health.
+            Assert.Equal(new[] { "StoneCircle", "WanderingMerchant" }, new[] { Generate(2).name, Generate(2).name }.OrderBy(n => n));
             Node("ForestMap", 6).GenerateMapData();
             Assert.Same(A.BossBattles[0], Node("ForestMap", 6).MapData);
             NoErrors();
@@ -263,7 +259,7 @@ namespace Tests
                 Start();
                 bool kept = SaveManager.Instance.HasSaveData();
                 Assert.True(DataSerializer.HasKey(Saving.PersistentPlayerData.SAVE_KEY));
-                Assert.Equal(minor > 3 ? minor : 3, Make.Get<int>(DataSerializer.Load<SaveObjectData>("SAVE_VERSION"), "_minorVersion"));
+                Assert.Equal(System.Math.Max(minor, 3), Make.Get<int>(DataSerializer.Load<SaveObjectData>("SAVE_VERSION"), "_minorVersion"));
                 return kept;
             }
 

@@ -55,7 +55,7 @@ public class TimescaleManager : MonoBehaviour
       }
       
       //Check the original one first to make sure it doesn't override things
-      if (_player.GetButtonDown("SpeedupTimescale") && SettingsManager.Instance.SpeedupToggle)
+      if (_player.GetButtonDown("Speedup") && SettingsManager.Instance.SpeedupToggle)
       {
          if (_isSpedUp)
          {
@@ -68,7 +68,7 @@ public class TimescaleManager : MonoBehaviour
             _isSpedUp = true;
          }
       }
-      else if(_player.GetButton("SpeedupTimescale") && !SettingsManager.Instance.SpeedupToggle && !_isSpedUp)
+      else if(_player.GetButton("Speedup") && !SettingsManager.Instance.SpeedupToggle && !_isSpedUp)
       {
          
          Time.timeScale = SettingsManager.Instance.SpeedupLevel;
@@ -76,7 +76,7 @@ public class TimescaleManager : MonoBehaviour
          _isSpedUpManualToggle = false;
 
       }
-      else if(!_player.GetButton("SpeedupTimescale") && !SettingsManager.Instance.SpeedupToggle && _isSpedUp && !_isSpedUpManualToggle)
+      else if(!_player.GetButton("Speedup") && !SettingsManager.Instance.SpeedupToggle && _isSpedUp && !_isSpedUpManualToggle)
       {
          
          Time.timeScale = 1;

@@ -150,7 +150,7 @@ namespace Host
         private MapDataBattle BattleData(string name, List<StarterSpawn> starters, WaveGroup waves = null, RelicRarity relic = RelicRarity.NONE)
         {
             return Make.Asset<MapDataBattle>(name, "pegLayout", BattleLayout, "waveGroups", waves == null ? new WaveGroup[0] : new[] { waves },
-                "starterSpawns", starters, "grantedRelicRarity", relic, "pegboardFrameOverride", PegboardFrame);
+                "starterSpawns", starters, "grantedRelicRarity", relic);
         }
     }
 }

@@ -32,13 +32,14 @@ namespace Host
             {
                 Fireball(go, "persist");
                 Make.Add<PersistentOrb>(go, "_relicManager", Relics, "basePersistLevel", 1);
+                go.GetComponent<LocalizationParamsManager>().SetParameterValue("PERSIST_LEVEL", "2", false);
             });
             GameObject bomb = Orb("BombOrb", "bomb_orb", "Fuse Orb", "Bombs explode on the first hit.", 1, 2f, 4f, go =>
             {
                 Fireball(go, "bomb_orb");
                 go.AddComponent<DetonateBomb>();
             });
-            GameObject slime = Orb("SlimeOrb", "slime_orb", "Goo Orb", "Slimes every {[SLIME_X_PEGS_HIT]}th peg it hits.", 1, 2f, 4f, go =>
+            GameObject slime = Orb("SlimeOrb", "slime_orb", "Goo Orb", "Slimes one in {[SLIME_X_PEGS_HIT]} of the pegs it hits.", 1, 2f, 4f, go =>
             {
                 Fireball(go, "slime_orb");
                 Make.Add<PachinkoPegSlimer>(go, "slimeType", Peg.SlimeType.Slow, "slimeEveryXPegs", 2);
@@ -59,7 +60,7 @@ namespace Host
                 Make.Add<RefreshBoardOnPegHits>(go, "hitsUntilRefresh", 5);
                 go.AddComponent<RefreshBoardOnDiscard>();
             });
-            GameObject convert = Orb("ConvertOrb", "convert_orb", "Powder Orb", "Every {[CONVERT_COUNT]}th peg it hits becomes a bomb.", 1, 2f, 4f, go =>
+            GameObject convert = Orb("ConvertOrb", "convert_orb", "Powder Orb", "One in {[CONVERT_COUNT]} of the pegs it hits becomes a bomb.", 1, 2f, 4f, go =>
             {
                 Fireball(go, "convert_orb");
                 Make.Add<ConvertHitPegs>(go, "hitsUntilConversion", 4);

@@ -8,9 +8,6 @@ using Battle.Enemies;
 using Battle.StatusEffects;
 using I2.Loc;
 using PeglinUtils.Locators;
-using Rewired.Integration.UnityUI;
-using UI;
-using UI.ControllerSupport;
 using UI.OrbDisplay;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
@@ -31,11 +28,6 @@ namespace Host
             profile.settings.Add(ScriptableObject.CreateInstance<Vignette>());
             Make.Add<PostProcessVolume>(camera, "sharedProfile", profile);
             camera.AddComponent<ProjectileContacts>();
-
-            GameObject input = Make.Go("InputSystem", null, "InputSystem");
-            input.AddComponent<RewiredEventSystem>();
-            input.AddComponent<ControllerMenuHookup>();
-            input.AddComponent<ControllerInputManager>();
 
             // The ground that thrown bombs and missed shots land on.
             GameObject ground = Make.Go("Ground", null, new Vector3(2f, GameAssets.GroundY - 0.7f, 0f));

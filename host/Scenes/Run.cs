@@ -138,7 +138,8 @@ namespace Host
             Button mapButton = Ui.Button("MapButton", hud.transform, "Map");
             Make.Go("MapButtonIcon", mapButton.transform).AddComponent<Animator>().runtimeAnimatorController = Art.Controller("MapButton").BoolState("MapOpen");
             Make.Add<UI.MapButton>(mapButton.gameObject);
-            Ui.OnClick(mapButton, Make.Add<MapPreviewCameraMovement>(cam, "mapButton", mapButton), "MapButtonPressed");
+            Ui.OnClick(mapButton, Make.Add<UI.MapButtonCloseAction>(mapButton.gameObject), "MapButtonPressed");
+            Make.Add<MapPreviewCameraMovement>(cam, "mapButton", mapButton);
 
             Image curtain = Ui.Image("Curtain", Ui.Canvas("CurtainCanvas").transform);
             curtain.tag = "Curtain";

@@ -35,8 +35,8 @@ namespace Rewired
     {
         static ReInput()
         {
-            // Button edges and previous axis values roll over once each frame's Update has run.
-            Runtime.AfterUpdate += (scaled, unscaled) =>
+            // Button edges and previous axis values roll over at the end of each frame, so Update and LateUpdate both see them.
+            Runtime.EndOfFrame += () =>
             {
                 foreach (Player p in players.All) p.EndFrame();
             };

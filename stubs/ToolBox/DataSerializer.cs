@@ -32,6 +32,15 @@ namespace ToolBox.Serialization
         private static Dictionary<string, ISerializable> _data;
         private static string _loadedFrom;
 
+        /// <summary>What is kept in memory reaches the file when the application quits, too.</summary>
+        static DataSerializer()
+        {
+            Application.quitting += () =>
+            {
+                if (_data != null) SaveFile();
+            };
+        }
+
         private static string FilePath => Path.Combine(Application.persistentDataPath, FileName);
 
         /// <summary>Loaded from the save file on first use, and again if the data folder changes.</summary>

@@ -25,6 +25,8 @@ namespace UnityEngine
         internal static event Action<float, float> AfterUpdate;
         /// <summary>Called after each fixed step (physics).</summary>
         internal static event Action<float> FixedStep;
+        /// <summary>Called last in each frame, after LateUpdate (input rolls over here).</summary>
+        internal static event Action EndOfFrame;
 
         // ----- registry -----
 
@@ -406,6 +408,7 @@ namespace UnityEngine
             ProcessDestroyQueue();
             SceneManager.ProcessPendingLoads();
             Input.EndFrame();
+            EndOfFrame?.Invoke();
         }
 
         /// <summary>Sends a message to every live behaviour (OnApplicationFocus, OnApplicationQuit...).</summary>

@@ -176,10 +176,13 @@ namespace UnityEngine
             Debug.Log($"OpenURL {url}");
         }
 
+        public static event Action quitting;
+
         public static void Quit()
         {
             QuitRequested = true;
             Runtime.Broadcast("OnApplicationQuit", null);
+            quitting?.Invoke();
         }
 
         public static void Quit(int exitCode) => Quit();

@@ -345,6 +345,7 @@ namespace Battle
             {
                 TargetingManager.OnDamageTargetedEnemy?.Invoke(numReanimated);
             }
+            _lastHitResetPeg = null;
         }
 
         public void BombsThrown()

@@ -120,10 +120,11 @@ namespace LORVENEX.Scenarios
 
         /// <summary>
         /// Leaves for the map, which goes on to the current node's child at the index (clamped by the map).
+        /// Ignored while a relic offer or an orb pick is open.
         /// </summary>
         public void EndScenarioTowards(int nextNodeIndex)
         {
-            if (_leaving)
+            if (_leaving || TextScenarioInteractions.isOpen || PeglinUI.InventoryViewController.isOpen)
             {
                 return;
             }
