@@ -14,6 +14,7 @@ namespace Host
             {
                 if (args[i] == "--data") Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath(args[i + 1]));
             }
+            Debug.isDebugBuild = Array.IndexOf(args, "--debug") >= 0;
             Session session = Session.Start();
             session.Frames(1);
             Console.WriteLine("Commands: show, click NAME, key KEY, action NAME [VALUE], aim X Y, hit NAME, wait SECONDS, quit");

@@ -33,6 +33,7 @@ namespace Host
             DataSerializer.Reload();
             GameAssets.Create();
             Scenes.Register();
+            ReInput.players.GetPlayer(0).SetLastActiveController(ControllerType.Mouse);
             SceneManager.LoadNow(SceneManager.BuildSceneNames[0]);
             return new Session();
         }
@@ -120,6 +121,7 @@ namespace Host
                 Console.WriteLine($"no active object named '{name}'");
                 return false;
             }
+            ReInput.players.GetPlayer(0).SetLastActiveController(ControllerType.Mouse);
             bool handled = PointerInput.Click(target);
             if (!handled) Console.WriteLine($"'{name}' did not take the click");
             Frames(1);
@@ -139,6 +141,7 @@ namespace Host
         public void Action(string name, float value = 1f)
         {
             Player player = ReInput.players.GetPlayer(0);
+            player.SetLastActiveController(name.StartsWith("Mouse") ? ControllerType.Mouse : ControllerType.Joystick);
             player.Press(name);
             player.SetAxis(name, value);
             Frames(1);
@@ -159,7 +162,7 @@ namespace Host
         public int Hit(string name)
         {
             GameObject target = Find(name);
-            Collider2D other = target != null ? target.GetComponentInChildren<Collider2D>() : null;
+            Collider2D other = target != null ? target.GetComponentsInChildren<Collider2D>().FirstOrDefault(c => c.enabled) : null;
             if (other == null)
             {
                 Console.WriteLine($"no active collider named '{name}'");
@@ -221,7 +224,7 @@ namespace Host
                 sb.AppendLine($"  enemy {e.name.Replace("(Clone)", "")} {e.CurrentHealth}/{e.maxHealth} at x {e.transform.position.x:0.#}{effects}{(e == target ? " (target)" : "")}");
             }
             PachinkoBall ball = battle.pachinkoBall != null ? battle.pachinkoBall.GetComponent<PachinkoBall>() : null;
-            if (ball != null && ball.available) sb.AppendLine($"  orb in hand: {ball.GetComponent<Attack>().GetNameWithLevel()}");
+            if (ball != null && ball.available) sb.AppendLine($"  orb in hand: {ball.GetComponent<Attack>()?.GetNameWithLevel() ?? "navigation orb"}");
             Peg[] pegs = Object.FindObjectsOfType<Peg>().Where(p => p.gameObject.scene == battle.gameObject.scene && !p.IsDisabled()).ToArray();
             foreach ((Peg.PegType type, string label) in new[] { (Peg.PegType.CRIT, "crit pegs"), (Peg.PegType.RESET, "refresh pegs"), (Peg.PegType.BOMB, "bombs") })
             {

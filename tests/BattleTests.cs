@@ -91,13 +91,42 @@ namespace Tests
         }
 
         [Fact]
+        public void ClickingAnEnemyMakesItTheTargetOfTheAttack()
+        {
+            Start();
+            Battle(A.RandomBattles[0], "SpellOrb");
+            Session.Click("ArcherTarget");
+            Turn(Pegs(Peg.PegType.REGULAR, 2));
+            Assert.Equal(new[] { 30f, 25f - 2 * 3f }, Enemies().Select(e => e.CurrentHealth));
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
+        public void LongAndSlimePegsScoreAndSplitOrbsAddBalls()
+        {
+            Start();
+            PlayerPrefs.SetInt("tutorial_multiball", 1);
+            Battle(A.EasyBattles[0], "MultiOrb");
+            Enemy slime = Enemies()[0];
+            Session.Click("Playfield");
+            Session.Hit("SlimePeg1");
+            Session.Hit("LongPeg1");
+            Assert.Equal(2, Object.FindObjectsOfType<PachinkoBall>().Count(b => b.IsFiring()));
+            Turn();
+            Assert.Equal(30f - 2 * 2f, slime.CurrentHealth);
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
         public void ThePlayerHealsTakesDamageAndDiesIntoTheLoseScreen()
         {
             Start();
             A.PlayerHealth.Set(6f);
-            Battle(A.RandomBattles[1], "HealOrb");
+            A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.HEAL_ON_RELOAD]);
+            Battle(A.RandomBattles[1], "HealOrb", 2);
             Turn(Pegs(Peg.PegType.REGULAR, 2));
             Assert.Equal(8f, A.PlayerHealth.Value);
+            // The bat bites (3), the reload heals (6) and costs a turn: the bat bites again and the archer shoots (3 + 3).
             Turn();
             Assert.Equal(5f, A.PlayerHealth.Value);
             Turn();
@@ -188,6 +217,7 @@ namespace Tests
             Battle(A.BossBattles[0], "StoneOrb");
             Turn("Bomb1", "Bomb1");
             Assert.Equal(120f - 60f, Enemies()[0].CurrentHealth);
+            Assert.Contains("\"60/120\"", Session.Show());
             Assert.Empty(Debug.Errors);
         }
 

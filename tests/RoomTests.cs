@@ -22,7 +22,7 @@ namespace Tests
 
         private static void NoErrors() => Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
 
-        /// <summary>A new run from the menu, its first battle won, then the map walks to the root's child at index (1 scenario, 2 treasure).</summary>
+        /// <summary>A new run from the menu (the minigame is the orb board), its first battle won, then the map walks to the root's child at index (1 scenario, 2 treasure).</summary>
         private string EnterRoom(int child, string scenario = null)
         {
             Start();
@@ -32,6 +32,7 @@ namespace Tests
             Session.Click("StartRunButton");
             Session.Wait(2.5f);
             if (scenario != null) A.Scenarios.RemoveAll(s => s.name != scenario);
+            A.PegMinigames.RemoveAll(m => m is MapDataPegMinigameRelics);
             Session.Click("Relic0");
             NextRoom();
             StaticGameData.chosenNextNodeIndex = child;
@@ -54,10 +55,11 @@ namespace Tests
         {
             Assert.Equal("TextScenario", EnterRoom(1, "WanderingMerchant"));
             RelicEffect[] before = Owned.ToArray();
+            float health = A.PlayerHealth.Value;
             // The links are stored last to first; their destinations' priorities put them in order.
             Assert.Contains("\"Buy a trinket (10 health)\"\n  \"Trade an orb\"\n  \"Rob him\"\n  \"Walk on\"", Session.Show().Replace("\r", ""));
             Session.Click("Response0");
-            Assert.Equal(90f, A.PlayerHealth.Value);
+            Assert.Equal(health - 10f, A.PlayerHealth.Value);
             Relic offered = GameObject.Find("Relic0").GetComponentInChildren<RelicIcon>().relic;
             Assert.Contains(offered.name, Session.Show());
             Session.Click("Continue");
@@ -138,19 +140,23 @@ namespace Tests
         public void EachMinigameSlotShowsAndGrantsItsOwnReward()
         {
             Start();
+            // Three of the five commons are owned: the board asks for three relics and gets the two left.
+            Relic[] owned = Make.Get<RelicSet>(A.Relics, "_commonRelicPool").relics.Take(3).ToArray();
+            foreach (Relic relic in owned) A.Relics.AddRelic(relic);
             MapDataPegMinigame board = A.PegMinigames.OfType<MapDataPegMinigameRelics>().Single();
             board.background = board.pegboardFrame = A.PegMinigameFrame;
             StaticGameData.dataToLoad = board;
             SceneManager.LoadNow("PegMinigame");
             Session.Wait(2f);
 
-            SpriteRenderer[] shown = Enumerable.Range(0, 3).Select(i => GameObject.Find("Slot" + i).GetComponentInChildren<SpriteRenderer>()).ToArray();
+            Assert.Null(GameObject.Find("Slot2"));
+            SpriteRenderer[] shown = { GameObject.Find("Slot0").GetComponentInChildren<SpriteRenderer>(), GameObject.Find("Slot1").GetComponentInChildren<SpriteRenderer>() };
             Assert.Equal(board.Rewards.Select(r => r.GetSprite()), shown.Select(s => s.sprite));
-            Assert.True(shown[0].transform.position.x < shown[1].transform.position.x && shown[1].transform.position.x < shown[2].transform.position.x);
+            Assert.True(shown[0].transform.position.x < shown[1].transform.position.x);
             Session.Click("Playfield");
-            Session.Hit("Slot2");
+            Session.Hit("Slot1");
             Session.Click("ConfirmButton");
-            Assert.Equal(new[] { ((RelicReward)board.Rewards[2]).Relic.effect }, Owned);
+            Assert.Equal(owned.Append(((RelicReward)board.Rewards[1]).Relic).Select(r => r.effect), Owned);
             NoErrors();
         }
 

@@ -40,9 +40,7 @@ public class PauseMenu : MonoBehaviour
         PauseBlock = false;
         _player = ReInput.players.GetPlayer(0);
         _rewiredEventSystem = GameObject.FindGameObjectWithTag("InputSystem").GetComponent<RewiredEventSystem>();
-        // This always overrides the field's starting value; the saved preference is written but
-        // not read back here.
-        pauseOnFocusLost = false;
+        pauseOnFocusLost = PlayerPrefs.GetInt("PauseOnFocusLost", 1) == 1;
         
         _clickToAimToggle?.SetIsOnWithoutNotify(UI.ControllerInputManager.RequireConfirmationToFireSetting);
     }
@@ -135,6 +133,8 @@ public class PauseMenu : MonoBehaviour
     public void ToggleClickToFire(bool value)
     {
         UI.ControllerInputManager.RequireConfirmationToFireSetting = value;
+        SettingsManager.Instance.ClickToAim = value;
+        PlayerPrefs.SetInt(SettingsManager.KEY_CLICK_TO_AIM, value ? 1 : 0);
     }
 
     /// <summary>

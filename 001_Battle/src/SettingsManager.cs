@@ -8,11 +8,7 @@ using UnityEngine;
 /// </summary>
 public class SettingsManager : MonoBehaviour
 {
-    /// <summary>
-    /// The click-to-aim setting is stored under this key name, so renaming it would drop existing
-    /// players' saved choice.
-    /// </summary>
-    public const string KEY_CLICK_TO_AIM = "PauseOnFocusLost";
+    public const string KEY_CLICK_TO_AIM = "ClickToAim";
     public const string KEY_SFX_VOL = "SFXVol";
     public const string KEY_BGM_VOL = "BGMVol";
 

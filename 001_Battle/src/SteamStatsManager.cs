@@ -1,17 +1,13 @@
-// The platform stats and achievement unlocker: counts run events and unlocks achievements for the session.
-using System.Collections.Generic;
+// The platform stats and achievement unlocker: reports run events and unlocks to the Steam user's stats.
 using Peglin.Achievements;
+using Steamworks;
 using UnityEngine;
 
 /// <summary>
-/// No platform stats service is reachable here, so the counts and unlocks are kept by the manager
-/// itself. They are static so that a second unlocker added to the same object shares them.
+/// Steam keeps the stats and unlocks; setup reads the user's unlocks into the shared achievement data.
 /// </summary>
 public class SteamStatsManager : MonoBehaviour, IAchievementUnlocker
 {
-    private static readonly Dictionary<StateChange, int> _stats = new Dictionary<StateChange, int>();
-    private static readonly HashSet<AchievementData.AchievementId> _unlocked = new HashSet<AchievementData.AchievementId>();
-
     /// <summary>
     /// The first live manager; null until an AchievementManager has added one.
     /// </summary>
@@ -36,41 +32,30 @@ public class SteamStatsManager : MonoBehaviour, IAchievementUnlocker
 
     public void SetupAchievementData()
     {
-        if (Instance == null)
+        SteamUserStats.RequestCurrentStats();
+        foreach (Achievement a in AchievementData.Achievements.Values)
         {
-            Instance = this;
-        }
-
-        // Re-applies unlocks recorded earlier in the session to the shared achievement data.
-        foreach (KeyValuePair<AchievementData.AchievementId, Achievement> entry in AchievementData.Achievements)
-        {
-            if (_unlocked.Contains(entry.Key))
-            {
-                entry.Value.Unlocked = true;
-            }
+            SteamUserStats.GetAchievement(a.Id.ToString(), out a.Unlocked);
         }
     }
 
     public void UnlockAchievement(Achievement a)
     {
-        if (a == null || a.Unlocked)
+        if (a.Unlocked)
         {
             return;
         }
 
         a.Unlocked = true;
-        _unlocked.Add(a.Id);
+        SteamUserStats.SetAchievement(a.Id.ToString());
+        SteamUserStats.StoreStats();
         Debug.Log("Achievement unlocked: " + a.Name);
     }
 
     public void StateChanged(StateChange change)
     {
-        _stats.TryGetValue(change, out int count);
-        _stats[change] = count + 1;
-    }
-
-    public int GetStat(StateChange change)
-    {
-        return _stats.TryGetValue(change, out int count) ? count : 0;
+        SteamUserStats.GetStat(change.ToString(), out int count);
+        SteamUserStats.SetStat(change.ToString(), count + 1);
+        SteamUserStats.StoreStats();
     }
 }

@@ -6,6 +6,7 @@ using Battle.Enemies;
 using Battle.Enemies.Attacks;
 using Battle.StatusEffects;
 using I2.Loc;
+using Peglin.Achievements;
 using PeglinUtils.Locators;
 using Relics;
 using UnityEngine;
@@ -22,6 +23,7 @@ namespace Host
         public GameObject Bat;
         public GameObject Archer;
         public GameObject Boss;
+        public GameObject Brick;
         public GameObject SpawnPoint;
         public GameObject StatusEffectIcon;
 
@@ -50,6 +52,13 @@ namespace Host
                 "AttackRange", 3, "RangeOverMelee", true, "Projectile", arrow, "ProjectileStartOffset", new Vector3(0f, 0.2f, 0f));
             Boss = EnemyPrefab("SlimeKing", Enemy.EnemyType.Slime | Enemy.EnemyType.Boss, 120f, 180f, melee, false, "DamagePerMeleeAttack", 8f, "MaxMovement", 1);
             Boss.AddComponent<WinWhenDestroyed>();
+            Make.Add<UnlockAchievementOnThisEnemyDying>(Boss, "AchToUnlock", AchievementData.AchievementId.DEFEAT_SLIME_BOSS);
+            Boss.AddComponent<UnlockAchievementOnFirstTurnDeath>();
+            // The castle's boss is four bricks: beating all four on the first turn, and beating them at all, are achievements.
+            Brick = EnemyPrefab("Brick", Enemy.EnemyType.Material | Enemy.EnemyType.Boss, 20f, 30f, melee, true, "DamagePerMeleeAttack", 5f, "MaxMovement", 0);
+            Brick.tag = "BrickBoss";
+            Brick.AddComponent<BrickBossSpawnFirstTurnDeathAchievement>();
+            Make.Add<SpawnAchievementUnlockerForBattleEnd>(Brick, "AchievementToUnlock", AchievementData.AchievementId.DEFEAT_BRICK_BOSS);
 
             SpawnPoint = Make.Prefab("SpawnPoint", go =>
             {
@@ -72,6 +81,8 @@ namespace Host
             {
                 BossBattles.Add(BattleData(act + "Boss", Starters((WaveGroup.WaveType.GROUND, Boss, 3)), Waves(WaveGroup.WaveType.GROUND, (2, Slime)), RelicRarity.BOSS));
             }
+            BossBattles[1] = BattleData("CastleBoss", Starters((WaveGroup.WaveType.GROUND, Brick, 2), (WaveGroup.WaveType.GROUND, Brick, 3),
+                (WaveGroup.WaveType.GROUND, Brick, 4), (WaveGroup.WaveType.GROUND, Brick, 5)), null, RelicRarity.BOSS);
         }
 
         /// <summary>An enemy: body, animations, health bar, damage numbers, status icons, target reticle, heal and vine

@@ -69,6 +69,7 @@ namespace Host
             CreateMapData();
             CreateMenuPrefabs();
             CreateBattlePrefabs();
+            CreateRewards();
             CreateRoomPrefabs();
         }
 
@@ -78,6 +79,7 @@ namespace Host
         partial void CreateMapData();
         partial void CreateMenuPrefabs();
         partial void CreateBattlePrefabs();
+        partial void CreateRewards();
         partial void CreateRoomPrefabs();
 
         /// <summary>The project's layer names (Tags and Layers settings).</summary>

@@ -47,7 +47,7 @@ namespace Host
             Treasure = Make.Asset<MapDataTreasure>("TreasureRoom", "scenarioDoodads", new GameObject[0]);
             Scenarios.Add(Make.Asset<MapDataScenario>("WanderingMerchant"));
             Scenarios.Add(Make.Asset<MapDataScenario>("HealingSpring", "preReqs", new List<ScenarioPreReq> { ScenarioPreReq.TenPlusDamage }));
-            Scenarios.Add(Make.Asset<MapDataScenario>("StoneCircle", "preReqs", new List<ScenarioPreReq> { ScenarioPreReq.OneOrMoreOrbs }));
+            Scenarios.Add(Make.Asset<MapDataScenario>("StoneCircle", "preReqs", new List<ScenarioPreReq> { ScenarioPreReq.OneUpgradableOrb }));
             PegMinigames.Add(Make.Asset<MapDataPegMinigameOrbs>("OrbPrizeBoard", "orbPool", OrbPool, "deckManager", Deck, "numberOfRewards", 3));
             PegMinigames.Add(Make.Asset<MapDataPegMinigameRelics>("RelicPrizeBoard", "relicManager", Relics, "rarity", RelicRarity.COMMON, "numberOfRewards", 3));
             Language.AddTerm("Menu/cruciball_unlocked", "Cruciball level {[CRUCIBALL_LEVEL]} unlocked!", "Cruciball-Stufe {[CRUCIBALL_LEVEL]} freigeschaltet!");

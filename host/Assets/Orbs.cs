@@ -71,7 +71,7 @@ namespace Host
                 Make.Add<ShuffleSpecialPegsOnHit>(go, "hitsUntilRefresh", 4);
                 go.AddComponent<ShuffleSpecialPegsOnDiscard>();
             });
-            GameObject pierce = Orb("PopOrb", "pop_orb", "Popper", "Destroys the pegs it hits; crit pegs stay.", 1, 2f, 4f, go =>
+            GameObject pop = Orb("PopOrb", "pop_orb", "Popper", "Destroys the pegs it hits; crit pegs stay.", 1, 2f, 4f, go =>
             {
                 Fireball(go, "pop_orb");
                 go.AddComponent<DestroyPegsOnHit>();
@@ -89,7 +89,7 @@ namespace Host
             });
 
             StartingDeck.Balls.AddRange(new[] { stone, stone, stone, spell });
-            Make.Set(OrbPool, "AvailableOrbs", new[] { spell, heal, multi, persist, bomb, slime, multihit, buff, refresh, convert, shuffle, pierce, bramble, thorn });
+            Make.Set(OrbPool, "AvailableOrbs", new[] { spell, heal, multi, persist, bomb, slime, multihit, buff, refresh, convert, shuffle, pop, bramble, thorn });
             Cruciball.stonePrefab = stone.GetComponent<PachinkoBall>();
             Language.AddTerm("Tutorial/multiball_1", "Some orbs split into more orbs when they hit pegs.");
             Language.AddTerm("Tutorial/multiball_2", "Every orb in play adds its peg hits to the attack.");

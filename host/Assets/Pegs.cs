@@ -57,6 +57,7 @@ namespace Host
                 GameObject destroyer = Make.Go("Destroyer", go.transform, new Vector3(0f, -6.5f, 0f));
                 Make.Add<BoxCollider2D>(destroyer, "isTrigger", true, "size", new Vector2(16f, 0.5f));
                 destroyer.AddComponent<Destroyer>();
+                go.AddComponent<PeglinDebug.DebugDisplayPegBoundaries>();
             });
         }
 

@@ -27,16 +27,14 @@ namespace Host
 
         partial void CreateRoomPrefabs()
         {
-            // One conversation per scenario, in the order of Scenarios: entry 0 starts it and links to the
-            // choices. The merchant's links are listed as they were drawn; their priorities order them.
+            // One conversation per scenario, in the order of Scenarios. The merchant's links are listed as they
+            // were drawn; their destinations' priorities order them.
+            ConditionPriority normal = ConditionPriority.Normal;
             ScenarioDialogue = Make.Asset<DialogueDatabase>("ScenarioDialogue", "conversations", new List<Conversation>
             {
-                Conversation(1, (ConditionPriority.Normal, new[] { 4, 3, 2, 1 }), (ConditionPriority.High, null), (ConditionPriority.AboveNormal, null),
-                    (ConditionPriority.Normal, null), (ConditionPriority.Low, null)),
-                Conversation(2, (ConditionPriority.Normal, new[] { 1, 2, 3, 4 }), (ConditionPriority.Normal, null), (ConditionPriority.Normal, null),
-                    (ConditionPriority.Normal, null), (ConditionPriority.Normal, null)),
-                Conversation(3, (ConditionPriority.Normal, new[] { 1, 2, 3 }), (ConditionPriority.Normal, null), (ConditionPriority.Normal, null),
-                    (ConditionPriority.Normal, null))
+                Conversation(1, new[] { 4, 3, 2, 1 }, ConditionPriority.High, ConditionPriority.AboveNormal, normal, ConditionPriority.Low),
+                Conversation(2, new[] { 1, 2, 3, 4 }, normal, normal, normal, normal),
+                Conversation(3, new[] { 1, 2, 3, 4 }, normal, normal, normal, normal)
             });
             for (int i = 0; i < Scenarios.Count; i++)
             {
@@ -82,24 +80,26 @@ namespace Host
             DescriptionRow = Make.Prefab("DescriptionRow", go =>
             {
                 go.AddComponent<RectTransform>();
-                TMPro.TextMeshProUGUI before = Ui.Term("Before", go.transform, "");
+                // A relic's description is the after text's term.
                 TMPro.TextMeshProUGUI after = Ui.Term("After", go.transform, "");
                 after.gameObject.AddComponent<LocalizationParamsManager>();
-                Make.Add<UpgradeDetailsDescription>(go, "_beforeText", before, "_afterText", after);
+                Make.Add<UpgradeDetailsDescription>(go, "_beforeText", Ui.Text("Before", go.transform), "_afterText", after);
             });
         }
 
-        private static Conversation Conversation(int id, params (ConditionPriority priority, int[] links)[] entries)
+        /// <summary>A conversation whose start entry (0) links to the choices; choice i (from 1) ends it and has the i-th priority.</summary>
+        private static Conversation Conversation(int id, int[] links, params ConditionPriority[] priorities)
         {
             Conversation conversation = new Conversation { id = id };
-            for (int i = 0; i < entries.Length; i++)
+            DialogueEntry start = new DialogueEntry { conversationID = id, id = 0 };
+            foreach (int link in links)
             {
-                DialogueEntry entry = new DialogueEntry { conversationID = id, id = i, conditionPriority = entries[i].priority };
-                foreach (int link in entries[i].links ?? new int[0])
-                {
-                    entry.outgoingLinks.Add(new Link { originConversationID = id, originDialogueID = i, destinationConversationID = id, destinationDialogueID = link });
-                }
-                conversation.dialogueEntries.Add(entry);
+                start.outgoingLinks.Add(new Link { originConversationID = id, originDialogueID = 0, destinationConversationID = id, destinationDialogueID = link });
+            }
+            conversation.dialogueEntries.Add(start);
+            for (int i = 0; i < priorities.Length; i++)
+            {
+                conversation.dialogueEntries.Add(new DialogueEntry { conversationID = id, id = i + 1, conditionPriority = priorities[i] });
             }
             return conversation;
         }

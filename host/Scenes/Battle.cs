@@ -9,8 +9,10 @@ using Battle.StatusEffects;
 using I2.Loc;
 using PeglinUtils.Locators;
 using UI.OrbDisplay;
+using UI.PostBattle;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -43,6 +45,7 @@ namespace Host
             Make.Add<RelicTooltip>(tooltip, "headerText", Ui.Text("RelicName", tooltip.transform), "descriptionText", description);
             Make.Add<RelicUI>(relicBar, "relicIconPrefab", a.RelicIcon, "clockIconPrefab", a.ClockIcon, "relicTooltip", tooltip.GetComponent<RelicTooltip>(),
                 "relicDescParams", relicBar.AddComponent<LocalizationParamsManager>());
+            Make.Add<PeglinUtils.DestroyObjectIfDuplicateBehaviorExists>(relicBar, "TargetType", relicBar.GetComponent<RelicUI>());
             GameObject bossBars = Ui.Canvas("BossBars", null, "BossHealthBar");
             for (int i = 0; i < 2; i++)
             {
@@ -57,6 +60,8 @@ namespace Host
             GameObject fade = Ui.Panel("TutorialFade", hud.transform, false);
             Make.Add<TutorialManager>(Make.Go("TutorialManager"), "_tutorialCanvas", tutorialCanvas.GetComponent<Canvas>(), "_tutorialWindowPrefab", a.TutorialWindow, "_fadePanel", fade);
 
+            PauseMenu(hud.transform);
+            Music(a.BattleMusic, true);
             GameObject gameOver = EndSequence("GameOver", "Defeated...", "LoadLoseScene");
             Transform player = Player(a, gameOver);
 
@@ -95,7 +100,7 @@ namespace Host
             Make.Add<Animator>(discard, "runtimeAnimatorController", Art.Controller("discard_button").BoolState("Hovering").State("OrbDiscarded", 0.3f));
             discard.AddComponent<BoxCollider2D>();
             Ui.Text("DiscardCount", Ui.Canvas("DiscardLabel", discard.transform).transform);
-            Make.Add<OrbDiscardButton>(discard, "_battleController", battle, "gamepadPrompt", Make.Go("DiscardPrompt", discard.transform));
+            Make.Add<OrbDiscardButton>(discard, "_battleController", battle, "gamepadPrompt", Prompt("DiscardPrompt", discard.transform, "discard").gameObject);
         }
 
         /// <summary>The player: its health, status effects and the attack and lob clips that raise the fire and lob points.</summary>
@@ -126,31 +131,68 @@ namespace Host
         }
 
         /// <summary>The deck's plunger: the upcoming orbs stack under it, and the drawn orb moves to the current-orb spot.</summary>
-        private static DeckInfoManager Deck(GameAssets a)
+        private static void Deck(GameAssets a)
         {
             GameObject deck = Make.Go("Deck", null, new Vector3(-10f, 0f, 0f));
             GameObject plungerParent = Make.Go("PlungerParent", deck.transform, new Vector3(0f, 3f, 0f));
             GameObject plunger = Make.Go("Plunger", plungerParent.transform);
             GameObject graphic = Make.Go("PlungerGraphic", plungerParent.transform);
             graphic.AddComponent<SpriteRenderer>().sprite = Art.Sprite("plunger");
-            return Make.Add<DeckInfoManager>(deck, "_displayObjectPrefab", a.OrbDisplay, "_topTransform", Make.Go("DeckTop", deck.transform, new Vector3(0f, 3f, 0f)).transform,
+            Make.Add<DeckInfoManager>(deck, "_displayObjectPrefab", a.OrbDisplay, "_topTransform", Make.Go("DeckTop", deck.transform, new Vector3(0f, 3f, 0f)).transform,
                 "_plungerTransform", plunger.transform, "_plungerGraphic", graphic.transform,
                 "_currentOrbDisplayPos", Make.Go("CurrentOrb", deck.transform, new Vector3(1.5f, 5f, 0f)).transform,
                 "_ballInfoCanvas", Ui.Canvas("OrbInfoCanvas", deck.transform).GetComponent<Canvas>(), "_deckManager", a.Deck);
         }
 
-        /// <summary>After a victory: the reward window (the next issue fills it) and the navigation pads over the slots.</summary>
+        /// <summary>
+        /// After a victory: the reward window and the navigation pads over the slots. The window offers three new
+        /// orbs (or, when the roll says upgrade, the button to the list of upgradable orbs), the heal or skip; a chosen
+        /// orb shows in the inspection panel, whose button confirms it; a battle that grants a relic then offers relics.
+        /// </summary>
         private static PostBattleController PostBattle(GameAssets a, GameObject winTimeline, Transform player)
         {
             GameObject post = Make.Go("PostBattle", null, active: false);
+            Ui.Canvas("TooltipCanvas", post.transform, "TooltipCanvas");
             GameObject window = Ui.Canvas("UpgradeWindow", post.transform);
+            window.AddComponent<CanvasGroup>();
             GameObject options = Ui.Panel("UpgradeOptions", window.transform);
-            GameObject heal = Ui.Button("HealButton", options.transform, "Heal").gameObject;
-            Make.Go("HealLabel", heal.transform).AddComponent<LocalizationParamsManager>();
+            TMPro.TextMeshProUGUI header = Ui.Text("NewOrbHeader", options.transform);
+            GameObject newOrbs = Ui.Panel("NewOrbs", options.transform);
+            GameObject[] orbImages = new GameObject[3];
+            for (int i = 0; i < orbImages.Length; i++)
+            {
+                Button option = Ui.Button("NewOrb" + i, newOrbs.transform);
+                Image image = Ui.Image("Orb", option.transform);
+                Make.Add<UpgradeOption>(option.gameObject, "orbDisplayImage", image, "_infoWidgetPrefab", a.OrbInfoWidget);
+                orbImages[i] = image.gameObject;
+            }
+            // The list of upgradable orbs: the view-all button shows its panel first, as the canvas looks for the grid in it.
+            GameObject inventory = Ui.Panel("UpgradeInventory", window.transform, false);
+            Make.Add<InventoryGridPopulator>(Ui.Panel("UpgradeGrid", inventory.transform), "cruciballManager", a.Cruciball, "deckManager", a.Deck,
+                "relicManager", a.Relics, "upgradeOptionPrefab", a.OrbOption, "onlyShowUpgrades", true);
+            Button viewAll = Ui.Button("ViewAllButton", options.transform, "Upgrade an orb", inventory, "SetActive", true);
+            Button heal = Ui.Button("HealButton", options.transform);
+            Make.Add<UpgradeOption>(heal.gameObject, "upgradeType", UpgradeOption.UpgradeType.HEALTH_HEAL);
+            Ui.Term("HealLabel", heal.transform, "Menu/post_battle_heal").gameObject.AddComponent<LocalizationParamsManager>();
+            Button skip = Ui.Button("SkipButton", options.transform, "Skip");
+            Make.Add<UpgradeOption>(skip.gameObject, "upgradeType", UpgradeOption.UpgradeType.SKIP);
+            Make.Add<PopulateSuggestionOrbs>(newOrbs, "_orbPool", a.OrbPool, "uiObjects", orbImages, "potentialDownButtons", new[] { heal, skip },
+                "cruciballManager", a.Cruciball, "deckManager", a.Deck, "relicManager", a.Relics, "_headerText", header, "_viewAllButton", viewAll.gameObject);
+            GameObject relics = Ui.Panel("RelicChoices", window.transform, false);
+            for (int i = 0; i < 3; i++)
+            {
+                Button accept = Ui.Button("RewardRelic" + i, relics.transform);
+                Make.Add<UpgradeOption>(accept.gameObject, "upgradeType", UpgradeOption.UpgradeType.ACCEPT_RELIC);
+                Make.Add<RelicIcon>(Ui.Image("Icon", accept.transform).gameObject, "alwaysShowTooltip", true);
+            }
+            Make.Add<UpgradeOption>(Ui.Button("SkipRelic", relics.transform, "Skip").gameObject, "upgradeType", UpgradeOption.UpgradeType.SKIP);
+            UpgradeConfirmationPanel inspection = ConfirmationPanel(window.transform, "OrbInspection");
+            Ui.Button("InspectionBack", inspection.transform, "Back", inspection.gameObject, "SetActive", false);
             BattleUpgradeCanvas upgrade = Make.Add<BattleUpgradeCanvas>(window, "_window", window, "_upgradeOptionsPanel", options, "_relicManager", a.Relics,
-                "_upgradeHealthButton", heal.GetComponent<UnityEngine.UI.Button>(), "_healOrText", Ui.Text("Or", options.transform, "or"),
-                "_skipButton", Ui.Button("SkipButton", options.transform, "Skip"), "_ballInventoryPanel", Ui.Panel("Inventory", window.transform, false),
-                "_relicPanel", Ui.Panel("Relics", window.transform, false), "_orbInspectionPanel", Ui.Panel("Inspection", window.transform, false));
+                "_upgradeHealthButton", heal, "_healOrText", Ui.Text("Or", options.transform, "or"), "_skipButton", skip, "_ballInventoryPanel", inventory,
+                "_relicPanel", relics, "_orbInspectionPanel", inspection.gameObject);
+            Ui.OnClick(viewAll, upgrade, "ShowInventory");
+            Ui.Button("InventoryBack", inventory.transform, "Back", upgrade, "BackFromInventory");
             window.SetActive(false);
             SlotManager Pads(string name, params int[] slots) => Make.Add<SlotManager>(Make.Go(name, post.transform, active: false), "_slotIndices", slots);
             return Make.Add<PostBattleController>(post, "_upgradeOptionsCanvas", upgrade, "_cruciballManager", a.Cruciball, "_deckManager", a.Deck,

@@ -30,6 +30,7 @@ namespace Host
             GameObject music = Make.Go("BGMController");
             Make.Add<BGMController>(music, "track", assets.MenuMusic, "mapAudioSource", Make.Add<AudioSource>(music),
                 "battleAudioSource", music.AddComponent<AudioSource>(), "_bgmMixer", assets.BgmMixer, "_sfxMixer", assets.SfxMixer);
+            UiAudio(music.transform);
             Make.Add<AchievementManager>(Make.Go("AchievementManager"));
             Make.Add<TimescaleManager>(Make.Go("TimescaleManager"));
             Make.Add<MainMenuInit>(Make.Go("MainMenuInit"));
@@ -43,6 +44,7 @@ namespace Host
             Make.Add<Camera>(camera, "orthographicSize", 7f);
             Make.Add<LoadMainMenuBGM>(Make.Go("MainMenuBGM"), "MainMenuBGM", assets.MenuMusic);
             Make.Add<DestroyMapController>(Make.Go("DestroyMapController"));
+            Make.Add<DestroyObjectsWithTag>(Make.Go("DestroyPersistentUI"), "tagToDestroy", "PersistentUI");
             Make.Add<DisplayManager>(Make.Go("DisplayManager"));
 
             // The characters stroll above the peg field and drop orbs into it; one of them is the class picked.
@@ -51,8 +53,9 @@ namespace Host
 
             GameObject canvas = Ui.Canvas("MainMenuCanvas");
             Make.Add<RewiredEventFinder>(canvas);
-            // Quit is the pause menu's, serving here as a sub-menu.
-            PauseMenu quit = Make.Add<PauseMenu>(canvas, "_isSubMenu", true);
+            // Quit is the pause menu's, serving here as a sub-menu (its panel shows when the game loses focus).
+            PauseMenu quit = PauseMenu(canvas.transform, true);
+            Ui.Panel("DebugMenu", canvas.transform).AddComponent<Peglin.Demo.DebugMenu>();
 
             GameObject main = Ui.Panel("MainPanel", canvas.transform, canvasGroup: true);
             GameObject select = Ui.Panel("CharacterSelectPanel", canvas.transform, false, true);
@@ -60,11 +63,13 @@ namespace Host
             PlayButton playButton = Make.Add<PlayButton>(play.gameObject, "LoadMap", assets.LoadMap, "_modalPanelPrefab", assets.ModalPanelPrefab,
                 "_mainCanvasGroup", main.GetComponent<CanvasGroup>(), "_characterSelectGroup", select.GetComponent<CanvasGroup>());
             Ui.OnClick(play, playButton, "ButtonClicked");
+            play.gameObject.AddComponent<EnsureButtonSelectable>();
             GameObject options = Options(canvas.transform);
             Ui.Button("OptionsButton", main.transform, "Options", options, "SetActive", true);
             HowToPlayController howToPlay = HowToPlay(canvas.transform);
             Ui.Button("HowToPlayButton", main.transform, "How to Play", howToPlay, "ShowModal");
             Ui.Button("QuitButton", main.transform, "Quit", quit, "QuitToDesktop");
+            foreach (Button b in main.GetComponentsInChildren<Button>()) Sounds(b);
 
             ClassSelect(select.transform, characters, playButton);
 
@@ -151,6 +156,10 @@ namespace Host
             Toggle clickToAim = Ui.Toggle("ClickToAimToggle", panel.transform, "Click to aim");
             Ui.OnChanged(clickToAim.onValueChanged, Make.Add<ClickToAimToggle>(clickToAim.gameObject), "ToggleClickToAim");
 
+            // A controller's selection of the first or last option scrolls the list to its top or bottom.
+            Make.Add<ScrollOnSelect>(fps.gameObject, "ScrollValue", 1);
+            Make.Add<ScrollOnSelect>(clickToAim.gameObject, "ScrollValue", 0);
+            Make.Add<ScrollRect>(panel, "m_VerticalScrollbar", Ui.Panel("OptionsScrollbar", panel.transform).AddComponent<Scrollbar>());
             Make.Add<OptionsPanel>(panel, "ApplyButton", Ui.Button("ApplyButton", panel.transform, "Apply"),
                 "AcceptButton", Ui.Button("AcceptButton", panel.transform, "Accept", panel, "SetActive", false),
                 "CancelButton", Ui.Button("CancelButton", panel.transform, "Cancel", panel, "SetActive", false));

@@ -56,13 +56,16 @@ namespace Host
                 Entry(3, 0, null, "Old stones hum in a ring around an altar."),
                 Entry(3, 1, "Lay an orb on the altar", "The stones glow around your orb.", (inventory, "ShowInventoryForOrbUpgrade", true)),
                 Entry(3, 2, "Touch the tallest stone", "The stone shows you one of your orbs twice.", (inventory, "ShowInventoryForOrbDuplication", true)),
-                Entry(3, 3, "Leave", "The humming fades behind you.")
+                Entry(3, 3, "Let the stones choose", "The stones pick one of your orbs and make it stronger.",
+                    (a.Deck, "DialoguePopulateUpgradableOrbs", 1), (a.Deck, "DialogueUpgradeOrb", "randomOrb0")),
+                Entry(3, 4, "Leave", "The humming fades behind you.")
             };
             Make.Set(scenario, "_debugScenario", a.Scenarios[0], "_entries", entries, "_mainText", mainText, "_responseButtons", responses,
                 "_endButton", end, "_interactions", offer);
             Curtain();
         }
 
+        /// <summary>An entry's line, the label of the response leading to it, and its actions as the editor wires them.</summary>
         private static DialogueSystemScenario.ScenarioEntry Entry(int conversation, int entry, string response, string text, params (Object target, string method, object argument)[] actions)
         {
             DialogueSystemScenario.ScenarioEntry e = new DialogueSystemScenario.ScenarioEntry { conversationId = conversation, entryId = entry, responseText = response, text = text };
@@ -74,6 +77,7 @@ namespace Host
                     int _ => PersistentArgument.Int,
                     float _ => PersistentArgument.Float,
                     bool _ => PersistentArgument.Bool,
+                    string _ => PersistentArgument.String,
                     _ => PersistentArgument.Object
                 };
                 Make.Wire(e.onEntered, target, method, type, argument);
@@ -121,7 +125,7 @@ namespace Host
             Make.Add<UpgradeOption>(Ui.Button("SkipReward", rewardPanel.transform, "Skip").gameObject, "upgradeType", UpgradeOption.UpgradeType.SKIP);
             RelicBar(Ui.Canvas("TooltipCanvas", null, "TooltipCanvas").transform);
             Make.Add<PegMinigameManager>(Make.Go("PegMinigameManager"), "_mapDataDebug", a.PegMinigames[0], "_dynamicSlotPrefab", a.RewardSlot,
-                "_relicManager", a.Relics, "_navigationOrb", a.NavigationOrb, "_ballStartTransform", Make.Go("BallStart", null, new Vector3(0f, 6f, 0f)).transform,
+                "_relicManager", a.Relics, "_navigationOrb", a.NavigationOrb, "_ballStartTransform", Make.Go("BallStart", null, new Vector3(0f, 4.5f, 0f)).transform,
                 "_upgradeConfirmationPanel", rewardPanel, "_predictionManager", predictionManager, "_playfieldMouseDetection", playfield);
             Make.Go("SlotNames").AddComponent<SlotNames>();
             Curtain();
@@ -148,13 +152,15 @@ namespace Host
         /// clicked orb, whose confirm button removes, upgrades or duplicates it in an event's orb pick. The caller wires its
         /// deck button to DeckButtonPressed.
         /// </summary>
-        internal static InventoryViewController Inventory(Transform parent, GameObject playfield = null)
+        private static InventoryViewController Inventory(Transform parent, GameObject playfield = null)
         {
             GameAssets a = GameAssets.Current;
             GameObject go = Ui.Panel("Inventory", parent);
             GameObject container = Ui.Panel("InventoryPanel", go.transform, false);
             InventoryGridPopulator grid = Make.Add<InventoryGridPopulator>(Ui.Panel("OrbGrid", container.transform), "cruciballManager", a.Cruciball,
                 "deckManager", a.Deck, "relicManager", a.Relics, "upgradeOptionPrefab", a.OrbOption);
+            Make.Add<ScrollRect>(container, "m_Content", grid.GetComponent<RectTransform>());
+            grid.gameObject.AddComponent<UI.ControllerSupport.EnsureGridItemIsVisible>();
             Button back = Ui.Button("InventoryBack", container.transform, "Back");
             InventoryViewController view = Make.Add<InventoryViewController>(go, "deckManager", a.Deck, "_mainContainer", container, "inventoryGridPopulator", grid,
                 "upgradeConfirmationPanel", ConfirmationPanel(go.transform, "OrbDetails"), "backButton", back, "playfieldMouseDetector", playfield);

@@ -21,6 +21,8 @@ namespace Host
             GameObject hud = Ui.Canvas("PersistentUI", null, "PersistentUI");
             hud.AddComponent<CanvasGroup>();
             RelicBar(hud.transform);
+            // The run HUD stays for the whole run; the menu and end screens destroy it by its tag.
+            Object.DontDestroyOnLoad(hud);
 
             GameObject choose = Ui.Canvas("ChooseRelicCanvas");
             choose.AddComponent<CanvasGroup>().alpha = 0f;
@@ -30,8 +32,10 @@ namespace Host
             for (int i = 0; i < icons.Length; i++)
             {
                 icons[i] = Ui.Button("Relic" + i, choose.transform, null, init, "ChooseRelic", i).gameObject.AddComponent<RelicIcon>();
+                icons[i].gameObject.AddComponent<UI.RelicButtonHandleInput>();
             }
             Ui.Button("SkipRelic", choose.transform, "Skip", init, "SkipRelic");
+            icons[0].gameObject.AddComponent<EnsureButtonSelectable>();
             Make.Set(init, "playerHealth", a.PlayerHealth, "maxPlayerHealth", a.PlayerMaxHealth, "_cruciballManager", a.Cruciball,
                 "_initialDeck", a.StartingDeck, "_deckManager", a.Deck, "_relicManager", a.Relics,
                 "_chooseRelicCanvas", choose, "_chooseRelicIcons", icons, "LoadData", a.LoadMap);
@@ -51,7 +55,9 @@ namespace Host
             tooltip.descriptionText = Ui.Term("Description", tooltip.transform, "");
             GameObject bar = Ui.Panel("RelicBar", parent);
             bar.AddComponent<AudioSource>();
-            Make.Add<RelicUI>(bar, "relicIconPrefab", icon, "clockIconPrefab", icon, "relicTooltip", tooltip);
+            RelicUI relics = Make.Add<RelicUI>(bar, "relicIconPrefab", icon, "clockIconPrefab", icon, "relicTooltip", tooltip);
+            // A scene's own bar (for starting the scene alone) gives way to the run HUD's.
+            Make.Add<PeglinUtils.DestroyObjectIfDuplicateBehaviorExists>(bar, "TargetType", relics);
         }
 
         private static void ForestMap() => Map("ForestMap", 0);
@@ -140,22 +146,28 @@ namespace Host
             Make.Add<UI.MapButton>(mapButton.gameObject);
             Ui.OnClick(mapButton, Make.Add<UI.MapButtonCloseAction>(mapButton.gameObject), "MapButtonPressed");
             Make.Add<MapPreviewCameraMovement>(cam, "mapButton", mapButton);
+            Button deckButton = Ui.Button("DeckButton", hud.transform, "Deck", Inventory(hud.transform), "DeckButtonPressed");
+            Make.Go("DeckButtonIcon", deckButton.transform).AddComponent<Animator>().runtimeAnimatorController = Art.Controller("DeckButton").BoolState("InventoryOpen");
+            Make.Add<UI.DeckButton>(deckButton.gameObject);
+            Ui.Canvas("TooltipCanvas", null, "TooltipCanvas");
 
             Image curtain = Ui.Image("Curtain", Ui.Canvas("CurtainCanvas").transform);
             curtain.tag = "Curtain";
             curtain.color = Color.black;
             Music(a.MapMusic);
             InputSystem();
+            PauseMenu(hud.transform);
+            root.AddComponent<MapDebug>();
         }
 
         /// <summary>The scene's copy of the music player, which hands its track to the persistent one.</summary>
-        private static void Music(AudioClip track)
+        private static void Music(AudioClip track, bool battle = false)
         {
             GameAssets a = GameAssets.Current;
             GameObject go = Make.Go("BGM");
             AudioSource map = go.AddComponent<AudioSource>();
-            AudioSource battle = go.AddComponent<AudioSource>();
-            Make.Add<BGMController>(go, "track", track, "mapAudioSource", map, "battleAudioSource", battle, "_bgmMixer", a.BgmMixer, "_sfxMixer", a.SfxMixer);
+            AudioSource battleSource = go.AddComponent<AudioSource>();
+            Make.Add<BGMController>(go, "track", track, "isBattleMusic", battle, "mapAudioSource", map, "battleAudioSource", battleSource, "_bgmMixer", a.BgmMixer, "_sfxMixer", a.SfxMixer);
         }
 
         private static void InputSystem()
@@ -210,6 +222,7 @@ namespace Host
         {
             Transform canvas = EndScreen("Victory! The run is won.");
             Make.Add<DestroyMapController>(Make.Go("DestroyMapController"));
+            Make.Add<DestroyObjectsWithTag>(Make.Go("DestroyPersistentUI"), "tagToDestroy", "PersistentUI");
             Button restart = Restart("Restart", canvas, "Start a new run", "StartNewGameFromWinScreen");
             Restart("MainMenu", canvas, "Main menu", "ButtonClicked", "LoadSceneDirect", true, "directScene", "MainMenu");
             GameObject text = Ui.Term("CruciballWinText", canvas, "Menu/cruciball_unlocked").gameObject;
@@ -222,6 +235,7 @@ namespace Host
         {
             Transform canvas = EndScreen("Game over");
             Make.Add<DestroyMapController>(Make.Go("DestroyMapController"));
+            Make.Add<DestroyObjectsWithTag>(Make.Go("DestroyPersistentUI"), "tagToDestroy", "PersistentUI");
             Make.Add<ChangeMusicOnEnable>(Make.Go("GameOverMusic"), "gameOverTrack", GameAssets.Current.GameOverMusic);
             Restart("Restart", canvas, "Try again", "StartNewGameFromGameOverScreen");
             LastModalPanel();

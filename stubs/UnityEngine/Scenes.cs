@@ -89,6 +89,7 @@ namespace UnityEngine.SceneManagement
         private static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> _pending = new List<(string, LoadSceneMode, AsyncOperation)>();
         private static SceneData _active;
         private static SceneData _dontDestroy;
+        private static readonly List<GameObject> _keptWhileBuilding = new List<GameObject>();
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
@@ -183,6 +184,12 @@ namespace UnityEngine.SceneManagement
 
         internal static void MoveToDontDestroyOnLoad(GameObject root)
         {
+            // Kept by the scene being built: it wakes with the scene's objects, then moves (see Load).
+            if (Runtime.LoadingScene != null && root._scene == Runtime.LoadingScene)
+            {
+                _keptWhileBuilding.Add(root);
+                return;
+            }
             if (_dontDestroy == null) _dontDestroy = new SceneData("DontDestroyOnLoad", -1);
             root._scene?.Roots.Remove(root);
             root._scene = _dontDestroy;
@@ -264,6 +271,8 @@ namespace UnityEngine.SceneManagement
             {
                 if (!Object.IsNull(root) && root.activeSelf) Runtime.Activate(root);
             }
+            foreach (GameObject root in _keptWhileBuilding) MoveToDontDestroyOnLoad(root);
+            _keptWhileBuilding.Clear();
             Time.OnSceneLoaded();
             op.Complete();
             if (_active == data) activeSceneChanged?.Invoke(old, new Scene(data));
@@ -276,6 +285,7 @@ namespace UnityEngine.SceneManagement
             _pending.Clear();
             _active = null;
             _dontDestroy = null;
+            _keptWhileBuilding.Clear();
             sceneLoaded = null;
             sceneUnloaded = null;
             activeSceneChanged = null;

@@ -281,10 +281,11 @@ namespace Relics {
             }
 
             // A short pool is topped up from the rarity one lower by enum value; for example 1
-            // rare left with 3 asked gives that rare plus 2 from the next lower rarity.
+            // rare left with 3 asked gives that rare plus 2 from the next lower rarity. A short
+            // common pool has nothing lower and gives what is left.
             if (relicsOfRarity.Count < number && fallback) {
                 List<Relic> list = relicsOfRarity.ToList();
-                list.AddRange(GetMultipleRelicsOfRarity(number - relicsOfRarity.Count, (RelicRarity)((int)rarity - 1)));
+                if (rarity > RelicRarity.COMMON) list.AddRange(GetMultipleRelicsOfRarity(number - relicsOfRarity.Count, (RelicRarity)((int)rarity - 1)));
 
                 return list.ToArray();
             } else {

@@ -101,6 +101,12 @@ namespace Tutorial
             wasOpenThisFrame = false;
         }
 
+        private void OnDisable()
+        {
+            isOpen = false;
+            wasOpenThisFrame = false;
+        }
+
         private void SetButtonsStatus()
         {
             // Finish shows only on the last page, so next and finish are never visible together.

@@ -101,9 +101,8 @@ namespace UI
             _toggleTimer = _animationFrameTime;
             if (_mouseText != null)
             {
-                // A text label replaces the icon entirely; it shows only for mouse, so keyboard
-                // shows neither.
-                _image.enabled = false;
+                // A text label replaces the icon for mouse; keyboard and controller keep the icon.
+                _image.enabled = ControllerInputManager.primaryInputType != InputType.Mouse && _image.enabled;
                 _mouseText.gameObject.SetActive(ControllerInputManager.primaryInputType == InputType.Mouse);
             }
 

@@ -195,8 +195,8 @@ namespace Battle.StatusEffects
             // Reduce the intensity of perishable effects
             foreach (StatusEffect effect in _statusEffects)
             {
-                // Only Reflect, Stunned, Confusion and Thorned decay. Other effects, such as Strength, keep
-                // their intensity until something else changes them.
+                // Only Reflect, Stunned, Confusion and Thorned decay. Other effects, such as Strength,
+                // keep their intensity until something else changes them.
                 if (StatusEffect.IsStatusEffectPerishable(effect.EffectType))
                 {
                     // The decrement happens before the check, so an effect at intensity 1 reaches
