@@ -107,10 +107,17 @@ namespace Host
             return true;
         }
 
+        /// <summary>The active object of that name (any case); NAME#N is the N-th of several with one name.</summary>
         public static GameObject Find(string name)
         {
-            return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name)
-                ?? Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase));
+            int hash = name.LastIndexOf('#');
+            int nth = 1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+            else nth = 1;
+            GameObject[] all = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToArray();
+            GameObject[] matches = all.Where(g => g.name == name).ToArray();
+            if (matches.Length == 0) matches = all.Where(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase)).ToArray();
+            return nth >= 1 && nth <= matches.Length ? matches[nth - 1] : null;
         }
 
         public bool Click(string name)
@@ -150,12 +157,17 @@ namespace Host
             Frames(1);
         }
 
-        /// <summary>Moves the mouse to a world point (through the main camera).</summary>
+        /// <summary>Moves the mouse to a world point (through the main camera); Rewired reads the move as its MouseMove axis.</summary>
         public void Aim(float x, float y)
         {
             Camera cam = Camera.main;
+            Vector3 from = Input.mousePosition;
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(new Vector3(x, y, 0f)) : new Vector3(x, y, 0f);
+            Player player = ReInput.players.GetPlayer(0);
+            player.SetLastActiveController(ControllerType.Mouse);
+            player.SetAxis("MouseMove", (Input.mousePosition - from).magnitude);
             Frames(1);
+            player.SetAxis("MouseMove", 0f);
         }
 
         /// <summary>The physics stand-in: every live ball collides with the named object.</summary>
@@ -200,16 +212,19 @@ namespace Host
             }
             foreach (TMP_Text t in Object.FindObjectsOfType<TMP_Text>())
             {
-                if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
+                if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{Plain(t.text)}\"");
             }
             foreach (Text t in Object.FindObjectsOfType<Text>())
             {
-                if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{t.text.Replace("\n", " / ")}\"");
+                if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{Plain(t.text)}\"");
             }
             BattleController battle = Object.FindObjectOfType<BattleController>();
             if (battle != null) BattleStatus(sb, battle);
             return sb.ToString();
         }
+
+        /// <summary>A text as the player reads it: rich-text tags dropped, lines joined.</summary>
+        private static string Plain(string text) => System.Text.RegularExpressions.Regex.Replace(text, "<[^>]+>", "").Trim().Replace("\n", " / ");
 
         /// <summary>Hidden when a CanvasGroup above it is fully transparent.</summary>
         private static bool Visible(Component c) => c.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0f);

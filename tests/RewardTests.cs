@@ -1,7 +1,9 @@
 using System.Linq;
 using Host;
 using Relics;
+using PeglinUI.OrbDisplay;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Worldmap;
 using Xunit;
@@ -108,6 +110,10 @@ namespace Tests
             Assert.True(Session.Click("DeckButton"));
             Assert.Equal(4, Object.FindObjectsOfType<UpgradeOption>().Count(o => o.name == "OrbOption(Clone)"));
             Assert.True(GameObject.Find("DeckButtonIcon").GetComponent<Animator>().GetBool("InventoryOpen"));
+            PointerInput.Hover(Session.Find("OrbOption(Clone)"));
+            Session.Wait(0.5f);
+            Assert.Equal("Stone", Object.FindObjectOfType<OrbInfoWidget>().GetComponentInChildren<TMPro.TMP_Text>().text);
+            PointerInput.Unhover(Session.Find("OrbOption(Clone)"));
             Session.Click("OrbOption(Clone)");
             Assert.Contains("\"Stone\"", Session.Show());
             Assert.Null(Session.Find("ConfirmButton"));

@@ -36,6 +36,7 @@ public class PlayfieldMouseDetector : MonoBehaviour, IPointerDownHandler, IDragH
     {
         if (eventData.button == PointerEventData.InputButton.Left)
         {
+            IsMouseDown = true;
             // Input is dropped while the window is unfocused, so the click that refocuses it does
             // not fire.
             if (_isInFocus)
@@ -60,6 +61,7 @@ public class PlayfieldMouseDetector : MonoBehaviour, IPointerDownHandler, IDragH
     {
         if (eventData.button == PointerEventData.InputButton.Left)
         {
+            IsMouseDown = false;
             if (_isInFocus)
             {
                 OnMouseUp();

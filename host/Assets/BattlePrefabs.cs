@@ -52,6 +52,7 @@ namespace Host
                 go.AddComponent<SpriteRenderer>();
                 go.AddComponent<Animator>();
                 GameObject label = Ui.Canvas("OrbLabel", go.transform);
+                Make.Add<BoxCollider2D>(label, "isTrigger", true);
                 Make.Add<UpcomingOrbDisplay>(label, "_textCanvasGroup", label.AddComponent<CanvasGroup>(), "_nameText", Ui.Text("OrbName", label.transform));
             });
             NavigationOrb = Make.Prefab("NavigationOrb", go =>

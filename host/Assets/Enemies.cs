@@ -50,7 +50,8 @@ namespace Host
                 "_statusEffectImmunities", flyingImmunity, "_meleeAppliedStatusEffects", new[] { new StatusEffect(StatusEffectType.Blind, 1) });
             Archer = EnemyPrefab("Archer", Enemy.EnemyType.Humanoid, 25f, 40f, ranged, true, "DamagePerMeleeAttack", 2f, "DamagePerRangedAttack", 3f,
                 "AttackRange", 3, "RangeOverMelee", true, "Projectile", arrow, "ProjectileStartOffset", new Vector3(0f, 0.2f, 0f));
-            Boss = EnemyPrefab("SlimeKing", Enemy.EnemyType.Slime | Enemy.EnemyType.Boss, 120f, 180f, melee, false, "DamagePerMeleeAttack", 8f, "MaxMovement", 1);
+            Boss = EnemyPrefab("SlimeKing", Enemy.EnemyType.Slime | Enemy.EnemyType.Boss, 120f, 180f, melee, false, "DamagePerMeleeAttack", 8f, "MaxMovement", 1,
+                "_bossHealthBarOverrideIcon", Art.Sprite("slime_king_skull"));
             Boss.AddComponent<WinWhenDestroyed>();
             Make.Add<UnlockAchievementOnThisEnemyDying>(Boss, "AchToUnlock", AchievementData.AchievementId.DEFEAT_SLIME_BOSS);
             Boss.AddComponent<UnlockAchievementOnFirstTurnDeath>();

@@ -25,6 +25,19 @@ namespace Host
         public GameObject DescriptionRow;
         public GameObject RewardSlot;
 
+        /// <summary>The explanation boxes of a tooltip, for the keywords its English text names.</summary>
+        public void Keywords(Transform tooltip)
+        {
+            GameObject box = Make.Prefab("KeywordBox", go => Ui.Text("Text", go.transform));
+            KeywordDescriptionPair[] pairs =
+            {
+                new KeywordDescriptionPair { Keyword = "crit", DescriptionLoc = "Keywords/crit" },
+                new KeywordDescriptionPair { Keyword = "refresh", DescriptionLoc = "Keywords/refresh" },
+                new KeywordDescriptionPair { Keyword = "bomb", DescriptionLoc = "Keywords/bomb" }
+            };
+            Make.Add<TooltipKeywordDescriptions>(Ui.Panel("Keywords", tooltip), "_keywords", pairs, "_descriptionBoxPrefab", box);
+        }
+
         partial void CreateRoomPrefabs()
         {
             // One conversation per scenario, in the order of Scenarios. The merchant's links are listed as they
@@ -49,7 +62,10 @@ namespace Host
                 go.AddComponent<RectTransform>();
                 Make.Add<OrbInfoWidget>(go, "_nameText", Ui.Text("OrbName", go.transform), "_damageText", Ui.Text("OrbDamage", go.transform),
                     "_critText", Ui.Text("OrbCrit", go.transform), "_descriptionText", Ui.Text("OrbDescription", go.transform));
+                Keywords(go.transform);
             });
+            // The orb tooltip of the upcoming orbs, as of the deck view's and the rewards' options below.
+            Make.Set(OrbDisplay.GetComponentInChildren<UpcomingOrbDisplay>(true), "_orbInfoWidgetPrefab", OrbInfoWidget);
             GameObject board = MinigameBoard();
             foreach (MapDataPegMinigame minigame in PegMinigames)
             {
@@ -69,7 +85,7 @@ namespace Host
                 go.AddComponent<Image>();
                 go.AddComponent<Button>();
                 go.AddComponent<ButtonHandleHover>();
-                go.AddComponent<UpgradeOption>();
+                Make.Add<UpgradeOption>(go, "_infoWidgetPrefab", OrbInfoWidget);
             });
             DamageRow = Make.Prefab("DamageRow", go =>
             {

@@ -47,6 +47,7 @@ namespace Host
                 "relicDescParams", relicBar.AddComponent<LocalizationParamsManager>());
             Make.Add<PeglinUtils.DestroyObjectIfDuplicateBehaviorExists>(relicBar, "TargetType", relicBar.GetComponent<RelicUI>());
             GameObject bossBars = Ui.Canvas("BossBars", null, "BossHealthBar");
+            Ui.Image("BossPortrait", bossBars.transform).gameObject.AddComponent<BossImage>();
             for (int i = 0; i < 2; i++)
             {
                 GameObject bar = Ui.Panel("BossBar" + i, bossBars.transform, false, true);
@@ -61,6 +62,7 @@ namespace Host
             Make.Add<TutorialManager>(Make.Go("TutorialManager"), "_tutorialCanvas", tutorialCanvas.GetComponent<Canvas>(), "_tutorialWindowPrefab", a.TutorialWindow, "_fadePanel", fade);
 
             PauseMenu(hud.transform);
+            Ui.Button("FireButton", hud.transform, "Fire").gameObject.AddComponent<PachinkoFireButton>();
             Music(a.BattleMusic, true);
             GameObject gameOver = EndSequence("GameOver", "Defeated...", "LoadLoseScene");
             Transform player = Player(a, gameOver);

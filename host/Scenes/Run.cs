@@ -53,6 +53,7 @@ namespace Host
             RelicTooltip tooltip = Ui.Panel("RelicTooltip", parent, false).AddComponent<RelicTooltip>();
             tooltip.headerText = Ui.Text("Header", tooltip.transform);
             tooltip.descriptionText = Ui.Term("Description", tooltip.transform, "");
+            GameAssets.Current.Keywords(tooltip.transform);
             GameObject bar = Ui.Panel("RelicBar", parent);
             bar.AddComponent<AudioSource>();
             RelicUI relics = Make.Add<RelicUI>(bar, "relicIconPrefab", icon, "clockIconPrefab", icon, "relicTooltip", tooltip);
