@@ -1,3 +1,4 @@
+// The board builder's part of a long peg: the looks that LongPeg.Initialize and SetMaterials hand it.
 using UnityEngine;
 
 namespace BoardCreation
