@@ -218,6 +218,9 @@ namespace Host
             {
                 if (t.enabled && Visible(t) && !string.IsNullOrWhiteSpace(t.text)) sb.AppendLine($"  \"{Plain(t.text)}\"");
             }
+            string[] relics = Object.FindObjectsOfType<RelicIcon>().Where(r => r.relic != null && r.GetComponentInParent<RelicUI>() != null)
+                .Select(r => I2.Loc.LocalizationManager.GetTranslation(r.relic.nameKey)).ToArray();
+            if (relics.Length > 0) sb.AppendLine("  relics: " + string.Join(", ", relics));
             BattleController battle = Object.FindObjectOfType<BattleController>();
             if (battle != null) BattleStatus(sb, battle);
             return sb.ToString();
