@@ -1,14 +1,11 @@
 // The treasure room's driver: sets up the room from its MapDataTreasure, offers the chest's relic when the chest is opened, then returns to the map.
-using DG.Tweening;
 using Relics;
 using Scenarios;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 public class ChestScenarioController : MonoBehaviour
 {
-    private const string CURTAIN_TAG = "Curtain";
     private const string FALLBACK_MAP_SCENE = "ForestMap";
 
     /// <summary>
@@ -62,7 +59,7 @@ public class ChestScenarioController : MonoBehaviour
                 }
             }
         }
-        FadeCurtain(1f, 0f, null);
+        CurtainFade.Fade(1f, 0f, _fadeTime, null);
     }
 
     /// <summary>
@@ -135,35 +132,12 @@ public class ChestScenarioController : MonoBehaviour
         _leaving = true;
         StaticGameData.dataToLoad = null;
         StaticGameData.chosenNextNodeIndex = 0;
-        FadeCurtain(0f, 1f, LoadMapScene);
+        CurtainFade.Fade(0f, 1f, _fadeTime, LoadMapScene);
     }
 
     private void LoadMapScene()
     {
         string mapScene = string.IsNullOrEmpty(StaticGameData.activeMapScene) ? FALLBACK_MAP_SCENE : StaticGameData.activeMapScene;
         SceneManager.LoadScene(mapScene);
-    }
-
-    /// <summary>
-    /// Fades the full-screen curtain from one alpha to another while pausing is blocked; without a
-    /// curtain the callback runs at once.
-    /// </summary>
-    private void FadeCurtain(float from, float to, TweenCallback onComplete)
-    {
-        Image curtain = GameObject.FindGameObjectWithTag(CURTAIN_TAG)?.GetComponent<Image>();
-        if (curtain == null)
-        {
-            onComplete?.Invoke();
-            return;
-        }
-        curtain.enabled = true;
-        curtain.DOKill();
-        PauseMenu.PauseBlock = true;
-        curtain.DOFade(to, _fadeTime).From(from).onComplete += () =>
-        {
-            PauseMenu.PauseBlock = false;
-            curtain.enabled = to > 0f;
-            onComplete?.Invoke();
-        };
     }
 }

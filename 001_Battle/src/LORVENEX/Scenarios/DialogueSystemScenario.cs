@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using PixelCrushers.DialogueSystem;
 using Relics;
 using Scenarios;
@@ -18,7 +17,6 @@ namespace LORVENEX.Scenarios
 {
     public class DialogueSystemScenario : MonoBehaviour
     {
-        private const string CURTAIN_TAG = "Curtain";
         private const string FALLBACK_MAP_SCENE = "ForestMap";
 
         public static System.Action OnOrbAccepted;
@@ -83,7 +81,7 @@ namespace LORVENEX.Scenarios
                 }
                 _conversation = _scenario.GetConversation();
             }
-            FadeCurtain(1f, 0f, () => DialogueCurtainRemoved?.Invoke());
+            CurtainFade.Fade(1f, 0f, _fadeTime, () => DialogueCurtainRemoved?.Invoke());
 
             if (_conversation == null || _conversation.dialogueEntries.Count == 0)
             {
@@ -131,7 +129,7 @@ namespace LORVENEX.Scenarios
             _leaving = true;
             StaticGameData.dataToLoad = null;
             StaticGameData.chosenNextNodeIndex = Mathf.Max(0, nextNodeIndex);
-            FadeCurtain(0f, 1f, () =>
+            CurtainFade.Fade(0f, 1f, _fadeTime, () =>
             {
                 SceneManager.LoadScene(string.IsNullOrEmpty(StaticGameData.activeMapScene) ? FALLBACK_MAP_SCENE : StaticGameData.activeMapScene);
             });
@@ -259,29 +257,6 @@ namespace LORVENEX.Scenarios
                     OrbAccepted();
                     break;
             }
-        }
-
-        /// <summary>
-        /// Fades the full-screen curtain from one alpha to another while pausing is blocked; without a
-        /// curtain the callback runs at once.
-        /// </summary>
-        private void FadeCurtain(float from, float to, TweenCallback onComplete)
-        {
-            Image curtain = GameObject.FindGameObjectWithTag(CURTAIN_TAG)?.GetComponent<Image>();
-            if (curtain == null)
-            {
-                onComplete?.Invoke();
-                return;
-            }
-            curtain.enabled = true;
-            curtain.DOKill();
-            PauseMenu.PauseBlock = true;
-            curtain.DOFade(to, _fadeTime).From(from).onComplete += () =>
-            {
-                PauseMenu.PauseBlock = false;
-                curtain.enabled = to > 0f;
-                onComplete?.Invoke();
-            };
         }
     }
 }
