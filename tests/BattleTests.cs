@@ -11,8 +11,6 @@ namespace Tests
 {
     public class BattleTests : GameTest
     {
-        private static GameAssets A => GameAssets.Current;
-
         /// <summary>Enters a battle as the map does: the deck, the battle's data and the board frame, then the scene.</summary>
         private BattleController Battle(MapDataBattle data, string orb, int count = 4)
         {

@@ -22,6 +22,12 @@ namespace Tests
 
         internal Session Session { get; private set; }
 
+        internal static GameAssets A => GameAssets.Current;
+
+        protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+        protected static void NoErrors() => Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+
         internal Session Start()
         {
             Session = Session.Start();

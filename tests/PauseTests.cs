@@ -15,8 +15,6 @@ namespace Tests
 {
     public class PauseTests : GameTest
     {
-        private static GameAssets A => GameAssets.Current;
-
         /// <summary>A battle entered as the map enters it, with a deck of the given orb.</summary>
         internal static PachinkoBall Battle(Session session, MapDataBattle data, string orb = "StoneOrb")
         {

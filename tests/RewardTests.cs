@@ -13,13 +13,7 @@ namespace Tests
     /// <summary>After a battle: the rewards and the navigation shot; the deck view and the run HUD.</summary>
     public class RewardTests : GameTest
     {
-        private static GameAssets A => GameAssets.Current;
-
-        private static string Scene => SceneManager.GetActiveScene().name;
-
         private static string[] Deck => DeckManager.completeDeck.Select(o => o.name.Replace("(Clone)", "")).OrderBy(n => n).ToArray();
-
-        private static void NoErrors() => Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
 
         /// <summary>A new run from the menu with the first relic, waited on until the map has walked into the first battle.</summary>
         private void NewRunToBattle()

@@ -14,13 +14,7 @@ namespace Tests
     /// <summary>The rooms reached from the map: text scenario, treasure and peg minigame.</summary>
     public class RoomTests : GameTest
     {
-        private static GameAssets A => GameAssets.Current;
-
-        private static string Scene => SceneManager.GetActiveScene().name;
-
         private static IEnumerable<RelicEffect> Owned => Make.Get<Dictionary<RelicEffect, Relic>>(A.Relics, "_ownedRelics").Keys;
-
-        private static void NoErrors() => Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
 
         /// <summary>A new run from the menu (the minigame is the orb board), its first battle won, then the map walks to the root's child at index (1 scenario, 2 treasure).</summary>
         private string EnterRoom(int child, string scenario = null)

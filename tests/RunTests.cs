@@ -14,10 +14,6 @@ namespace Tests
     /// <summary>The run: new run, world map, save and continue, end screens.</summary>
     public class RunTests : GameTest
     {
-        private static GameAssets A => GameAssets.Current;
-
-        private static string Scene => SceneManager.GetActiveScene().name;
-
         /// <summary>A new run from the main menu, at the relic choice.</summary>
         private void NewRun(string map = "ForestMap")
         {
@@ -45,8 +41,6 @@ namespace Tests
             else SceneManager.LoadScene(StaticGameData.activeMapScene);
             Session.Wait(0.1f);
         }
-
-        private static void NoErrors() => Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
 
         private static MapNode Node(string map, int i) => GameObject.Find(map + "-Node_" + i).GetComponent<MapNode>();
 

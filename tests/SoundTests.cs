@@ -11,13 +11,9 @@ namespace Tests
 {
     public class SoundTests : GameTest
     {
-        private static GameAssets A => GameAssets.Current;
-
         private static AudioSource MapMusic => BGMController.instance.mapAudioSource;
 
         private static AudioSource BattleMusic => BGMController.instance.battleAudioSource;
-
-        private static string Scene => SceneManager.GetActiveScene().name;
 
         private static string[] OneShots(Component c) => c.GetComponentsInChildren<AudioSource>().SelectMany(s => s.OneShots).Select(clip => clip.name).ToArray();
 
