@@ -120,26 +120,32 @@ namespace Host
             }
         }
 
-        /// <summary>An editor-wired call: the event calls the target's method by name.</summary>
-        public static void Wire(UnityEventBase e, Object target, string method, PersistentArgument argumentType = PersistentArgument.Void, object argument = null)
+        /// <summary>An editor-wired call: the event calls the target's method by name, with the wired argument
+        /// (or, when dynamic, the event's own value).</summary>
+        public static void Wire(UnityEventBase e, Object target, string method, object argument = null, bool dynamic = false)
         {
-            PersistentCall call = new PersistentCall { target = target, methodName = method, argumentType = argumentType };
+            PersistentCall call = new PersistentCall { target = target, methodName = method, argumentType = dynamic ? PersistentArgument.Dynamic : PersistentArgument.Void };
             switch (argument)
             {
                 case int i:
                     call.intArgument = i;
+                    call.argumentType = PersistentArgument.Int;
                     break;
                 case float f:
                     call.floatArgument = f;
+                    call.argumentType = PersistentArgument.Float;
                     break;
                 case bool b:
                     call.boolArgument = b;
+                    call.argumentType = PersistentArgument.Bool;
                     break;
-                case string s:
-                    call.stringArgument = s;
+                case string str:
+                    call.stringArgument = str;
+                    call.argumentType = PersistentArgument.String;
                     break;
                 case Object o:
                     call.objectArgument = o;
+                    call.argumentType = PersistentArgument.Object;
                     break;
             }
             e.AddPersistentCall(call);

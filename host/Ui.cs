@@ -64,7 +64,7 @@ namespace Host
 
         public static void OnClick(Button b, Object target, string method, object argument = null)
         {
-            Make.Wire(b.onClick, target, method, ArgumentType(argument), argument);
+            Make.Wire(b.onClick, target, method, argument);
         }
 
         public static Toggle Toggle(string name, Transform parent, string label = null, bool isOn = false)
@@ -89,17 +89,7 @@ namespace Host
         /// <summary>An editor-wired value-changed call that passes the control's value to target.method.</summary>
         public static void OnChanged<T>(UnityEvent<T> e, Object target, string method)
         {
-            Make.Wire(e, target, method, PersistentArgument.Dynamic);
+            Make.Wire(e, target, method, dynamic: true);
         }
-
-        private static PersistentArgument ArgumentType(object argument) => argument switch
-        {
-            null => PersistentArgument.Void,
-            int _ => PersistentArgument.Int,
-            float _ => PersistentArgument.Float,
-            bool _ => PersistentArgument.Bool,
-            string _ => PersistentArgument.String,
-            _ => PersistentArgument.Object
-        };
     }
 }

@@ -8,7 +8,6 @@ using Scenarios;
 using TMPro;
 using UI.PostBattle;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Host
@@ -71,16 +70,7 @@ namespace Host
             DialogueSystemScenario.ScenarioEntry e = new DialogueSystemScenario.ScenarioEntry { conversationId = conversation, entryId = entry, responseText = response, text = text };
             foreach ((Object target, string method, object argument) in actions)
             {
-                PersistentArgument type = argument switch
-                {
-                    null => PersistentArgument.Void,
-                    int _ => PersistentArgument.Int,
-                    float _ => PersistentArgument.Float,
-                    bool _ => PersistentArgument.Bool,
-                    string _ => PersistentArgument.String,
-                    _ => PersistentArgument.Object
-                };
-                Make.Wire(e.onEntered, target, method, type, argument);
+                Make.Wire(e.onEntered, target, method, argument);
             }
             return e;
         }
