@@ -50,6 +50,14 @@ namespace Host
             return c;
         }
 
+        /// <summary>A transition to a state (made with a looping clip) that only transitions reach: when the condition
+        /// holds, or with none when the from-state's clip ends.</summary>
+        public static RuntimeAnimatorController Transition(this RuntimeAnimatorController c, string from, string to, System.Func<Animator, bool> when = null)
+        {
+            c.AddTransition(from, to, Clip(c.name + "_" + to, 0.5f, true), when);
+            return c;
+        }
+
         public static RuntimeAnimatorController Parameter(this RuntimeAnimatorController c, string parameter, AnimatorControllerParameterType type)
         {
             c.AddParameter(parameter, type);

@@ -170,7 +170,7 @@ namespace Host
             player.SetAxis("MouseMove", 0f);
         }
 
-        /// <summary>The physics stand-in: every live ball collides with the named object.</summary>
+        /// <summary>The physics stand-in: every live ball (fired, its collider enabled) collides with the named object.</summary>
         public int Hit(string name)
         {
             GameObject target = Find(name);
@@ -184,7 +184,8 @@ namespace Host
             foreach (PachinkoBall ball in Object.FindObjectsOfType<PachinkoBall>())
             {
                 Collider2D own = ball.GetComponent<Collider2D>();
-                if (own == null || ball.IsDummy) continue;
+                // As in Unity's physics, only an enabled collider on a simulated body (a fired ball) collides.
+                if (own == null || !own.enabled || !own.attachedRigidbody.simulated || ball.IsDummy) continue;
                 Physics2D.Collide(own, other);
                 count++;
             }

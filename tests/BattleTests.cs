@@ -119,6 +119,10 @@ namespace Tests
         public void ThePlayerHealsTakesDamageAndDiesIntoTheLoseScreen()
         {
             Start();
+            // In a run the run HUD's relic bar stands in for the battle's, and flashes the relic when it heals.
+            A.LoadMap.NewGame = true;
+            SceneManager.LoadNow("PostMainMenu");
+            Session.Wait(0.5f);
             A.PlayerHealth.Set(6f);
             A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.HEAL_ON_RELOAD]);
             Battle(A.RandomBattles[1], "HealOrb", 2);
@@ -216,6 +220,7 @@ namespace Tests
             Turn("Bomb1", "Bomb1");
             Assert.Equal(120f - 60f, Enemies()[0].CurrentHealth);
             Assert.Contains("\"60/120\"", Session.Show());
+            Assert.Null(Session.Find("Bomb1"));
             Assert.Empty(Debug.Errors);
         }
 

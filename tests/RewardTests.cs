@@ -72,6 +72,8 @@ namespace Tests
                 Session.Wait(6f);
             }
             Assert.Contains("\"New Orb\"", Session.Show());
+            // The navigation orb waits in hand, unfired: nothing it touches counts yet.
+            Session.Hit("Slot2");
             GameObject orb = NewOrbs[0].SpecifiedOrb;
             Session.Click(NewOrbs[0].name);
             Assert.Contains("\"" + orb.GetComponent<Attack>().Name + "\"", Session.Show());
@@ -186,7 +188,7 @@ namespace Tests
                 for (int slot = 0; slot < 5; slot++)
                 {
                     StaticGameData.chosenNextNodeIndex = -1;
-                    Session.Hit("Slot" + slot);
+                    SlotTrigger.onSlotTriggerActivated(slot);
                     choices += StaticGameData.chosenNextNodeIndex < 0 ? " miss" : " " + StaticGameData.chosenNextNodeIndex;
                 }
                 return choices;

@@ -121,7 +121,8 @@ namespace Tests
             A.Deck.AddOrbToDeck(A.Orbs.Last());
             string[] deck = DeckManager.completeDeck.Select(o => o.name).ToArray();
             RelicEffect relic = Owned.Single();
-            A.PlayerHealth.Set(61f);
+            A.PlayerMaxHealth.Set(125f);
+            A.PlayerHealth.Set(120f);
             LeaveRoom(1);
             Session.Wait(0.5f);
 
@@ -133,7 +134,7 @@ namespace Tests
             Assert.Equal("ForestMap", Scene);
             Assert.Equal(deck, DeckManager.completeDeck.Select(o => o.name));
             Assert.Equal(new[] { relic }, Owned);
-            Assert.Equal(61f, A.PlayerHealth.Value);
+            Assert.Equal((120f, 125f), (A.PlayerHealth.Value, A.PlayerMaxHealth.Value));
             Assert.Equal(2, A.Cruciball.currentCruciballLevel);
             Assert.Equal(RoomState.PREVIOUS, State(Node("ForestMap", 0)));
             Assert.Equal(RoomState.NEXT, State(Node("ForestMap", 2)));

@@ -70,6 +70,7 @@ namespace Tests
             UIAudioManager ui = Object.FindObjectOfType<UIAudioManager>();
             Assert.Equal(new[] { "click", "hover", "hover" }, OneShots(ui));
 
+            Random.InitState(1);
             PauseTests.Battle(Session, A.RandomBattles[1]);
             Session.Click("Playfield");
             Session.Hit("Peg1");

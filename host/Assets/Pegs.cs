@@ -155,7 +155,10 @@ namespace Host
 
         private void BuildBomb(GameObject go)
         {
-            RuntimeAnimatorController Controller(string name) => Art.Controller(name).Parameter("NumHits", AnimatorControllerParameterType.Int);
+            // The second hit explodes the bomb; after the explosion it reaches SetInvis, where Bomb hides it, until a reset.
+            RuntimeAnimatorController Controller(string name) => Art.Controller(name).Parameter("NumHits", AnimatorControllerParameterType.Int)
+                .Transition("idle", "explode", a => a.GetInteger("NumHits") > 1).Transition("explode", "SetInvis")
+                .Transition("SetInvis", "idle", a => a.GetInteger("NumHits") < 2);
             go.tag = "Bomb";
             go.layer = 9;
             go.AddComponent<SpriteRenderer>().sprite = Art.Sprite("bomb");

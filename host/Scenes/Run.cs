@@ -44,19 +44,13 @@ namespace Host
         /// <summary>The relic bar of the run HUD, with the tooltip its icons (and the relic choice) show.</summary>
         private static void RelicBar(Transform parent)
         {
-            GameObject icon = Make.Prefab("RelicIcon", go =>
-            {
-                go.AddComponent<RectTransform>();
-                go.AddComponent<Image>();
-                go.AddComponent<RelicIcon>();
-            });
             RelicTooltip tooltip = Ui.Panel("RelicTooltip", parent, false).AddComponent<RelicTooltip>();
             tooltip.headerText = Ui.Text("Header", tooltip.transform);
             tooltip.descriptionText = Ui.Term("Description", tooltip.transform, "");
             GameAssets.Current.Keywords(tooltip.transform);
             GameObject bar = Ui.Panel("RelicBar", parent);
             bar.AddComponent<AudioSource>();
-            RelicUI relics = Make.Add<RelicUI>(bar, "relicIconPrefab", icon, "clockIconPrefab", icon, "relicTooltip", tooltip);
+            RelicUI relics = Make.Add<RelicUI>(bar, "relicIconPrefab", GameAssets.Current.RelicIcon, "clockIconPrefab", GameAssets.Current.ClockIcon, "relicTooltip", tooltip);
             // A scene's own bar (for starting the scene alone) gives way to the run HUD's.
             Make.Add<PeglinUtils.DestroyObjectIfDuplicateBehaviorExists>(bar, "TargetType", relics);
         }

@@ -61,6 +61,8 @@ namespace UnityEngine
             public string Trigger;
             public string BoolParameter;
             public bool BoolValue;
+            public bool Linked;
+            public readonly List<(State To, Func<Animator, bool> When)> Transitions = new List<(State To, Func<Animator, bool> When)>();
         }
 
         internal readonly List<AnimatorControllerParameter> Parameters = new List<AnimatorControllerParameter>();
@@ -82,6 +84,15 @@ namespace UnityEngine
             State s = new State { Name = stateName, Clip = clip, Trigger = trigger, BoolParameter = boolParameter, BoolValue = boolValue };
             States.Add(s);
             return s;
+        }
+
+        /// <summary>A transition to a state that only transitions reach: taken when the condition holds, or
+        /// (with none) when the from-state's clip ends, as Unity's exit time.</summary>
+        internal void AddTransition(string from, string to, AnimationClip clip, Func<Animator, bool> when)
+        {
+            State target = States.FirstOrDefault(x => x.Name == to) ?? AddState(to, clip);
+            target.Linked = true;
+            States.First(x => x.Name == from).Transitions.Add((target, when));
         }
     }
 
@@ -229,7 +240,7 @@ namespace UnityEngine
             return _controller.States.FirstOrDefault(s => s.Trigger == null && s.BoolParameter == null) ?? _controller.States.FirstOrDefault();
         }
 
-        private bool IsResting(RuntimeAnimatorController.State s) => s.Trigger == null;
+        private bool IsResting(RuntimeAnimatorController.State s) => s.Trigger == null && !s.Linked;
 
         private void Enter(RuntimeAnimatorController.State s)
         {
@@ -246,10 +257,15 @@ namespace UnityEngine
             if (_state == null || (resumed && !keepAnimatorControllerStateOnDisable)) Enter(Resting());
 
             RuntimeAnimatorController.State triggered = _controller.States.FirstOrDefault(s => s.Trigger != null && _triggers.Contains(s.Trigger));
+            RuntimeAnimatorController.State conditioned = _state.Transitions.FirstOrDefault(t => t.When != null && t.When(this)).To;
             if (triggered != null)
             {
                 _triggers.Remove(triggered.Trigger);
                 Enter(triggered);
+            }
+            else if (conditioned != null)
+            {
+                Enter(conditioned);
             }
             else if (IsResting(_state))
             {
@@ -264,7 +280,12 @@ namespace UnityEngine
             _time += dt * speed;
             if (clip != null) FireEvents(clip, from, Mathf.Min(_time, length));
             if (_state != current || _time < length) return;
-            if (clip != null && clip.isLooping && length > 0f)
+            RuntimeAnimatorController.State exit = current.Transitions.FirstOrDefault(t => t.When == null).To;
+            if (exit != null)
+            {
+                Enter(exit);
+            }
+            else if (clip != null && clip.isLooping && length > 0f)
             {
                 _time -= length;
                 FireEvents(clip, -1E-06f, _time);

@@ -1061,8 +1061,8 @@ namespace Worldmap
         {
             if (saveData != null)
             {
-                _playerHealth.Set(saveData.PlayerHealth);
                 _playerMaxHealth.Set(saveData.PlayerMaxHealth);
+                _playerHealth.Set(saveData.PlayerHealth);
             }
             else
             {
