@@ -17,7 +17,7 @@ namespace Host
             Debug.isDebugBuild = Array.IndexOf(args, "--debug") >= 0;
             Session session = Session.Start();
             session.Frames(1);
-            Console.WriteLine("Commands: show, click NAME, key KEY, action NAME [VALUE], aim X Y, hit NAME, wait SECONDS, quit");
+            Console.WriteLine("Commands: show, click NAME, key KEY, action NAME [VALUE], aim X Y, hit NAME, drag NAME VALUE, focus on|off, wait SECONDS, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {

@@ -34,6 +34,7 @@ namespace Host
             GameAssets.Create();
             Scenes.Register();
             ReInput.players.GetPlayer(0).SetLastActiveController(ControllerType.Mouse);
+            AudioSource.Requested.Clear();
             SceneManager.LoadNow(SceneManager.BuildSceneNames[0]);
             return new Session();
         }
@@ -100,6 +101,13 @@ namespace Host
                 case "hit":
                     Hit(arg);
                     break;
+                case "drag":
+                    int space = arg.LastIndexOf(' ');
+                    Drag(arg.Substring(0, space), float.Parse(arg.Substring(space + 1), CultureInfo.InvariantCulture));
+                    break;
+                case "focus":
+                    Focus(arg != "off");
+                    break;
                 default:
                     Console.WriteLine($"unknown command '{parts[0]}'");
                     break;
@@ -138,9 +146,32 @@ namespace Host
         public void Key(string name)
         {
             KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+            ReInput.players.GetPlayer(0).SetLastActiveController(ControllerType.Keyboard);
             Input.Press(key);
             Frames(1);
             Input.Release(key);
+            Frames(1);
+        }
+
+        /// <summary>A mouse drag of a slider's handle to a value: the press selects the slider, the move sets its value.</summary>
+        public void Drag(string name, float value)
+        {
+            Slider slider = Find(name)?.GetComponent<Slider>();
+            ReInput.players.GetPlayer(0).SetLastActiveController(ControllerType.Mouse);
+            if (slider == null || !slider.IsInteractable() || !PointerInput.Click(slider.gameObject))
+            {
+                Console.WriteLine($"no slider to drag named '{name}'");
+                return;
+            }
+            slider.value = value;
+            Frames(1);
+        }
+
+        /// <summary>The window loses or regains focus: Application.isFocused and OnApplicationFocus to every live object, as Unity does.</summary>
+        public void Focus(bool focused)
+        {
+            Application.isFocused = focused;
+            Runtime.Broadcast("OnApplicationFocus", focused);
             Frames(1);
         }
 
@@ -209,7 +240,8 @@ namespace Host
                     _ => ""
                 };
                 string kind = s.GetType().Name.ToLowerInvariant();
-                sb.AppendLine($"  [{kind}] {s.name}{(state.Length > 0 ? " = " + state : "")}{(s.IsInteractable() ? "" : " (disabled)")}");
+                string selected = EventSystem.current != null && EventSystem.current.currentSelectedGameObject == s.gameObject ? " (selected)" : "";
+                sb.AppendLine($"  [{kind}] {s.name}{(state.Length > 0 ? " = " + state : "")}{(s.IsInteractable() ? "" : " (disabled)")}{selected}");
             }
             foreach (TMP_Text t in Object.FindObjectsOfType<TMP_Text>())
             {
@@ -222,6 +254,13 @@ namespace Host
             string[] relics = Object.FindObjectsOfType<RelicIcon>().Where(r => r.relic != null && r.GetComponentInParent<RelicUI>() != null)
                 .Select(r => I2.Loc.LocalizationManager.GetTranslation(r.relic.nameKey)).ToArray();
             if (relics.Length > 0) sb.AppendLine("  relics: " + string.Join(", ", relics));
+            BGMController music = BGMController.instance;
+            foreach (AudioSource source in music != null ? new[] { music.mapAudioSource, music.battleAudioSource } : new AudioSource[0])
+            {
+                if (source.clip != null && (source.isPlaying || source.IsPaused)) sb.AppendLine($"  music: {source.clip.name}{(source.IsPaused ? " (paused)" : "")}");
+            }
+            if (AudioSource.Requested.Count > 0) sb.AppendLine("  sounds: " + string.Join(", ", AudioSource.Requested.Select(c => c.name)));
+            AudioSource.Requested.Clear();
             BattleController battle = Object.FindObjectOfType<BattleController>();
             if (battle != null) BattleStatus(sb, battle);
             return sb.ToString();

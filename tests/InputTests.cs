@@ -35,8 +35,11 @@ namespace Tests
             Session.Action("MenuTabRight");
             Assert.True(Session.Find("MainMenuButton") != null && Session.Find("BGMSlider") == null && Session.Find("TabLeftPrompt") != null);
             Assert.Equal("MainMenuButton", Selected.name);
+            Session.Action("UIVertical", -1f);
+            Session.Action("UIVertical", -1f);
+            Assert.Equal("QuitGameButton", Selected.name);
             EventSystem.current.SetSelectedGameObject(Session.Find("OptionsButton"));
-            PointerInput.Submit(Selected);
+            Session.Action("UISubmit");
             Assert.Equal("VsyncToggle", Selected.name);
             EventSystem.current.SetSelectedGameObject(Session.Find("ClickToAimToggle"));
             Assert.Equal(0f, Session.Find("OptionsScrollbar").GetComponent<Scrollbar>().value);
@@ -47,6 +50,9 @@ namespace Tests
             Assert.Equal(InputType.Mouse, ControllerInputManager.primaryInputType);
             Assert.True(!Prompt("ResumePrompt").enabled && Session.Find("ResumeKey").GetComponent<TMP_Text>().text == "Esc");
             Assert.Null(Session.Find("TabLeftPrompt"));
+            Session.Key("A");
+            Assert.Equal(InputType.Keyboard, ControllerInputManager.primaryInputType);
+            Assert.True(Prompt("ResumePrompt").enabled && Prompt("ResumePrompt").sprite.name == "back_key");
             Assert.Empty(Debug.Errors);
         }
 
@@ -61,9 +67,26 @@ namespace Tests
             EventSystem.current.SetSelectedGameObject(null);
             Session.Action("UIHorizontal", 1f);
             Assert.Equal("PlayButton", Selected.name);
+            Assert.Contains("[button] PlayButton (selected)", Session.Show());
+
+            // Down to the options, submitted; up from its buttons to the language picker, which takes left and right; a slider steps its value.
+            Session.Action("UIVertical", -1f);
+            Session.Action("UISubmit");
+            EventSystem.current.SetSelectedGameObject(Session.Find("PreviousLanguage"));
+            Session.Action("UIVertical", 1f);
+            Session.Action("UIHorizontal", 1f);
+            Assert.Equal(("Language", "Deutsch"), (Selected.name, I2.Loc.LocalizationManager.CurrentLanguage));
+            EventSystem.current.SetSelectedGameObject(Session.Find("ScreenshakeSlider"));
+            Session.Action("UIHorizontal", -1f);
+            Assert.Equal(0.7f, Session.Find("ScreenshakeSlider").GetComponent<Slider>().value, 3);
+            Session.Click("CancelButton");
 
             Session.Click("PlayButton");
             Session.Wait(3f);
+            EventSystem.current.SetSelectedGameObject(Session.Find("PreviousClass"));
+            Session.Action("UIVertical", 1f);
+            Session.Action("UIHorizontal", 1f);
+            Assert.NotEqual("Peglin", Session.Find("ClassName").GetComponent<TMP_Text>().text);
             Session.Click("StartRunButton");
             Session.Wait(2.5f);
             Session.Action("UIVertical", -1f);

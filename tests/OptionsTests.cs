@@ -28,7 +28,9 @@ namespace Tests
             Session.Click("ClickToAimToggle");
             Session.Click("WindowedToggle");
             Session.Click("PreviousResolution");
-            Control<Slider>("ScreenshakeSlider").value = 0.35f;
+            Session.Click("VsyncToggle");
+            Session.Drag("FPSSlider", 45f);
+            Session.Drag("ScreenshakeSlider", 0.35f);
             Session.Click("AcceptButton");
             Assert.Null(Session.Find("OptionsPanel"));
             Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
@@ -45,6 +47,7 @@ namespace Tests
             Assert.Equal("1280 x 720", Control<TMP_Text>("ResolutionLabel").text);
             Assert.Equal(0.35f, Control<Slider>("ScreenshakeSlider").value);
             Assert.Equal("35%", Control<TMP_Text>("ScreenshakeValue").text);
+            Assert.Equal((45f, "45"), (Control<Slider>("FPSSlider").value, Control<TMP_Text>("CurrentFPS").text));
             Assert.Empty(Debug.Errors);
             Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
         }

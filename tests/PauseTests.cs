@@ -79,20 +79,23 @@ namespace Tests
             Assert.False(PauseMenu.Paused);
             PauseMenu.PauseBlock = false;
 
-            Runtime.Broadcast("OnApplicationFocus", false);
+            Session.Focus(false);
             Assert.True(PauseMenu.Paused && Shown("PausePanel"));
+            Session.Drag("BGMSlider", 0.5f);
             Session.Click("ClickToFireToggle");
             Session.Click("FocusPauseToggle");
             Session.Click("ResumeButton");
-            Runtime.Broadcast("OnApplicationFocus", false);
+            Session.Focus(true);
+            Session.Focus(false);
             Assert.False(PauseMenu.Paused);
 
             Application.DataPath = DataDir;
             Start();
             Battle(Session, A.EasyBattles[0]);
-            Runtime.Broadcast("OnApplicationFocus", false);
+            Session.Focus(false);
             Assert.False(PauseMenu.Paused);
             Assert.True(SettingsManager.Instance.ClickToAim && ControllerInputManager.RequireConfirmationToFireSetting);
+            Assert.Equal(0.5f, SettingsManager.Instance.BgmVol);
             Assert.Empty(Debug.Errors);
         }
 

@@ -33,6 +33,7 @@ namespace Tests
 
             for (int i = 0; i < 40 && Scene != "Battle"; i++) Session.Wait(0.5f);
             Assert.True(BattleMusic.clip == A.BattleMusic && BattleMusic.isPlaying && !MapMusic.isPlaying);
+            Assert.Contains("  music: map_music (paused)\n  music: battle_music\n", Session.Show().Replace("\r", ""));
             new GameObject().AddComponent<LoadEndScenes>().LoadWinScene();
             Session.Wait(0.5f);
             Assert.Equal("ForestMap", Scene);
@@ -69,6 +70,8 @@ namespace Tests
             Session.Click("OptionsButton");
             UIAudioManager ui = Object.FindObjectOfType<UIAudioManager>();
             Assert.Equal(new[] { "click", "hover", "hover" }, OneShots(ui));
+            Assert.Contains("  sounds: hover, hover, click\n", Session.Show().Replace("\r", ""));
+            Assert.DoesNotContain("sounds:", Session.Show());
 
             Random.InitState(1);
             PauseTests.Battle(Session, A.RandomBattles[1]);

@@ -80,6 +80,7 @@ namespace Host
         private static void ClassSelect(Transform panel, CharacterSelectController characters, PlayButton playButton)
         {
             GameObject picker = Ui.Panel("ClassPicker", panel);
+            picker.AddComponent<Selectable>();
             Make.Add<ArrowSelection>(picker, "_characterSelectController", characters,
                 "_leftArrow", Ui.Button("PreviousClass", picker.transform, "<"), "_rightArrow", Ui.Button("NextClass", picker.transform, ">"),
                 "_selectionText", Ui.Text("ClassName", picker.transform, characters.characterSelectPrefabs[0].characterClass.ToString()));
@@ -148,6 +149,7 @@ namespace Host
                 "ScreenMode", FullScreenMode.Windowed, "ResolutionModeEnumerator", resolutions);
 
             GameObject language = Ui.Panel("Language", panel.transform);
+            language.AddComponent<Selectable>();
             LanguageSelect languageSelect = Make.Add<LanguageSelect>(language, "languageText", Ui.Text("LanguageName", language.transform),
                 "warningText", Ui.Text("LanguageWarning", language.transform, "This translation is not complete yet."));
             Ui.Button("PreviousLanguage", language.transform, "<", languageSelect, "PrevLanguage");

@@ -22,7 +22,6 @@ namespace Host
         {
             GameAssets a = GameAssets.Current;
             Make.Go("Main Camera", null, "MainCamera").AddComponent<Camera>();
-            InputSystem();
             GameObject canvas = Ui.Canvas("ScenarioCanvas");
             RelicBar(canvas.transform);
             TextMeshProUGUI mainText = Ui.Text("ScenarioText", canvas.transform);
@@ -80,7 +79,6 @@ namespace Host
         {
             GameAssets a = GameAssets.Current;
             Make.Go("Main Camera", null, "MainCamera").AddComponent<Camera>();
-            InputSystem();
             GameObject canvas = Ui.Canvas("TreasureCanvas");
             RelicBar(canvas.transform);
             GameObject room = Ui.Panel("TreasureRoom", canvas.transform);
@@ -102,7 +100,6 @@ namespace Host
             GameObject camera = Make.Go("Main Camera", null, "MainCamera");
             camera.transform.position = new Vector3(0f, 6f, -10f);
             Make.Add<Camera>(camera, "orthographicSize", 12f);
-            InputSystem();
             GameObject prediction = Make.Go("Prediction");
             Make.Add<LineRenderer>(prediction, "sharedMaterial", new Material((Shader)null) { name = "aim_line", mainTexture = new Texture2D(8, 8) });
             PredictionManager predictionManager = Make.Add<PredictionManager>(prediction, "BounceIndicatorPrefab", a.BounceIndicator);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LORVENEX.Scenarios;
 using Map.MinimapView;
 using PeglinUI;
-using Rewired.Integration.UnityUI;
 using UI.ControllerSupport;
 using UnityEngine;
 using UnityEngine.UI;
@@ -150,7 +149,6 @@ namespace Host
             curtain.tag = "Curtain";
             curtain.color = Color.black;
             Music(a.MapMusic);
-            InputSystem();
             PauseMenu(hud.transform);
             root.AddComponent<MapDebug>();
         }
@@ -165,18 +163,10 @@ namespace Host
             Make.Add<BGMController>(go, "track", track, "isBattleMusic", battle, "mapAudioSource", map, "battleAudioSource", battleSource, "_bgmMixer", a.BgmMixer, "_sfxMixer", a.SfxMixer);
         }
 
-        private static void InputSystem()
-        {
-            GameObject go = Make.Go("InputSystem", null, "InputSystem");
-            go.AddComponent<RewiredEventSystem>();
-            go.AddComponent<ControllerMenuHookup>();
-        }
-
         /// <summary>The end screens' canvas. Their RestartOnClick buttons wake before the modal panel that
         /// LastModalPanel builds, so they find it before it hides itself.</summary>
         private static Transform EndScreen(string title)
         {
-            InputSystem();
             GameObject canvas = Ui.Canvas("Canvas");
             Ui.Text("Title", canvas.transform, title);
             return canvas.transform;

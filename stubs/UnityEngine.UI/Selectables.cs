@@ -128,6 +128,29 @@ namespace UnityEngine.UI
         }
 
         protected bool CanPress() => isActiveAndEnabled && IsInteractable();
+
+        /// <summary>The input module's move (x, y: -1, 0 or 1) while this is selected: the selection goes to the control found that way.</summary>
+        internal virtual void Move(int x, int y)
+        {
+            Selectable next = FindSelectable(x, y);
+            if (next != null) next.Select();
+        }
+
+        /// <summary>Explicit navigation names its controls. With no layout to measure, automatic (and vertical) navigation reads
+        /// the canvas's navigable controls as one column: up and down step along it, left and right find nothing.</summary>
+        protected Selectable FindSelectable(int x, int y)
+        {
+            if (m_Navigation.mode == Navigation.Mode.Explicit)
+            {
+                return y > 0 ? m_Navigation.selectOnUp : y < 0 ? m_Navigation.selectOnDown : x < 0 ? m_Navigation.selectOnLeft : m_Navigation.selectOnRight;
+            }
+            if (y == 0 || m_Navigation.mode == Navigation.Mode.None || m_Navigation.mode == Navigation.Mode.Horizontal) return null;
+            Canvas root = GetComponentsInParent<Canvas>().LastOrDefault();
+            Selectable[] column = (root != null ? root.GetComponentsInChildren<Selectable>() : FindObjectsOfType<Selectable>())
+                .Where(s => s == this || (s.IsInteractable() && s.m_Navigation.mode != Navigation.Mode.None)).ToArray();
+            int i = Array.IndexOf(column, this) - Math.Sign(y);
+            return i >= 0 && i < column.Length ? column[i] : null;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -298,6 +321,13 @@ namespace UnityEngine.UI
         }
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
+
+        /// <summary>A left or right move with nothing to navigate to that way steps the value (by one whole number, or a tenth of the range).</summary>
+        internal override void Move(int x, int y)
+        {
+            if (x != 0 && IsInteractable() && FindSelectable(x, 0) == null) value += x * (m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f);
+            else base.Move(x, y);
+        }
 
         private void Set(float input, bool notify)
         {

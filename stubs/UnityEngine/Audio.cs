@@ -45,14 +45,17 @@ namespace UnityEngine
         public int priority { get; set; } = 128;
         public bool ignoreListenerPause { get; set; }
 
-        /// <summary>The clips started with PlayOneShot (the host reports them).</summary>
+        /// <summary>The clips started with PlayOneShot, by this source and (until the host reports them) by every source.</summary>
         internal readonly List<AudioClip> OneShots = new List<AudioClip>();
+        internal static readonly List<AudioClip> Requested = new List<AudioClip>();
 
         public float time
         {
             get => _playing ? Time.time - _playStart : 0f;
             set => _playStart = Time.time - value;
         }
+
+        internal bool IsPaused => _playing && _paused;
 
         public bool isPlaying => _playing && !_paused && (loop || clip == null || Time.time - _playStart < clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch)));
 
@@ -79,7 +82,9 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip oneShot, float volumeScale)
         {
-            if (oneShot != null) OneShots.Add(oneShot);
+            if (oneShot == null) return;
+            OneShots.Add(oneShot);
+            Requested.Add(oneShot);
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)

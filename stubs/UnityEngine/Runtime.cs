@@ -433,6 +433,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Time.Reset();
             Input.Reset();
+            Application.isFocused = true;
         }
 
         private sealed class Scope : IDisposable
