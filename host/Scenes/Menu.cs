@@ -81,6 +81,7 @@ namespace Host
         {
             GameObject picker = Ui.Panel("ClassPicker", panel);
             picker.AddComponent<Selectable>();
+            picker.AddComponent<EnsureButtonSelectable>();
             Make.Add<ArrowSelection>(picker, "_characterSelectController", characters,
                 "_leftArrow", Ui.Button("PreviousClass", picker.transform, "<"), "_rightArrow", Ui.Button("NextClass", picker.transform, ">"),
                 "_selectionText", Ui.Text("ClassName", picker.transform, characters.characterSelectPrefabs[0].characterClass.ToString()));

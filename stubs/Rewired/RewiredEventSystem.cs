@@ -13,7 +13,8 @@ namespace Rewired.Integration.UnityUI
         {
             base.Update();
             GameObject selected = currentSelectedGameObject;
-            if (current != this || selected == null || !sendNavigationEvents) return;
+            // As UI events do, a move or submit reaches only an active selected object.
+            if (current != this || selected == null || !selected.activeInHierarchy || !sendNavigationEvents) return;
             Player player = ReInput.players.GetPlayer(0);
             int x = NewPress(player, "UIHorizontal"), y = NewPress(player, "UIVertical");
             Selectable selectable = selected.GetComponent<Selectable>();
