@@ -34,6 +34,18 @@ namespace Tests
             return Session;
         }
 
+        /// <summary>A new run from the main menu, at the relic choice.</summary>
+        internal void NewRun(string map = "ForestMap")
+        {
+            Start();
+            A.LoadMap.NewGameScene = map;
+            Session.Wait(0.5f);
+            Session.Click("PlayButton");
+            Session.Wait(3f);
+            Session.Click("StartRunButton");
+            Session.Wait(2.5f);
+        }
+
         public void Dispose()
         {
             Runtime.Reset();

@@ -18,12 +18,7 @@ namespace Tests
         /// <summary>A new run from the menu with the first relic, waited on until the map has walked into the first battle.</summary>
         private void NewRunToBattle()
         {
-            Start();
-            Session.Wait(0.5f);
-            Session.Click("PlayButton");
-            Session.Wait(3f);
-            Session.Click("StartRunButton");
-            Session.Wait(2.5f);
+            NewRun();
             Session.Click("Relic0");
             for (int i = 0; i < 40 && Scene != "Battle"; i++) Session.Wait(0.5f);
             Session.Wait(3f);

@@ -19,12 +19,7 @@ namespace Tests
         /// <summary>A new run from the menu (the minigame is the orb board), its first battle won, then the map walks to the root's child at index (1 scenario, 2 treasure).</summary>
         private string EnterRoom(int child, string scenario = null)
         {
-            Start();
-            Session.Wait(0.5f);
-            Session.Click("PlayButton");
-            Session.Wait(3f);
-            Session.Click("StartRunButton");
-            Session.Wait(2.5f);
+            NewRun();
             if (scenario != null) A.Scenarios.RemoveAll(s => s.name != scenario);
             A.PegMinigames.RemoveAll(m => m is MapDataPegMinigameRelics);
             Session.Click("Relic0");

@@ -14,18 +14,6 @@ namespace Tests
     /// <summary>The run: new run, world map, save and continue, end screens.</summary>
     public class RunTests : GameTest
     {
-        /// <summary>A new run from the main menu, at the relic choice.</summary>
-        private void NewRun(string map = "ForestMap")
-        {
-            Start();
-            A.LoadMap.NewGameScene = map;
-            Session.Wait(0.5f);
-            Session.Click("PlayButton");
-            Session.Wait(3f);
-            Session.Click("StartRunButton");
-            Session.Wait(2.5f);
-        }
-
         /// <summary>Waits while the map walks the player on, until the next node's room has loaded.</summary>
         private string NextRoom()
         {
