@@ -34,7 +34,6 @@ namespace Host
             GameAssets.Create();
             Scenes.Register();
             ReInput.players.GetPlayer(0).SetLastActiveController(ControllerType.Mouse);
-            AudioSource.Requested.Clear();
             SceneManager.LoadNow(SceneManager.BuildSceneNames[0]);
             return new Session();
         }

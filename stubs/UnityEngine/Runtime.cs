@@ -434,6 +434,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Application.isFocused = true;
+            AudioSource.Requested.Clear();
         }
 
         private sealed class Scope : IDisposable
