@@ -96,11 +96,10 @@ namespace Tests
             Session.Wait(0.5f);
             Assert.Contains(I2.Loc.LocalizationManager.GetTranslation(relic.nameKey), Session.Show());
 
-            new GameObject().AddComponent<LoadEndScenes>().LoadWinScene();
-            Session.Wait(0.5f);
             Assert.True(Session.Click("DeckButton"));
             Assert.Equal(4, Object.FindObjectsOfType<UpgradeOption>().Count(o => o.name == "OrbOption(Clone)"));
             Assert.True(GameObject.Find("DeckButtonIcon").GetComponent<Animator>().GetBool("InventoryOpen"));
+            Assert.False(Session.Click("Playfield"));
             PointerInput.Hover(Session.Find("OrbOption(Clone)"));
             Session.Wait(0.5f);
             Assert.Equal("Stone", Object.FindObjectOfType<OrbInfoWidget>().GetComponentInChildren<TMPro.TMP_Text>().text);
@@ -110,6 +109,12 @@ namespace Tests
             Assert.Null(Session.Find("ConfirmButton"));
             Session.Click("InventoryBack");
             Assert.Null(Session.Find("OrbOption(Clone)"));
+            Assert.True(Session.Click("Playfield"));
+
+            new GameObject().AddComponent<LoadEndScenes>().LoadWinScene();
+            Session.Wait(0.5f);
+            Assert.True(Session.Click("DeckButton"));
+            Assert.Equal(4, Object.FindObjectsOfType<UpgradeOption>().Count(o => o.name == "OrbOption(Clone)"));
 
             SceneManager.LoadScene("LoseScene");
             Session.Wait(0.1f);

@@ -3,6 +3,7 @@ using System.Linq;
 using Host;
 using LORVENEX.Scenarios;
 using Peglin.PegMinigame;
+using PeglinUI.OrbDisplay;
 using Relics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -68,6 +69,8 @@ namespace Tests
             Assert.Equal("TextScenario", EnterRoom(1, "StoneCircle"));
             Session.Click("Response0");
             Session.Click("OrbOption(Clone)");
+            Session.Wait(0.5f);
+            Assert.Equal("Stone", Object.FindObjectOfType<OrbInfoWidget>().GetComponentInChildren<TMPro.TMP_Text>().text);
             Assert.Contains("Upgrade", Session.Show());
             Session.Click("ConfirmButton");
             Assert.Equal(new[] { "SpellOrb", "StoneOrb", "StoneOrb", "StoneOrb-Lvl2" }, DeckManager.completeDeck.Select(o => o.name.Replace("(Clone)", "")).OrderBy(n => n));

@@ -70,6 +70,7 @@ namespace Host
             GameObject playfield = Make.Go("Playfield", null, new Vector3(0f, -1f, 0f));
             Make.Add<BoxCollider2D>(playfield, "size", new Vector2(15f, 11f));
             playfield.AddComponent<PlayfieldMouseDetector>();
+            DeckButton(hud.transform, playfield);
 
             GameObject prediction = Make.Go("Prediction");
             Make.Add<LineRenderer>(prediction, "sharedMaterial", new Material((Shader)null) { name = "aim_line", mainTexture = new Texture2D(8, 8) });
@@ -78,6 +79,8 @@ namespace Host
             EnemyInfoManager enemyInfo = Make.Go("EnemyInfo").AddComponent<EnemyInfoManager>();
             Deck(a);
 
+            // Orb info widgets, for the deck view in battle and the reward window after it.
+            Ui.Canvas("TooltipCanvas", null, "TooltipCanvas");
             GameObject winTimeline = EndSequence("WinTimeline", "Victory!", "LoadWinScene");
             PostBattleController postBattle = PostBattle(a, winTimeline, player);
             GameObject lastSlot = Make.Go("LastSlotSpawnLocation", null, new Vector3(GameAssets.SpawnX, GameAssets.GroundY, 0f));
@@ -154,7 +157,6 @@ namespace Host
         private static PostBattleController PostBattle(GameAssets a, GameObject winTimeline, Transform player)
         {
             GameObject post = Make.Go("PostBattle", null, active: false);
-            Ui.Canvas("TooltipCanvas", post.transform, "TooltipCanvas");
             GameObject window = Ui.Canvas("UpgradeWindow", post.transform);
             window.AddComponent<CanvasGroup>();
             GameObject options = Ui.Panel("UpgradeOptions", window.transform);

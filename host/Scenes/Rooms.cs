@@ -34,6 +34,7 @@ namespace Host
             GameObject end = Ui.Button("Continue", canvas.transform, "Continue", scenario, "EndScenario").gameObject;
             TextScenarioInteractions offer = RelicOffer(canvas.transform, mainText.gameObject);
             InventoryViewController inventory = Inventory(canvas.transform);
+            Ui.Canvas("TooltipCanvas", null, "TooltipCanvas");
             Relic spyglass = a.RelicsByEffect[RelicEffect.LONGER_AIMER];
 
             DialogueSystemScenario.ScenarioEntry[] entries =
@@ -134,10 +135,17 @@ namespace Host
             return Make.Add<TextScenarioInteractions>(go, "relicManager", GameAssets.Current.Relics, "mainText", mainText, "relicPanel", choices, "skipRelicButton", skip);
         }
 
+        /// <summary>A HUD's deck button, which opens and closes its deck view; the view switches the playfield off while open.</summary>
+        private static void DeckButton(Transform hud, GameObject playfield = null)
+        {
+            Button deckButton = Ui.Button("DeckButton", hud, "Deck", Inventory(hud, playfield), "DeckButtonPressed");
+            Make.Go("DeckButtonIcon", deckButton.transform).AddComponent<Animator>().runtimeAnimatorController = Art.Controller("DeckButton").BoolState("InventoryOpen");
+            Make.Add<UI.DeckButton>(deckButton.gameObject);
+        }
+
         /// <summary>
         /// The deck view: the grid of the deck's orbs (OrbOption buttons) with its back button, and the details panel of the
-        /// clicked orb, whose confirm button removes, upgrades or duplicates it in an event's orb pick. The caller wires its
-        /// deck button to DeckButtonPressed.
+        /// clicked orb, whose confirm button removes, upgrades or duplicates it in an event's orb pick.
         /// </summary>
         private static InventoryViewController Inventory(Transform parent, GameObject playfield = null)
         {

@@ -140,9 +140,7 @@ namespace Host
             Make.Add<UI.MapButton>(mapButton.gameObject);
             Ui.OnClick(mapButton, Make.Add<UI.MapButtonCloseAction>(mapButton.gameObject), "MapButtonPressed");
             Make.Add<MapPreviewCameraMovement>(cam, "mapButton", mapButton);
-            Button deckButton = Ui.Button("DeckButton", hud.transform, "Deck", Inventory(hud.transform), "DeckButtonPressed");
-            Make.Go("DeckButtonIcon", deckButton.transform).AddComponent<Animator>().runtimeAnimatorController = Art.Controller("DeckButton").BoolState("InventoryOpen");
-            Make.Add<UI.DeckButton>(deckButton.gameObject);
+            DeckButton(hud.transform);
             Ui.Canvas("TooltipCanvas", null, "TooltipCanvas");
 
             Image curtain = Ui.Image("Curtain", Ui.Canvas("CurtainCanvas").transform);
