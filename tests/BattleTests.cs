@@ -275,10 +275,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AReflectingEnemyReturnsItsShareOfTheShot()
+        {
+            Start();
+            Battle(A.RandomBattles[1], "StoneOrb");
+            // A tenth of a shot of 4 floors to nothing: the archer returns no damage.
+            Enemies().First(e => !e.IsFlying).ApplyStatusEffect(new StatusEffect(StatusEffectType.Reflect, 10));
+            Session.Click("ArcherTarget");
+            Turn(Pegs(Peg.PegType.REGULAR, 2));
+            Assert.Equal(21f, Enemies().First(e => !e.IsFlying).CurrentHealth);
+            Assert.Equal(100f, A.PlayerHealth.Value);
+            Assert.Empty(Debug.Errors);
+        }
+
+        [Fact]
         public void TheLastWaveBeatenWinsTheBattle()
         {
             Start();
             Battle(A.EasyBattles[0], "SpellOrb");
+            Make.Set(Enemies()[0], "_enemySfx", null);
             Turn(Pegs(Peg.PegType.REGULAR, 10));
             Assert.Single(Enemies());
             Assert.Null(GameObject.Find("PostBattle"));

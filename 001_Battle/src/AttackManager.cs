@@ -147,9 +147,10 @@ public class AttackManager : MonoBehaviour
             if (_elapsedTime > PANIC_KILL_SWITCH)
             {
                 Debug.LogWarning($"KILLING STUCK ATTACK. Stuck for {_elapsedTime} seconds!");
-                // Only the flag is reset. The enemy wait list and the animation state are left as
-                // they are.
+                // Only the flag and the fire point subscription are reset. The enemy wait list and
+                // the animation state are left as they are.
                 _isAttacking = false;
+                PeglinBattleAnimationController.OnFirePoint -= Fire;
             }
         }
     }

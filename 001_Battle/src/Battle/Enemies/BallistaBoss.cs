@@ -64,7 +64,7 @@ namespace Battle.Enemies
 	        FloorKnight.GetComponent<Emoter>().ShowEmote(Emoter.Emote.EXCLAMATION, _minionKnightEmoteTime);
 	        
 	        ArcherKnight.SetTrigger(AttackParam);
-	        FloorKnight.GetComponent<Emoter>().ShowEmote(Emoter.Emote.EXCLAMATION, _minionKnightEmoteTime);
+	        ArcherKnight.GetComponent<Emoter>().ShowEmote(Emoter.Emote.EXCLAMATION, _minionKnightEmoteTime);
 	        
 	        yield return new WaitForSeconds(_delayBetweenShoutAndFire);
 

@@ -149,7 +149,7 @@ namespace Battle.Enemies
       while (!_animationHasFinished)
         yield return null;
 
-      _animationHasFinished = true;
+      _animationHasFinished = false;
     }
 
     private IEnumerator EatFodderEnemy(FodderEnemy enemy)

@@ -523,7 +523,7 @@ _renderer = GetComponent<SpriteRenderer>();
 
         public bool WouldDamageKillEnemy(float damage = 0, float damageMod = 1f)
         {
-            return (damage * damageMod > CurrentHealth);
+            return (Mathf.Floor(damage * damageMod) >= CurrentHealth);
         }
 
         private void AddDamageBuff(int buffAmount)
@@ -761,7 +761,10 @@ _renderer = GetComponent<SpriteRenderer>();
                     yield return new WaitForEndOfFrame();
                 }
             }
-            _audioSource?.PlayOneShot(_enemySfx.MeleeAttackClip);
+            if (_enemySfx != null)
+            {
+                _audioSource?.PlayOneShot(_enemySfx.MeleeAttackClip);
+            }
 
             if (MissFromBlind())
             {
@@ -841,7 +844,10 @@ _renderer = GetComponent<SpriteRenderer>();
             }
             else
             {
-                _audioSource?.PlayOneShot(_enemySfx.RangedAttackClip);
+                if (_enemySfx != null)
+                {
+                    _audioSource?.PlayOneShot(_enemySfx.RangedAttackClip);
+                }
                 yield return SimpleProjectileAttack(targetPos);
             }
 
@@ -852,7 +858,7 @@ _renderer = GetComponent<SpriteRenderer>();
         {
             Projectile proj = Instantiate(Projectile, transform.position + ProjectileStartOffset, Quaternion.identity).GetComponent<Projectile>();
             
-            if (damage > 0f)
+            if (damage >= 0f)
             {
                 proj.damage = damage;
             }
@@ -931,7 +937,7 @@ _renderer = GetComponent<SpriteRenderer>();
             {
                 EffectsOnDeath();
                 PlayAnimation(DEATH_ANIMATION_STATE);
-                if (_audioSource != null)
+                if (_audioSource != null && _enemySfx != null)
                 {
                     _audioSource.PlayOneShot(_enemySfx.GetRandomEnemyDeadClip(), audioScale);
                 }

@@ -105,7 +105,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
             return;
         }
         isMoving = true;
-        Vector2 vector = Vector2.zero;
+        Vector3 vector = Vector3.zero;
         switch (_currentRotation)
         {
             case 0:

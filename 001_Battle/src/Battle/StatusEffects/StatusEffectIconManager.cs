@@ -60,10 +60,10 @@ namespace Battle.StatusEffects
                         icon.SetData(effect.Intensity);
                     }
                 }
-                else
+                else if (effect.Intensity > 0)
                 {
-                    // A type seen for the first time gets a new icon even if its intensity is
-                    // already zero or below.
+                    // A type seen for the first time gets a new icon only while its intensity is
+                    // above zero.
                     StatusEffectIcon statusEffectIcon = Instantiate(_statusEffectIconPrefab, transform)
                         .GetComponent<StatusEffectIcon>();
                     
