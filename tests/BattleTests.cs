@@ -275,6 +275,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AFreeMovingEnemyTakesTheNearestEmptySlotInItsReach()
+        {
+            Start();
+            Battle(A.EasyBattles[0], "SpellOrb");
+            Enemy slime = Enemies()[0];
+            slime.FreeMovement = true;
+            Turn();
+            Assert.Equal(-3f, slime.transform.position.x);
+        }
+
+        [Fact]
         public void TheLastWaveBeatenWinsTheBattle()
         {
             Start();

@@ -440,6 +440,11 @@ public class BattleController : MonoBehaviour
         _deckManager.battleDeck.Clear();
     }
 
+    private void OnDestroy()
+    {
+        _pegManager?.Unsubscribe();
+    }
+
     // Update is called once per frame
     void Update()
     {
@@ -640,12 +645,11 @@ public class BattleController : MonoBehaviour
 
                 if (enemiesHaveCompletedCleanup)
                 {
-                    // Victory is checked, but the state still falls through to SHOULD_SPAWN.
-                    // TriggerVictory's state change is then overwritten unless EndBattle runs in
-                    // between.
+                    // Victory ends the turn here, so its state is not overwritten by SHOULD_SPAWN.
                     if (_victoryTriggeringEnemyKilled || CheckIfAllEnemiesAreDead())
                     {
                         TriggerVictory();
+                        break;
                     }
 
                     DoEndOfTurnBattleCleanup();

@@ -111,22 +111,22 @@ public class EnemyManager : MonoBehaviour
                     break;
             }
 
-            // This only logs. The Instantiate below still dereferences spawnData, so a null entry
-            // throws right after the message.
+            // An entry without spawn data or prefab is logged and skipped.
             if (starterSpawn?.spawnData?.enemyPrefab == null)
             {
                 Debug.LogError("Incorrectly formatted starter spawns causing issues. Verify this battle's spawn config. Spawn data: " + starterSpawn);
+                continue;
             }
             
-            Enemy newEnemy = Instantiate(starterSpawn.spawnData.enemyPrefab, spawnPos, Quaternion.identity, transform)
-                ?.GetComponentInChildren<Enemy>();
+            GameObject spawned = Instantiate(starterSpawn.spawnData.enemyPrefab, spawnPos, Quaternion.identity, transform);
+            Enemy newEnemy = spawned?.GetComponentInChildren<Enemy>();
 
             if (newEnemy == null)
             {
                 Debug.LogError("Incorrectly formatted starter spawns causing issues. Verify this battle's spawn config." + starterSpawn);
-                // Returns rather than continues, so every starter spawn after a bad prefab is
-                // dropped as well.
-                return;
+                // Only this spawn is dropped; the starter spawns after it still come.
+                Destroy(spawned);
+                continue;
             }
 
             if (newEnemy.HealthBarObj == null)
@@ -188,16 +188,10 @@ public class EnemyManager : MonoBehaviour
 
     /// <summary>
     /// A negative atSlot places the enemy at the spawn point, which is the lane's last slot. An
-    /// occupied target slot logs and leaves the enemy untracked, although it was already added to
-    /// the special-movement list.
+    /// occupied target slot logs and leaves the enemy untracked, in no list.
     /// </summary>
     public void AddEnemy(Enemy enemy, int atSlot = -1, bool isFlyingOverride = false)
     {
-        if (enemy is SpecialMovementEnemy special)
-        {
-            _specialMovementEnemies.Add(special);
-        }
-        
         EnemySlot slot;
         if (enemy.IsFlying || isFlyingOverride)
         {
@@ -216,6 +210,11 @@ public class EnemyManager : MonoBehaviour
         {
             Debug.LogError("EnemyManager::AddEnemy(): Attempted to overwrite existing enemy! " + slot.Enemy.name);
             return;
+        }
+
+        if (enemy is SpecialMovementEnemy special)
+        {
+            _specialMovementEnemies.Add(special);
         }
         
         slot.Enemy = enemy;
@@ -271,16 +270,17 @@ public class EnemyManager : MonoBehaviour
 
     public void AddStationaryEnemy(Enemy enemy, int slot)
     {
-        if (enemy is SpecialMovementEnemy special)
-        {
-            _specialMovementEnemies.Add(special);
-        }
-
         if (_stationarySlots[slot].Enemy != null)
         {
             Debug.LogError("EnemyManager::AddEnemy(): Attempted to overwrite enemy in stationary slot " + slot);
             return;
         }
+
+        if (enemy is SpecialMovementEnemy special)
+        {
+            _specialMovementEnemies.Add(special);
+        }
+
         _stationarySlots[slot].Enemy = enemy;
         Enemies.Add(enemy);
         // Stationary enemies count toward GroundEnemyCount.
@@ -302,9 +302,8 @@ public class EnemyManager : MonoBehaviour
 
     private bool RemoveEnemyFromSlots(Enemy enemy, EnemySlot[] slots)
     {
-        // An enemy with a death spawner has its slot refilled by a stationary enemy, and the
-        // ground or flying count is not decremented. If the stationary slot at that index is
-        // already taken, nothing spawns and the count is still left unchanged.
+        // An enemy with a death spawner has its slot refilled by a stationary enemy, unless the
+        // stationary slot at that index is already taken. Either way its own count drops.
         SpawnEnemyOnDeath spawner = enemy.GetComponent<SpawnEnemyOnDeath>();
         foreach (EnemySlot slot in slots)
         {
@@ -325,7 +324,8 @@ public class EnemyManager : MonoBehaviour
                         // offset.
                         AddStationaryEnemy(newEnemy, slot.Index);
                     }
-                } else if (enemy.IsFlying)
+                }
+                if (enemy.IsFlying)
                 {
                     FlyingEnemyCount--;
                 }
@@ -657,8 +657,8 @@ public class EnemyManager : MonoBehaviour
         }
 
         // Takes the empty slot closest to the player within range. With currentSlot 5 and a speed
-        // of 2, it looks at slot 0 up to slot 5, but only returns a slot at index 3 or higher.
-        for (int i = 0; i <= currentSlot && currentSlot - i <= enemyMovementSpeed; i++)
+        // of 2, it looks at slot 3 up to slot 5.
+        for (int i = Math.Max(0, currentSlot - enemyMovementSpeed); i <= currentSlot; i++)
         {
             if (slots[i].Enemy == null)
             {

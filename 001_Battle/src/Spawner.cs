@@ -156,6 +156,7 @@ public class Spawner : MonoBehaviour
                     if (_currentEnemy == null)
                     {
                         Debug.LogError("Spawner::HandleSpawnState(): Spawned enemy prefab without Enemy script attached");
+                        _spawnerState = SpawnerState.IDLE;
                         break;
                     }
                     _enemies.Add(_currentEnemy);
@@ -196,6 +197,10 @@ public class Spawner : MonoBehaviour
     protected virtual void SpawnEnemyObject()
     {
         _currentEnemy = Instantiate(_currentSpawnData.enemyPrefab, _enemyManager.GetGroundSpawnPoint(), Quaternion.identity, transform).GetComponent<Enemy>();
+        if (_currentEnemy == null)
+        {
+            return;
+        }
         _currentEnemy.Initialize(_statusEffectData, _enemyManager, _relicManager);
         if (_currentEnemy.IsFlying == true)
         {

@@ -51,8 +51,13 @@ namespace Battle
             _nonSpecialPegs.AddRange(allPegs);
 
              // Subscribes to a static event, so this instance is kept alive for as long as it
-             // stays subscribed.
+             // stays subscribed; Unsubscribe ends that when the battle is destroyed.
              Peg.OnPegDestroyed += HandlePegDestruction;
+        }
+
+        public void Unsubscribe()
+        {
+            Peg.OnPegDestroyed -= HandlePegDestruction;
         }
 
         /// <summary>
@@ -401,8 +406,9 @@ namespace Battle
         // Converts random non special pegs into bombs, optionally rigged.
         public void ConvertPegsToBombs(int numToConvert, bool rigged = false)
         {
-            // Capped at the pool size, e.g. asking for 5 with 3 non-special pegs converts 3.
-            int numBombsConverted = Mathf.Min(numToConvert, _nonSpecialPegs.Count);
+            // Capped at the pool pegs that can become a bomb, e.g. asking for 5 with 3 such pegs
+            // converts 3.
+            int numBombsConverted = Mathf.Min(numToConvert, _nonSpecialPegs.FindAll(peg => peg.SupportsPegType(Peg.PegType.BOMB, Peg.SlimeType.None)).Count);
             while (numBombsConverted > 0)
             {
                 // Get random non special peg.
