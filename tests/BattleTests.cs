@@ -53,6 +53,8 @@ namespace Tests
 
         private static bool Up(string peg) => Object.FindObjectsOfType<Peg>().Any(p => p.name == peg && p.gameObject.scene.name == "Battle" && !p.IsDisabled());
 
+        private static T OnBoard<T>(string name) where T : Peg => Object.FindObjectsOfType<T>().First(p => p.name == name && p.gameObject.scene.name == "Battle");
+
         private static Enemy[] Enemies() => Object.FindObjectsOfType<Enemy>().OrderBy(e => e.transform.position.x).ToArray();
 
         [Fact]
@@ -152,6 +154,18 @@ namespace Tests
             Session.Click("DiscardButton");
             Session.Wait(1f);
             Assert.Equal(2, battle.NumShotsDiscarded);
+            // The magnet pulls only toward the pegs within its reach at each step.
+            A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.PEG_MAGNET]);
+            Session.Aim(0f, 0f);
+            Session.Click("Playfield");
+            Session.Wait(0.1f);
+            Rigidbody2D orb = battle.pachinkoBall.GetComponent<Rigidbody2D>();
+            orb.transform.position = new Vector3(7f, 4f, 0f);
+            orb.velocity = Vector2.zero;
+            Session.Wait(0.02f);
+            float vx = orb.velocity.x;
+            Session.Wait(0.1f);
+            Assert.Equal(vx, orb.velocity.x);
             Assert.Empty(Debug.Errors);
         }
 
@@ -194,6 +208,11 @@ namespace Tests
             A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.CRITS_STACK]);
             Turn(Pegs(Peg.PegType.REGULAR, 2).Concat(Pegs(Peg.PegType.CRIT, 2)).ToArray());
             Assert.Equal(22f - Mathf.Floor(2 * 4f * RelicManager.CRIT_STACK_DAMAGE_MOD), slime.CurrentHealth);
+            // Under bouncy slime a peg pops only when its bounces reach BouncesToPop (3).
+            string slimed = Pegs(Peg.PegType.REGULAR, 1)[0];
+            OnBoard<RegularPeg>(slimed).ApplySlimeToPeg(Peg.SlimeType.BouncySlime);
+            Turn(slimed, slimed);
+            Assert.True(Up(slimed));
         }
 
         [Fact]
@@ -217,10 +236,20 @@ namespace Tests
             Start();
             A.Relics.AddRelic(A.RelicsByEffect[RelicEffect.ADDITIONAL_BOMB_DAMAGE]);
             Battle(A.BossBattles[0], "StoneOrb");
-            Turn("Bomb1", "Bomb1");
+            // A slime peg turned into a bomb is gone: the ball meets the bomb there, not the hidden peg.
+            OnBoard<SlimeOnlyPeg>("SlimePeg1").ConvertPegToType(Peg.PegType.BOMB);
+            Turn("Bomb1", "Bomb1", "SlimePeg1");
             Assert.Equal(120f - 60f, Enemies()[0].CurrentHealth);
             Assert.Contains("\"60/120\"", Session.Show());
             Assert.Null(Session.Find("Bomb1"));
+            // With the splash relic the armed bomb sets off a neighbour's new bomb, whose splash leaves the first alone.
+            A.Relics.AddRelic(Make.Asset<Relic>("Splash", "effect", RelicEffect.BOMB_SPLASH));
+            OnBoard<RegularPeg>("Peg22").ConvertPegToType(Peg.PegType.BOMB);
+            Session.Click("Playfield");
+            Session.Wait(0.1f);
+            Session.Hit("Peg22");
+            Session.Hit("SlimePeg1");
+            Assert.Equal(new[] { 2, 2 }, Object.FindObjectsOfType<Bomb>().Where(b => b.detonated).Select(b => b.HitCount));
             Assert.Empty(Debug.Errors);
         }
 

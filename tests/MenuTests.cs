@@ -183,6 +183,9 @@ namespace Tests
             Assert.Contains(GameAssets.Current.Orbs, o => orb.name == o.name + "(Clone)");
             Assert.True(orb.GetComponent<Rigidbody2D>().velocity.y < 0f);
             Assert.Equal(2, Object.FindObjectsOfType<Peg>().Count(p => p.pegType == Peg.PegType.RESET));
+            // The field spaces its pegs at least its spawn radius (1) apart.
+            Vector2[] pegs = Object.FindObjectsOfType<Peg>().Select(p => (Vector2)p.transform.position).ToArray();
+            Assert.DoesNotContain(pegs, p => pegs.Any(q => q != p && Vector2.Distance(p, q) < 1f));
 
             Session.Run("hit KillZone");
             Session.Wait(1.5f);

@@ -139,6 +139,9 @@ public class Bomb : Peg
             relicManager.AttemptUseRelic(RelicEffect.BOMBS_ONE_HIT);
             _detonated = true;
             _detonatedThisTurn = true;
+            // The collider goes off straight away, so the ball passes through while the explosion
+            // animates, and a neighbouring bomb's splash does not find this one again.
+            _collider.enabled = false;
             if (relicManager.AttemptUseRelic(RelicEffect.BOMB_SPLASH))
             {
                 _audioSource.PlayOneShot(_bombDetonationSfx);
@@ -164,11 +167,6 @@ public class Bomb : Peg
             {
                 _audioSource.PlayOneShot(_pegSfx.BombExplosionSfx);
             }
-
-            // The collider goes off straight away, so the ball passes through while the explosion
-            // animates.
-            _collider.enabled = false;
-
 
             OnPegDestroyed.Invoke(PegType.BOMB, this);
         }

@@ -211,7 +211,7 @@ public class LongPeg : Peg
             }
             else
             {
-                slimeType = SlimeType.None;
+                ResetSlimeType();
             }
             
             SetActiveMaterial();
@@ -539,6 +539,11 @@ public class LongPeg : Peg
         }
         
         Destroy(_collider);
+
+        if (_trigger != null)
+        {
+            _trigger.enabled = false;
+        }
         
         if (_renderer != null)
         {
@@ -824,7 +829,7 @@ public class LongPeg : Peg
                 
                 if (relicManager.AttemptUseRelic(Relics.RelicEffect.LEGACY_METEORITE))
                 {
-                    Vector2 direction = (Vector2)pachinko.transform.position - (Vector2)transform.position;
+                    Vector2 direction = (Vector2)(pachinko.transform.position - GetCenterOfPeg());
                     pachinko.gameObject.GetComponent<Rigidbody2D>().AddForce(direction.normalized * _bombRelicFlingForce);
                 }
                 else if (pachinko.meteoriteEnabled && relicManager.AttemptUseRelic(Relics.RelicEffect.BOMB_FORCE_ALWAYS))

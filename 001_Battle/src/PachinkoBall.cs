@@ -416,13 +416,15 @@ public class PachinkoBall : MonoBehaviour, IUpdateableBySimulation
                     // STUCK_KILL_TIME (2.5) is reused here as the search radius and, below, as the
                     // distance divisor. Changing the stuck timeout also changes the magnet's reach
                     // and falloff.
-                    physicsScene.OverlapCircle((Vector2) transform.position, STUCK_KILL_TIME, _nearbyPegs,
+                    int numNearbyPegs = physicsScene.OverlapCircle((Vector2) transform.position, STUCK_KILL_TIME, _nearbyPegs,
                         (int) _circleCastLayerMask);
                     // The non-alloc overlap leaves unused slots untouched, so entries from earlier
-                    // frames can remain in the 30-slot buffer. Each entry is checked for null and
-                    // for its hit/disabled/detonated state before force is applied.
-                    foreach (var col in _nearbyPegs)
+                    // frames can remain in the 30-slot buffer; only the first numNearbyPegs are
+                    // this step's. Each is checked for its hit/disabled/detonated state before
+                    // force is applied.
+                    for (int i = 0; i < numNearbyPegs; i++)
                     {
+                        Collider2D col = _nearbyPegs[i];
                         if (col != null)
                         {
                             LongPeg longPeg = col.GetComponent<LongPeg>();

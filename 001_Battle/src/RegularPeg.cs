@@ -242,7 +242,7 @@ public class RegularPeg : Peg
         }
 
         // Fragile slimed pegs pop on the next hit
-        bool slimedPegPopCheck = FragileFromSlime() || _numBounces >= BouncesToPop - 1;
+        bool slimedPegPopCheck = FragileFromSlime() || _numBounces >= BouncesToPop;
         if(slimedPegPopCheck)
         {
             return true;
@@ -314,6 +314,7 @@ public class RegularPeg : Peg
 
         // Disable popped colliders
         _poppedPegCollider.enabled = false;
+        _poppedPegTrigger.enabled = false;
         _specialPegCollider.enabled = false;
         _numBounces = 0;
 
@@ -523,6 +524,7 @@ public class RegularPeg : Peg
             _slimeBehaviour.StartSlimeDestruction();
         }
         _collider.enabled = false;
+        _trigger.enabled = false;
         if(_renderer != null)
         {
             _renderer.enabled = false;

@@ -233,7 +233,7 @@ public class ShotBehavior : MonoBehaviour
     private void Update()
     {
         //once to far destroy this projectile
-        if (this.transform.position.x > _initialPos.x + X_DISTANCE_AUTO_DESTROY)
+        if (_collider.enabled && this.transform.position.x > _initialPos.x + X_DISTANCE_AUTO_DESTROY)
         {
             Debug.LogWarning("Shot being destroyed after missing a shot and flying forever.");
             _rigid.gravityScale = 0f;

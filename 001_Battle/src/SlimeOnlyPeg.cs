@@ -128,6 +128,7 @@ public class SlimeOnlyPeg : RegularPeg
     private void HidePeg()
     {
         _collider.enabled = false;
+        _trigger.enabled = false;
 
         if (_slimeRenderer != null)
         {

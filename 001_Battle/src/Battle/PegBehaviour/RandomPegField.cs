@@ -278,11 +278,11 @@ namespace Battle.PegBehaviour
                 //of + 1 of our bounds length
                 //That's our invalid region.
                 int minX = Mathf.Max(0, cellX - 2);
-                // Checks the 2 cells on each side of the candidate, so cellX-2 through cellX+1
+                // Checks the 2 cells on each side of the candidate, so cellX-2 through cellX+2
                 // with an exclusive max; clamping keeps indices inside the grid.
-                int maxX = Mathf.Min(cellX + 2, grid.GetLength(0));
+                int maxX = Mathf.Min(cellX + 3, grid.GetLength(0));
                 int minY = Mathf.Max(0, cellY - 2);
-                int maxY = Mathf.Min(cellY + 2, grid.GetLength(1));
+                int maxY = Mathf.Min(cellY + 3, grid.GetLength(1));
 
                 //We haven't checked this point yet, so our current point index is -1
                 //Notice the one a bit above indicated us storing i+1.
