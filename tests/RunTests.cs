@@ -107,7 +107,8 @@ namespace Tests
             Session.Click("Relic2");
             Assert.Equal("Battle", NextRoom());
             A.Deck.AddOrbToDeck(A.Orbs.Last());
-            string[] deck = DeckManager.completeDeck.Select(o => o.name).ToArray();
+            DeckManager.completeDeck[0].name = "RetiredOrb"; // saved under a name no prefab has any more: left out on load
+            string[] deck = DeckManager.completeDeck.Skip(1).Select(o => o.name).ToArray();
             RelicEffect relic = Owned.Single();
             A.PlayerMaxHealth.Set(125f);
             A.PlayerHealth.Set(120f);
@@ -127,7 +128,7 @@ namespace Tests
             Assert.Equal(RoomState.PREVIOUS, State(Node("ForestMap", 0)));
             Assert.Equal(RoomState.NEXT, State(Node("ForestMap", 2)));
             Assert.Equal("TextScenario", NextRoom());
-            NoErrors();
+            Assert.Equal(new[] { "[Error] Prefab/Orbs/RetiredOrb.prefab not found when loading deck!" }, Debug.Errors);
         }
 
         [Fact]

@@ -91,7 +91,7 @@ public class BattleUpgradeCanvas : MonoBehaviour
                 _upgradeOptionsPanel.SetActive(false);
                 _relicPanel.SetActive(true);
             
-                var relicIcons = _relicPanel.GetComponentsInChildren<RelicIcon>();
+                var relicIcons = _relicPanel.GetComponentsInChildren<RelicIcon>(true);
                 
                 // Offer count by rarity: common 1, rare 2, boss 3, plus one if
                 // ADDITIONAL_ORB_RELIC_OPTIONS is used, so a boss reward can show 4.
@@ -113,12 +113,13 @@ public class BattleUpgradeCanvas : MonoBehaviour
                 var relics = _relicManager.GetMultipleRelicsOfRarity(numRelics, raritiesToSearch, true);
 
                 // Icon slots without a relic have their parent hidden, so fewer relics than slots
-                // leaves no empty choices.
+                // leaves no empty choices; slots hidden by an earlier reward are shown again.
                 int i = 0;
                 foreach (var relicIcon in relicIcons)
                 {
                     if (i < relics.Length)
                     {
+                        relicIcon.transform.parent.gameObject.SetActive(true);
                         relicIcon.SetRelic(relics[i]);
                     }
                     else
@@ -181,7 +182,9 @@ public class BattleUpgradeCanvas : MonoBehaviour
             GameObject.FindWithTag("Player").GetComponent<Battle.PlayerHealthController>().HealToFull();
         }
 
+        _state = State.MAIN;
         _upgradeOptionsPanel.SetActive(true);
+        _relicPanel.SetActive(false);
         // Visibility is reset each time because earlier runs may have hidden these.
         _skipButton.gameObject.SetActive(true);
         
@@ -190,6 +193,8 @@ public class BattleUpgradeCanvas : MonoBehaviour
         // rounded and the flat amount.
         if (_playerHealthController.CurrentHealth < _playerHealthController.MaxHealth)
         {
+            _upgradeHealthButton.gameObject.SetActive(true);
+            _healOrText.gameObject.SetActive(true);
             var locParams = _upgradeHealthButton.GetComponentInChildren<I2.Loc.LocalizationParamsManager>();
             locParams.SetParameterValue("POST_BATTLE_HEAL_PERCENT",
                 (Mathf.RoundToInt(_playerHealthController.endOfBattleHealPercent * 100f)).ToString(CultureInfo.InvariantCulture), true);
@@ -197,7 +202,7 @@ public class BattleUpgradeCanvas : MonoBehaviour
         }
         else
         {
-            // The heal button and its "or" label are hidden and are not shown again here.
+            // The heal button and its "or" label are hidden until an opening below max health.
             _upgradeHealthButton.gameObject.SetActive(false);
             _healOrText.gameObject.SetActive(false);
         }

@@ -881,11 +881,11 @@ public class DeckManager : ScriptableObject
         foreach (var prefabName in loadData.PrefabNames)
         {
             var orbPrefab = Resources.Load<GameObject>("Prefabs/Orbs/" + prefabName);
-            // A missing prefab is logged but null is still added, which later fails inside
-            // Instantiate.
+            // A missing prefab is logged and left out, so the rest of the deck still loads.
             if (orbPrefab == null)
             {
                 Debug.LogError("Prefab/Orbs/" + prefabName + ".prefab not found when loading deck!");
+                continue;
             }
 
             orbs.Add(orbPrefab);

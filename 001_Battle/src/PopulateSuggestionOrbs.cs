@@ -131,12 +131,12 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 		{
 			int num2 = Random.Range(0, _orbPool.AvailableOrbs.Length);
 			int num3 = Random.Range(0, _orbPool.AvailableOrbs.Length);
-			// Rerolls until distinct from the first pick; with a single-orb pool the guard stops
-			// the loop and duplicates are allowed.
+			// Rerolls until distinct from the earlier picks; a pool too small for that stops the
+			// loop and duplicates are allowed.
 			for (; _orbPool.AvailableOrbs.Length > 1 && index == num2; num2 = Random.Range(0, _orbPool.AvailableOrbs.Length))
 			{
 			}
-			for (; _orbPool.AvailableOrbs.Length > 1 && (num3 == index || num3 == num2); num3 = Random.Range(0, _orbPool.AvailableOrbs.Length))
+			for (; _orbPool.AvailableOrbs.Length > 2 && (num3 == index || num3 == num2); num3 = Random.Range(0, _orbPool.AvailableOrbs.Length))
 			{
 			}
 			UpgradeOption componentInParent2 = uiObjects[1].GetComponentInParent<UpgradeOption>();
@@ -150,9 +150,8 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 			if (num > 3 && uiObjects.Length > 3)
 			{
 				int num4 = Random.Range(0, _orbPool.AvailableOrbs.Length);
-				// Unlike the loops above, this has no pool-size guard, so it needs at least four
-				// available orbs or it never ends.
-				while (index == num4 || num2 == num4 || num3 == num4)
+				// Guarded like the loops above, so a pool of fewer than four orbs allows duplicates.
+				while (_orbPool.AvailableOrbs.Length > 3 && (index == num4 || num2 == num4 || num3 == num4))
 				{
 					num4 = Random.Range(0, _orbPool.AvailableOrbs.Length);
 				}

@@ -182,11 +182,17 @@ public class RelicIcon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
     private void RestoreColor(bool onDisable = false) {
         // Stops any running fade so it cannot override the restore.
         _image.DOKill();
+        if (_countdownText != null) {
+            _countdownText.DOKill();
+        }
         if (_image.color != origColor) {
             if (onDisable) {
                 // On disable the color is set at once, since a tween on a disabled object may not
                 // finish.
                 _image.color = origColor;
+                if (_countdownText != null) {
+                    _countdownText.color = _textOrigColor;
+                }
             } else {
                 _image.DOColor(origColor, 0.35f);
                 if (_countdownText != null) {

@@ -56,7 +56,7 @@ public class RelicTooltip : MonoBehaviour
 				flag = true;
 				offset.x *= -1f;
 			}
-			if (position.y + rect.height * pivot.y > vector3.y || position.y - rect.height * (1f - pivot.y) < vector4.y)
+			if (position.y + rect.height * (1f - pivot.y) > vector3.y || position.y - rect.height * pivot.y < vector4.y)
 			{
 				flag = true;
 				offset.y *= -1f;

@@ -115,12 +115,13 @@ public class UpgradeDetailsManager : MonoBehaviour
         CreateDescription("", attack.Description);
     }
     
-    /// <summary>
-    /// Relic rows are not cleared here, so the description box is added next to whatever rows the
-    /// panel already holds.
-    /// </summary>
     public void PopulateRelicDetails(Relics.Relic relic)
     {
+        foreach (Transform element in _elementsToClear)
+        {
+            Destroy(element.gameObject);
+        }
+        _elementsToClear.Clear();
         // The deck-size heal parameter must be set before the title lookup so any text using it
         // resolves to the current value.
         UpdateLocManager();

@@ -289,11 +289,10 @@ namespace Relics {
 
                 return list.ToArray();
             } else {
-                // Reached when the pool holds more than asked, or fewer with fallback off.
-                // GetRelicOfRarity can return a relic from another pool, which still counts toward
-                // the total.
-                while (relics.Count < number) {
-                    Relic relic = GetRelicOfRarity(rarity);
+                // Reached when the pool holds more than asked, or fewer with fallback off, which
+                // gives what is left.
+                while (relics.Count < Mathf.Min(number, relicsOfRarity.Count)) {
+                    Relic relic = relicsOfRarity[Random.Range(0, relicsOfRarity.Count)];
                     if (!relics.Contains(relic))
                         relics.Add(relic);
                 }
@@ -467,6 +466,7 @@ namespace Relics {
             if (_ownedRelics.ContainsKey(re)) {
                 Relic r = _ownedRelics[re];
                 _ownedRelics.Remove(re);
+                _orderOfRelicsObtained.Remove(re);
 
                 OnRelicRemoved.Invoke(r);
 

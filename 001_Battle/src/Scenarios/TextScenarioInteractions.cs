@@ -61,7 +61,7 @@ namespace Scenarios
         public void OfferRelic(RelicRarity rarity, int numChoices = 1)
         {
             relicPanel.SetActive(true);
-            RelicIcon[] relicIcons = relicPanel.GetComponentsInChildren<RelicIcon>();
+            RelicIcon[] relicIcons = relicPanel.GetComponentsInChildren<RelicIcon>(true);
 
             Relic[] relics = relicManager.GetMultipleRelicsOfRarity(numChoices, rarity, true);
 
@@ -71,6 +71,7 @@ namespace Scenarios
             {
                 if (i < relics.Length)
                 {
+                    icon.transform.parent.gameObject.SetActive(true);
                     icon.SetRelic(relics[i]);
                 }
                 else

@@ -70,9 +70,11 @@ namespace Peglin.PegMinigame
 
         public override void DrawTooltip(Canvas canvas, Vector3 position)
         {
-            // Each call instantiates a new widget and overwrites the reference; older instances
-            // are not destroyed.
-            _infoWidgetInstance = GameObject.Instantiate(_infoWidgetPrefab, canvas.transform).GetComponent<OrbInfoWidget>();
+            // The widget is made on the first call and shown again on later ones.
+            if (_infoWidgetInstance == null)
+            {
+                _infoWidgetInstance = GameObject.Instantiate(_infoWidgetPrefab, canvas.transform).GetComponent<OrbInfoWidget>();
+            }
             _infoWidgetInstance.gameObject.SetActive(true);
             _infoWidgetInstance.MoveToPosition(position, new Vector3(0f, 1f));
             _infoWidgetInstance.Initialize(_attackInfo);
@@ -80,7 +82,7 @@ namespace Peglin.PegMinigame
 
         public override void DisableTooltip()
         {
-            // Only hides the latest instance; it is never destroyed here.
+            // Only hides the instance; it is kept for the next hover.
             if(_infoWidgetInstance != null && _infoWidgetInstance.gameObject.activeInHierarchy)
             {
                 _infoWidgetInstance.gameObject.SetActive(false);

@@ -136,9 +136,9 @@ namespace UI.PostBattle
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Add");
                 _confirmationButton.GetComponent<UpgradeOption>().upgradeType = UpgradeOption.UpgradeType.ACCEPT_RELIC;
             }
-            // Relics never set the image colour, so a tint left by an earlier orb stays on the
-            // image.
+            // Relics are drawn untinted, so a tint left by an earlier orb is cleared.
             _orbImage.sprite = relic.sprite;
+            _orbImage.color = Color.white;
             // Relics have no level, so the level strip is hidden; the orb flows turn it back on
             // when needed.
             _levelTextHolder.gameObject.SetActive(value: false);
