@@ -168,6 +168,12 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.True(PlayerPrefs.HasKey("tutorial_multiball"));
             Assert.True(battle.pachinkoBall.GetComponent<PachinkoBall>().IsAiming());
+
+            // A one-page tutorial gives the controller its finish button.
+            Tutorial.TutorialElement onePage = Make.Set(battle.pachinkoBall.GetComponent<Tutorial.TutorialElement>(), "prefSaveKey", "one_page", "_tutorialTextLocKey", new[] { "multiball_1" });
+            Assert.True(Object.FindObjectOfType<TutorialManager>().ShouldPopupTutorial(onePage));
+            Session.Action("UISubmit");
+            Assert.False(Tutorial.TutorialWindow.isOpen);
             Assert.Empty(Debug.Errors);
         }
 

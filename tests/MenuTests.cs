@@ -144,8 +144,11 @@ namespace Tests
         [Fact]
         public void CruciballLevelsFollowTheClassesUnlocks()
         {
+            // Written when Peglin was the only class.
             Start();
-            PersistentPlayerData.Instance.CruciballLevels[Class.Peglin] = 2;
+            new PersistentSaveData(new[] { 2 }).Save();
+            DataSerializer.SaveFile();
+            Start();
             try
             {
                 Session.Wait(0.1f);
@@ -188,6 +191,18 @@ namespace Tests
             Session.Wait(1.5f);
 
             Assert.Equal(2, Object.FindObjectsOfType<PachinkoBall>().Length);
+
+            // A walk asked for mid-drop follows the drop once; a later drop does not repeat it.
+            PeglinUI.MainMenu.CharacterSelectPeglin peglin = Object.FindObjectsOfType<PeglinUI.MainMenu.CharacterSelectPeglin>()[0];
+            peglin.PlayDropOrbAnim();
+            peglin.MoveToPoint(new Vector2(-8f, 0f));
+            Session.Wait(4f);
+            peglin.MoveToPoint(new Vector2(8f, 0f));
+            Session.Wait(5f);
+            float x = peglin.transform.position.x;
+            peglin.PlayDropOrbAnim();
+            Session.Wait(1f);
+            Assert.Equal(x, peglin.transform.position.x);
             Assert.Empty(Debug.Errors);
         }
 

@@ -129,6 +129,31 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMinigamesNavigationShotReplacesAMissAndGoesWhereItsSlotShows()
+        {
+            NewRun();
+            A.PegMinigames.RemoveAll(m => m is MapDataPegMinigameRelics);
+            Session.Click("Relic0");
+            Session.Wait(1f);
+            MapNode root = GameObject.Find("ForestMap-Node_0").GetComponent<MapNode>();
+            root.MapData = A.PegMinigames[0];
+            Assert.Equal("PegMinigame", NextRoom());
+            Session.Click("Playfield");
+            Session.Hit("Slot0");
+            Session.Click("ConfirmButton");
+            Session.Wait(1f);
+
+            Session.Click("Playfield");
+            Assert.Equal(1, Session.Hit("Destroyer"));
+            Session.Wait(0.5f);
+            Assert.Same(root.RightChild.activeIcon, GameObject.Find("Slot1").GetComponentInChildren<DynamicSlotTrigger>().GetComponentInChildren<SpriteRenderer>().sprite);
+            Session.Click("Playfield");
+            Session.Hit("Slot1");
+            Assert.Equal("Treasure", NextRoom());
+            NoErrors();
+        }
+
+        [Fact]
         public void EachMinigameSlotShowsAndGrantsItsOwnReward()
         {
             Start();

@@ -225,6 +225,11 @@ namespace Tests
             Assert.Same(scenario, StaticGameData.currentNode);
             LeaveRoom(0);
             Assert.Equal("ForestMap", Scene);
+
+            // A node whose data was lost leads into a random battle.
+            Node("ForestMap", 4).MapData = null;
+            Assert.Equal("Battle", NextRoom());
+            Assert.IsAssignableFrom<MapDataBattle>(StaticGameData.dataToLoad);
             NoErrors();
         }
 

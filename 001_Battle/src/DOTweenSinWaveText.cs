@@ -73,4 +73,13 @@ public class DOTweenSinWaveText : MonoBehaviour
             yield return new WaitForSeconds(charDelay);
         }
     }
+
+    void OnDestroy()
+    {
+        // The loops are infinite, so they end with the text.
+        foreach (var sequence in _sequences)
+        {
+            sequence.Kill(false);
+        }
+    }
 }

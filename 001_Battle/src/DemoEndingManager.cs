@@ -19,8 +19,8 @@ public class DemoEndingManager : MonoBehaviour
     void OnEnable()
     {
         int currentIndex = SceneManager.GetActiveScene().buildIndex;
-        // Compares a build index with the count of loaded scenes.
-        if (currentIndex < SceneManager.sceneCount)
+        // No build scene after this one: the demo ends.
+        if (currentIndex + 1 >= SceneManager.sceneCountInBuildSettings)
         {
             SetUpDemo();
         }

@@ -8,10 +8,9 @@ public class OptionsPanel : MonoBehaviour
     public Button AcceptButton;
 
     /// <summary>
-    /// Listeners are added on every enable and never removed, so reopening the panel stacks extra
-    /// calls.
+    /// Listeners are added once, so reopening the panel does not stack extra calls.
     /// </summary>
-    void OnEnable()
+    void Awake()
     {
         ApplyButton.onClick.AddListener(() =>
         {

@@ -80,7 +80,7 @@ public class SaveManager : MonoBehaviour
 		if (_instance == null)
 			_instance = this;
 		CheckSaveVersion();
-		// The event is static, so OnDisable removes this handler again.
+		// The event is static, so OnDestroy removes this handler again.
 		OnDeleteRequested += DeleteRunData;
 	}
 
@@ -171,7 +171,7 @@ public class SaveManager : MonoBehaviour
 		OnDeleteRequested?.Invoke();
 	}
 
-	public void OnDisable()
+	public void OnDestroy()
 	{
 		OnDeleteRequested -= DeleteRunData;
 	}

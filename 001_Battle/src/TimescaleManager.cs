@@ -50,6 +50,8 @@ public class TimescaleManager : MonoBehaviour
          {
             Time.timeScale = 1;
          }
+         _isSpedUp = false;
+         _isSpedUpManualToggle = false;
 
          return;
       }

@@ -41,7 +41,9 @@ public class UpdateBar : MonoBehaviour
 
     public void UpdateSize(float percent)
     {
-        // percent is a fraction, e.g. 0.5 of an initial 2 targets a scale of 1.
+        // percent is a fraction, e.g. 0.5 of an initial 2 targets a scale of 1. The bar moves
+        // from the width it has now.
+        _currentScale = this.transform.localScale.x;
         _targetScale = _initialScale * percent;
         // Every call starts its own flash, so overlapping calls can restore the colour early.
         StartCoroutine(FlashWhite());

@@ -33,9 +33,10 @@ namespace Saving
 			CruciballLevels.Clear();
 
 			//Ensure we read all values if the classes list has been updated
-			for (int i = 0; i < loadData.CruciballLevels.Length; i++)
+			for (int i = 0; i < System.Enum.GetValues(typeof(Class)).Length; i++)
 			{
-                CruciballLevels.Add((Class)i, loadData.CruciballLevels[i]);
+                // A class added after the save was written starts at -1.
+                CruciballLevels.Add((Class)i, i < loadData.CruciballLevels.Length ? loadData.CruciballLevels[i] : -1);
             }
 		}
 

@@ -42,8 +42,8 @@ namespace Tutorial
             SetButtonsStatus();
 
             // Needs an object tagged InputSystem carrying a RewiredEventSystem, which gives
-            // controller focus to the window.
-            GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>().SetSelectedGameObject(_nextPageButton.gameObject);
+            // controller focus to the window: next, or finish when there is only one page.
+            GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>().SetSelectedGameObject((_maxPage > 0 ? _nextPageButton : _finishTutorialButton).gameObject);
             isOpen = true;
             wasOpenThisFrame = true;
         }

@@ -47,6 +47,8 @@ namespace UI
             _dialogueResponse = GetComponent<StandardUIResponseButton>();
             _eventSystem = GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>();
             _animator = GetComponentInChildren<Animator>();
+            // The rest scale UnHighlight returns to, read before any hover tween.
+            initialScale = transform.localScale;
             if (_animator != null && controlAnimation)
             {
                 _cachedAnimSpeed = _animator.speed;
@@ -91,9 +93,11 @@ namespace UI
 
         public void OnPointerEnter(PointerEventData ped)
         {
+            // Set first: a dialogue response button selects itself in Highlight, and OnSelect
+            // must see the hover.
+            _hovering = true;
             Highlight();
             OnUIButtonHover.Invoke(noteOffset);
-            _hovering = true;
         }
 
         public void OnPointerExit(PointerEventData eventData)
@@ -137,9 +141,6 @@ namespace UI
 
             if (hoverScale != Vector2.one)
             {
-                // Captures the scale before tweening so UnHighlight returns here; a second
-                // Highlight mid-tween would capture a partly scaled value.
-                initialScale = transform.localScale;
                 transform.DOScale(hoverScale, 0.2f);
             }
 

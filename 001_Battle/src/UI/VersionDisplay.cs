@@ -7,7 +7,7 @@ namespace UI
     public class VersionDisplay : MonoBehaviour
     {
         /// <summary>
-        /// Static, so the F6 choice is shared across every label instance.
+        /// Static, so the last F6 choice is shared across every label instance.
         /// </summary>
         private static bool shouldDisplay;
         
@@ -24,10 +24,11 @@ namespace UI
 
         private void Update()
         {
-            // F6 toggles the label at runtime.
+            // F6 toggles the label at runtime; every label sees the same press, so each flips its
+            // own state.
             if (Input.GetKeyDown(KeyCode.F6))
             {
-                shouldDisplay = !shouldDisplay;
+                shouldDisplay = !text.enabled;
                 text.enabled = shouldDisplay;
             }
         }

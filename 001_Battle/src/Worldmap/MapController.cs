@@ -838,6 +838,13 @@ namespace Worldmap
 
         private void LoadSceneFromMapData(MapData data)
         {
+            if (data == null)
+            {
+                Debug.LogWarning("Data is null before load, something is wrong.");
+                (MapDataBattle, MapDataType) battleOption = ChooseRandomBattle();
+                data = battleOption.Item1;
+            }
+
             StaticGameData.currentNode = _previousNode;
             StaticGameData.dataToLoad = data;
             StaticGameData.activeMapScene = SceneManager.GetActiveScene().name;
@@ -859,24 +866,14 @@ namespace Worldmap
                     break;
             }
 
-            // This assumes currentNode is set, which needs _previousNode to be non-null. It also
-            // runs before the null-data fallback below. Each time a boss room is loaded, the
-            // persisted boss streak goes up by one.
+            // This assumes currentNode is set, which needs _previousNode to be non-null. Each time a
+            // boss room is loaded, the persisted boss streak goes up by one.
             if (StaticGameData.currentNode.RoomType == RoomType.BOSS)
             {
                 StaticGameData.hasReachedBoss = true;
                 int points = PlayerPrefs.GetInt(GameInit.BOSS_STREAK_PREF_STRING, 0);
                 points++;
                 PlayerPrefs.SetInt(GameInit.BOSS_STREAK_PREF_STRING, points);
-            }
-
-            // This check runs after the switch above has already dereferenced data in its default
-            // branch.
-            if (StaticGameData.dataToLoad == null)
-            {
-                Debug.LogWarning("Data is null before load, something is wrong.");
-                (MapDataBattle, MapDataType) battleOption = ChooseRandomBattle();
-                data = battleOption.Item1;
             }
 
             // Any non-empty scene override always routes to the battle scene, whatever the data's

@@ -271,7 +271,7 @@ namespace Worldmap
                     _leftRenderer.startColor = _unavailableColor;
                     _leftRenderer.endColor = _unavailableColor;
                 }
-                else if (_childNodes.Length > 1)
+                else
                 {
                     _leftRenderer.startColor = GetColorForNodeType(this.RoomType);
                     _leftRenderer.endColor = endColor;

@@ -12,8 +12,7 @@ namespace Peglin.Achievements {
         private static AchievementManager _instance;
 
         /// <summary>
-        /// The latest Awake replaces any earlier instance, and each initialisation adds another
-        /// unlocker component.
+        /// The latest Awake replaces any earlier instance.
         /// </summary>
         private void Awake() {
             _instance = this;
@@ -51,10 +50,14 @@ namespace Peglin.Achievements {
         }
 
         /// <summary>
-        /// Called by both Awake and the lazy getter; each call adds a fresh unlocker to the
+        /// Called by both Awake and the lazy getter; only the first call adds an unlocker to the
         /// GameObject.
         /// </summary>
         public void InternalInitialize() {
+            if (_unlocker != null) {
+                return;
+            }
+
             // Kept across scene loads so the single instance persists for the whole session.
             DontDestroyOnLoad(this);
 

@@ -89,7 +89,8 @@ namespace Peglin.PegMinigame
         private MapDataPegMinigame _mapData;
 
         /// <summary>
-        /// Set once a reward slot is hit; from then on a destroyed ball is not respawned.
+        /// Set once a slot is hit; from then on a destroyed ball is not respawned, until the
+        /// navigation phase starts.
         /// </summary>
         private bool _chooseSuccess = false;
 
@@ -233,7 +234,7 @@ namespace Peglin.PegMinigame
         }
 
         /// <summary>
-        /// Navigation phase always uses two slots, with icons from ChildNodes[0] and ChildNodes[1],
+        /// Navigation phase always uses two slots, with icons from the first and the last child,
         /// so the current node needs at least two children.
         /// </summary>
         private void CreateNavigationBouncersAndSlots()
@@ -247,7 +248,7 @@ namespace Peglin.PegMinigame
             {
                 var slot = navSlots[i];
                 slot.Initialize(i, HandleNavigationSlotTriggerActivated, _bouncerOffset / 2, null);
-                slot.SetSprite(StaticGameData.currentNode.ChildNodes[i].activeIcon, Color.white, Vector3.one);
+                slot.SetSprite((i == 0 ? StaticGameData.currentNode.ChildNodes[0] : StaticGameData.currentNode.RightChild).activeIcon, Color.white, Vector3.one);
             }
         }
 
@@ -326,6 +327,7 @@ namespace Peglin.PegMinigame
         /// </summary>
         private void HandleNavigationSlotTriggerActivated(int index)
         {
+            _chooseSuccess = true;
             if (index < 1)
             {
                 StaticGameData.chosenNextNodeIndex = 0;
@@ -448,6 +450,7 @@ namespace Peglin.PegMinigame
             
             yield return new WaitForSeconds(waitTime);
 
+            _chooseSuccess = false;
             CreateOrb();
             PrepareNavigationOrbForFiring();
             CreateNavigationBouncersAndSlots();

@@ -107,10 +107,9 @@ namespace PeglinUI.MainMenu
         void AnimationFinished()
         {
             _droppingOrb = false;
-            // _queuedMove is not cleared here, so every later finished animation replays the last
-            // queued target.
             if (_queuedMove)
             {
+                _queuedMove = false;
                 MoveToPoint(_queuedTarget);
             }
         }
