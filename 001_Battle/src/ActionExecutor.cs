@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using Relics;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "ActionExecutor", menuName = "Managers/ActionExecutor")]
 public class ActionExecutor : ScriptableObject
 {
     public DeckManager deckManager;
+    public RelicManager relicManager;
 
     /// <summary>
     /// Applies actions in list order, so later actions see the deck changes of earlier ones.
@@ -60,6 +62,11 @@ public class ActionExecutor : ScriptableObject
                     OfferOrbAction offerOrb = action as OfferOrbAction;
                     deckManager.UpgradeSpecificOrb(offerOrb.orbToUpgrade);
                     deckManager.RemoveSpecifiedOrbFromDeck(offerOrb.orbToRemove);
+                    break;
+
+                case ModifyStateAction.ActionType.ADD_RELIC:
+                    AddRelic addRelic = action as AddRelic;
+                    relicManager.AddRelic(addRelic.relic != null ? addRelic.relic : relicManager.GetRelicOfRarity(addRelic.rarity));
                     break;
 
                 default:

@@ -17,6 +17,6 @@ public class AddRelic : ModifyStateAction
 
     public override ActionType GetActionType()
     {
-        return ActionType.ADD_BALL;
+        return ActionType.ADD_RELIC;
     }
 }

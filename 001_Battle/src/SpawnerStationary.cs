@@ -22,6 +22,10 @@ public class SpawnerStationary : Spawner
     protected override void SpawnEnemyObject()
     {
         _currentEnemy = Instantiate(_currentSpawnData.enemyPrefab, _enemyManager.GetSpawnPointForStationarySlot(_currentSpawnData.spawnSlot), Quaternion.identity, transform).GetComponent<Enemy>();
+        if (_currentEnemy == null)
+        {
+            return;
+        }
         _currentEnemy.Initialize(_statusEffectData, _enemyManager, _relicManager);
         _enemyManager.AddStationaryEnemy(_currentEnemy, _currentSpawnData.spawnSlot);
         _enemyInfoManager.PopSpawn();
