@@ -183,9 +183,14 @@ namespace Tests
             Assert.True(PlayerPrefs.HasKey("tutorial_multiball"));
             Assert.True(battle.pachinkoBall.GetComponent<PachinkoBall>().IsAiming());
 
-            // A one-page tutorial gives the controller its finish button.
+            // A controller reaches the finish button: at once on a one-page tutorial, after paging on a longer one.
             Tutorial.TutorialElement onePage = Make.Set(battle.pachinkoBall.GetComponent<Tutorial.TutorialElement>(), "prefSaveKey", "one_page", "_tutorialTextLocKey", new[] { "multiball_1" });
             Assert.True(Object.FindObjectOfType<TutorialManager>().ShouldPopupTutorial(onePage));
+            Session.Action("UISubmit");
+            Assert.False(Tutorial.TutorialWindow.isOpen);
+            Make.Set(onePage, "prefSaveKey", "two_pages", "_tutorialTextLocKey", new[] { "multiball_1", "multiball_2" });
+            Assert.True(Object.FindObjectOfType<TutorialManager>().ShouldPopupTutorial(onePage));
+            Session.Action("UISubmit");
             Session.Action("UISubmit");
             Assert.False(Tutorial.TutorialWindow.isOpen);
             Assert.Empty(Debug.Errors);

@@ -69,6 +69,9 @@ namespace Tutorial
             SetMainText();
             SetPagesText();
             SetButtonsStatus();
+            // Next hides on the last page, so the controller's focus moves to finish.
+            if (_currentPage == _maxPage)
+                GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>().SetSelectedGameObject(_finishTutorialButton.gameObject);
 
         }
 
@@ -81,6 +84,9 @@ namespace Tutorial
             SetMainText();
             SetPagesText();
             SetButtonsStatus();
+            // Previous hides on the first page, so the controller's focus moves to next.
+            if (_currentPage == 0)
+                GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>().SetSelectedGameObject(_nextPageButton.gameObject);
 
         }
 
