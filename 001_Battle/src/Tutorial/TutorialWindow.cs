@@ -69,9 +69,6 @@ namespace Tutorial
             SetMainText();
             SetPagesText();
             SetButtonsStatus();
-            // Next hides on the last page, so the controller's focus moves to finish.
-            if (_currentPage == _maxPage)
-                GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>().SetSelectedGameObject(_finishTutorialButton.gameObject);
 
         }
 
@@ -84,9 +81,6 @@ namespace Tutorial
             SetMainText();
             SetPagesText();
             SetButtonsStatus();
-            // Previous hides on the first page, so the controller's focus moves to next.
-            if (_currentPage == 0)
-                GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>().SetSelectedGameObject(_nextPageButton.gameObject);
 
         }
 
@@ -119,6 +113,12 @@ namespace Tutorial
             _nextPageButton.gameObject.SetActive(_currentPage < _maxPage);
             _previousPageButton.gameObject.SetActive(_currentPage > 0);
             _finishTutorialButton.gameObject.SetActive(_currentPage == _maxPage);
+
+            // A controller's focus on a button hidden here moves to next, or to finish on the last
+            // page.
+            RewiredEventSystem eventSystem = GameObject.FindWithTag("InputSystem").GetComponent<RewiredEventSystem>();
+            if (eventSystem.currentSelectedGameObject != null && !eventSystem.currentSelectedGameObject.activeSelf)
+                eventSystem.SetSelectedGameObject((_currentPage < _maxPage ? _nextPageButton : _finishTutorialButton).gameObject);
         }
     }
 }
