@@ -92,17 +92,16 @@ public class Attack : MonoBehaviour
     {
         get
         {
-            string text = "";
-            string[] array = locDescStrings;
-            foreach (string term in array)
+            string description = "";
+            foreach (string term in locDescStrings)
             {
                 // Parameters are allowed and the orb's own object is passed, so a
                 // LocalizationParamsManager on it can fill values into the text.
-                string translation = LocalizationManager.GetTranslation("Orbs/" + term, true, 0, true, true, base.gameObject);
-                text = text + "<sprite name=\"BULLET\"><indent=8%>" + translation + "</indent>\n";
+                string translation = LocalizationManager.GetTranslation("Orbs/" + term, true, 0, true, true, gameObject);
+                description = description + "<sprite name=\"BULLET\"><indent=8%>" + translation + "</indent>\n";
             }
 
-            return text;
+            return description;
         }
     }
 
@@ -110,16 +109,15 @@ public class Attack : MonoBehaviour
     {
         get
         {
-            string text = "";
-            string[] array = locDescStrings;
-            foreach (string term in array)
+            string description = "";
+            foreach (string term in locDescStrings)
             {
                 // Same as Description but pinned to English, whatever the current language is.
-                string translation = LocalizationManager.GetTranslation("Orbs/" + term, true, 0, true, true, base.gameObject, "English");
-                text = text + "<sprite name=\"BULLET\"><indent=8%>" + translation + "</indent>\n";
+                string translation = LocalizationManager.GetTranslation("Orbs/" + term, true, 0, true, true, gameObject, "English");
+                description = description + "<sprite name=\"BULLET\"><indent=8%>" + translation + "</indent>\n";
             }
 
-            return text;
+            return description;
         }
     }
 
@@ -134,13 +132,13 @@ public class Attack : MonoBehaviour
                 return "";
             }
 
-            string text = "";
+            string numeral = "";
             for (int i = 0; i < Level; i++)
             {
-                text += "I";
+                numeral += "I";
             }
 
-            return text;
+            return numeral;
         }
     }
 
@@ -192,24 +190,25 @@ public class Attack : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns per-peg damage after all bonuses, never below zero. num is the flat bonus to regular
-    /// damage and num2 the bonus to crit damage. If critCount is above zero, the crit base is used.
+    /// Returns per-peg damage after all bonuses, never below zero. damageBonus is the flat bonus to
+    /// regular damage and critDamageBonus the bonus to crit damage. If critCount is above zero, the
+    /// crit base is used.
     /// </summary>
     public virtual float GetModifiedDamagePerPeg(int critCount = 0)
     {
-        float num = 0f;
-        float num2 = 0f;
-        AttackDamageModifiableRules component = GetComponent<AttackDamageModifiableRules>();
-        if (component != null)
+        float damageBonus = 0f;
+        float critDamageBonus = 0f;
+        AttackDamageModifiableRules modifiableRules = GetComponent<AttackDamageModifiableRules>();
+        if (modifiableRules != null)
         {
             // A non-modifiable flag returns the raw base value, skipping every relic, status and
             // component bonus below.
-            if (critCount > 0 && component.critDamageNonMod)
+            if (critCount > 0 && modifiableRules.critDamageNonMod)
             {
                 return CritDamagePerPeg;
             }
 
-            if (critCount <= 0 && component.baseDamageNonMod)
+            if (critCount <= 0 && modifiableRules.baseDamageNonMod)
             {
                 return DamagePerPeg;
             }
@@ -219,134 +218,133 @@ public class Attack : MonoBehaviour
         {
             if (_relicManager.RelicEffectActive(RelicEffect.INCREASE_STRENGTH_SMALL))
             {
-                num += 1f;
-                num2 += 1f;
+                damageBonus += 1f;
+                critDamageBonus += 1f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.CONFUSION_RELIC) && _playerStatusEffectController != null && _playerStatusEffectController.HasNegativeStatusEffect())
             {
-                num += 2f;
-                num2 += 3f;
+                damageBonus += 2f;
+                critDamageBonus += 3f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.NO_DISCARD))
             {
-                num += 2f;
-                num2 += 2f;
+                damageBonus += 2f;
+                critDamageBonus += 2f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.MATRYOSHKA))
             {
-                num -= 2f;
-                num2 -= 2f;
+                damageBonus -= 2f;
+                critDamageBonus -= 2f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.NON_CRIT_BONUS_DMG))
             {
-                num += 1f;
+                damageBonus += 1f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.CRIT_BONUS_DMG))
             {
-                num2 += 1f;
+                critDamageBonus += 1f;
             }
 
             if (IsStone)
             {
                 if (_relicManager.RelicEffectActive(RelicEffect.BASIC_STONE_BONUS_DAMAGE))
                 {
-                    num += 1f;
-                    num2 += 2f;
+                    damageBonus += 1f;
+                    critDamageBonus += 2f;
                 }
 
                 // This needs _cruciballManager set whenever a stone is scored with a relic manager
                 // present.
                 if (_cruciballManager.WeakStones())
                 {
-                    num += 0f;
-                    num2 -= 1f;
+                    damageBonus += 0f;
+                    critDamageBonus -= 1f;
                 }
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.ALL_ORBS_BUFF))
             {
-                num -= RelicManager.ALL_ORBS_BUFF_DMG_REDUCTION;
-                num2 -= RelicManager.ALL_ORBS_BUFF_CRIT_REDUCTION;
+                damageBonus -= RelicManager.ALL_ORBS_BUFF_DMG_REDUCTION;
+                critDamageBonus -= RelicManager.ALL_ORBS_BUFF_CRIT_REDUCTION;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.REDUCE_CRIT))
             {
-                num += 2f;
+                damageBonus += 2f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.HEDGE_BETS) && _attackManager != null)
             {
                 // Each crit peg on the board adds one to regular damage.
-                num += (float)_attackManager.pegManager.CountSpecialPegsOnBoard(Peg.PegType.CRIT);
+                damageBonus += _attackManager.pegManager.CountSpecialPegsOnBoard(Peg.PegType.CRIT);
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.REDUCE_REFRESH))
             {
-                num2 += 4f;
+                critDamageBonus += 4f;
             }
 
             if (_relicManager.RelicEffectActive(RelicEffect.ALL_IN_RELIC) && _attackManager != null)
             {
                 // Moves damage from regular to crit, one per crit peg. With 3 crit pegs, regular
                 // drops by 3 and crit rises by 3.
-                int num3 = _attackManager.pegManager.CountSpecialPegsOnBoard(Peg.PegType.CRIT);
-                num -= (float)num3;
-                num2 += (float)num3;
+                int critPegCount = _attackManager.pegManager.CountSpecialPegsOnBoard(Peg.PegType.CRIT);
+                damageBonus -= critPegCount;
+                critDamageBonus += critPegCount;
             }
         }
 
         if (_playerStatusEffectController != null)
         {
-            num += (float)_playerStatusEffectController.EffectStrength(StatusEffectType.Strength);
-            num2 += (float)_playerStatusEffectController.EffectStrength(StatusEffectType.Finesse);
+            damageBonus += _playerStatusEffectController.EffectStrength(StatusEffectType.Strength);
+            critDamageBonus += _playerStatusEffectController.EffectStrength(StatusEffectType.Finesse);
             // Balance raises both regular and crit damage by its strength.
-            int num4 = _playerStatusEffectController.EffectStrength(StatusEffectType.Balance);
-            num += (float)num4;
-            num2 += (float)num4;
+            int balance = _playerStatusEffectController.EffectStrength(StatusEffectType.Balance);
+            damageBonus += balance;
+            critDamageBonus += balance;
         }
 
-        if (base.gameObject != null)
+        if (gameObject != null)
         {
             AttackBaseDamageModifier[] components = GetComponents<AttackBaseDamageModifier>();
             if (components != null && components.Length != 0)
             {
-                AttackBaseDamageModifier[] array = components;
-                foreach (AttackBaseDamageModifier attackBaseDamageModifier in array)
+                foreach (AttackBaseDamageModifier attackBaseDamageModifier in components)
                 {
-                    num += (float)attackBaseDamageModifier.GetDamageMod(_deckManager, _relicManager);
+                    damageBonus += attackBaseDamageModifier.GetDamageMod(_deckManager, _relicManager);
                     // The extra argument 1 asks each modifier for its crit-side value.
-                    num2 += (float)attackBaseDamageModifier.GetDamageMod(_deckManager, _relicManager, 1);
+                    critDamageBonus += attackBaseDamageModifier.GetDamageMod(_deckManager, _relicManager, 1);
                 }
             }
         }
 
-        if (component != null)
+        if (modifiableRules != null)
         {
             // The crit bonus is saved before cross-boosting, so the regular bonus copied into crit
             // is not copied back again. Only positive bonuses cross over.
-            float num5 = num2;
-            if (component.regularBoostAppliesToCrit && num > 0f)
+            float critBonusBeforeBoost = critDamageBonus;
+            if (modifiableRules.regularBoostAppliesToCrit && damageBonus > 0f)
             {
-                num2 += num;
+                critDamageBonus += damageBonus;
             }
 
-            if (component.critBoostAppliesToRegular && num5 > 0f)
+            if (modifiableRules.critBoostAppliesToRegular && critBonusBeforeBoost > 0f)
             {
-                num += num5;
+                damageBonus += critBonusBeforeBoost;
             }
         }
 
         if (critCount > 0)
         {
-            return Mathf.Max(CritDamagePerPeg + num2, 0f);
+            return Mathf.Max(CritDamagePerPeg + critDamageBonus, 0f);
         }
 
-        return Mathf.Max(DamagePerPeg + num, 0f);
+        return Mathf.Max(DamagePerPeg + damageBonus, 0f);
     }
 
     /// <summary>
@@ -373,25 +371,25 @@ public class Attack : MonoBehaviour
 
     public virtual List<StatusEffect> GetStatusEffects()
     {
-        List<StatusEffect> list = new List<StatusEffect>();
+        List<StatusEffect> statusEffects = new List<StatusEffect>();
         // Requires _relicManager to be set, unlike GetModifiedDamagePerPeg.
         if (_relicManager.RelicEffectActive(RelicEffect.ATTACKS_DEAL_BLIND))
         {
-            list.Add(new StatusEffect(StatusEffectType.Blind, 5));
+            statusEffects.Add(new StatusEffect(StatusEffectType.Blind, 5));
         }
 
-        return list;
+        return statusEffects;
     }
 
     public string GetNameWithLevel()
     {
-        string text = Name;
+        string nameWithLevel = Name;
         if (Level > 0)
         {
-            text = text + " (" + LocalizationManager.GetTranslation("Orbs/level_short").Replace("{[ORB_LEVEL]}", Level.ToString()) + ")";
+            nameWithLevel = nameWithLevel + " (" + LocalizationManager.GetTranslation("Orbs/level_short").Replace("{[ORB_LEVEL]}", Level.ToString()) + ")";
         }
 
-        return text;
+        return nameWithLevel;
     }
 
     /// <summary>
@@ -418,8 +416,8 @@ public class Attack : MonoBehaviour
         AttackDamagesSelf attackDamagesSelf = A.GetComponent<AttackDamagesSelf>();
         if (attackDamagesSelf != null)
         {
-            AttackDamagesSelf component = B.GetComponent<AttackDamagesSelf>();
-            if (component != null && component.selfDamage != attackDamagesSelf.selfDamage)
+            AttackDamagesSelf otherDamagesSelf = B.GetComponent<AttackDamagesSelf>();
+            if (otherDamagesSelf != null && otherDamagesSelf.selfDamage != attackDamagesSelf.selfDamage)
             {
                 return false;
             }
@@ -435,35 +433,34 @@ public class Attack : MonoBehaviour
     /// </summary>
     public virtual float GetDamage(AttackManager attackManager, float[] dmgValues, float dmgMult, int bonus, int critCount = 0, bool displayNegative = false)
     {
-        float num = bonus;
+        float damage = bonus;
         if (_relicManager.RelicEffectActive(RelicEffect.ALL_ATTACKS_ECHO))
         {
             // Echo adds a floored share of the damage of the last fired attack. That value is
             // static, so it carries over between orbs.
-            num += (float)Mathf.FloorToInt((float)AttackManager.PreviousAttackDamage * RelicManager.ECHO_CHAMBER_PERCENT);
+            damage += Mathf.FloorToInt(AttackManager.PreviousAttackDamage * RelicManager.ECHO_CHAMBER_PERCENT);
         }
 
-        float[] array = dmgValues;
-        foreach (float num2 in array)
+        foreach (float pegValue in dmgValues)
         {
-            num += (float)Mathf.Ceil(num2 * GetModifiedDamagePerPeg(critCount));
+            damage += Mathf.Ceil(pegValue * GetModifiedDamagePerPeg(critCount));
         }
 
         if (critCount > 1 && _relicManager.RelicEffectActive(RelicEffect.CRITS_STACK))
         {
             // The scaling grows for each crit after the first. With 3 crits the total is
             // multiplied by the mod squared.
-            num *= Mathf.Pow(RelicManager.CRIT_STACK_DAMAGE_MOD, critCount - 1);
+            damage *= Mathf.Pow(RelicManager.CRIT_STACK_DAMAGE_MOD, critCount - 1);
         }
 
-        num *= dmgMult;
-        num = Mathf.FloorToInt(num);
+        damage *= dmgMult;
+        damage = Mathf.FloorToInt(damage);
         // Negative totals are kept only for display. Real damage is clamped at zero.
         if (displayNegative)
         {
-            return num;
+            return damage;
         }
 
-        return Mathf.Max(num, 0f);
+        return Mathf.Max(damage, 0f);
     }
 }
