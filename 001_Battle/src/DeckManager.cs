@@ -453,10 +453,10 @@ public class DeckManager : ScriptableObject
         // modifiers run on the battle copy.
         if (targetOrb != null)
         {
-            var components = targetOrb.GetComponents<IModifiesPermanentStats>();
-            if (components != null && components.Length > 0)
+            var permanentStatModifiers = targetOrb.GetComponents<IModifiesPermanentStats>();
+            if (permanentStatModifiers != null && permanentStatModifiers.Length > 0)
             {
-                foreach (var statsModScript in components)
+                foreach (var statsModScript in permanentStatModifiers)
                 {
                     statsModScript.ModifyStatsOnFire();
                 }
@@ -598,9 +598,9 @@ public class DeckManager : ScriptableObject
     public void DialoguePopulatePlayerOwnsEgg()
     {
         var playerHasEgg = false;
-        foreach (var item in completeDeck)
+        foreach (var orb in completeDeck)
         {
-            var attack = item.GetComponent<Attack>();
+            var attack = orb.GetComponent<Attack>();
             if (attack.IsEgg)
             {
                 playerHasEgg = true;
@@ -617,14 +617,14 @@ public class DeckManager : ScriptableObject
     /// </summary>
     public void DialogueRemoveFirstEgg()
     {
-        foreach (var item in completeDeck)
+        foreach (var orb in completeDeck)
         {
-            var attack = item.GetComponent<Attack>();
+            var attack = orb.GetComponent<Attack>();
             if (attack.IsEgg)
             {
                 // Break keeps the list from being changed again during enumeration and removes
                 // only one egg.
-                completeDeck.Remove(item);
+                completeDeck.Remove(orb);
                 break;
             }
         }
@@ -642,21 +642,21 @@ public class DeckManager : ScriptableObject
         var ls1Stones = new List<GameObject>();
         var ls2Stones = new List<GameObject>();
         var ls3Stones = new List<GameObject>();
-        foreach (var item in completeDeck)
+        foreach (var orb in completeDeck)
         {
-            var attack = item.GetComponent<Attack>();
+            var attack = orb.GetComponent<Attack>();
             if (attack == null || !attack.IsStone) continue;
 
             switch (attack.Level)
             {
                 case 1:
-                    ls1Stones.Add(item);
+                    ls1Stones.Add(orb);
                     break;
                 case 2:
-                    ls2Stones.Add(item);
+                    ls2Stones.Add(orb);
                     break;
                 case 3:
-                    ls3Stones.Add(item);
+                    ls3Stones.Add(orb);
                     break;
                 default:
                     // Stones outside levels 1 to 3 are never offered.
