@@ -51,8 +51,8 @@ public class ActionExecutor : ScriptableObject
                     }
                     else
                     {
-                        GameObject g = upgradeBallAction.BallToUpgrade;
-                        Attack Component = g.GetComponent<Attack>();
+                        GameObject orbToUpgrade = upgradeBallAction.BallToUpgrade;
+                        Attack attack = orbToUpgrade.GetComponent<Attack>();
                     }
                     break;
 

@@ -32,7 +32,7 @@ public class DamageCountDisplay : MonoBehaviour
     {
         if (_damageLabelPool == null)
         {
-            _damageLabelPool = base.gameObject.AddComponent<ObjectPool>();
+            _damageLabelPool = gameObject.AddComponent<ObjectPool>();
         }
     }
 
@@ -52,10 +52,10 @@ public class DamageCountDisplay : MonoBehaviour
         FloatingText floatingText = CreateText(key, position, critTextColor, true);
         if (floatingText != null)
         {
-            LocalizationParamsManager component = floatingText.GetComponent<LocalizationParamsManager>();
-            if (component != null)
+            LocalizationParamsManager locParams = floatingText.GetComponent<LocalizationParamsManager>();
+            if (locParams != null)
             {
-                component.SetParameterValue("CRIT_COUNT", critCount.ToString());
+                locParams.SetParameterValue("CRIT_COUNT", critCount.ToString());
             }
         }
     }

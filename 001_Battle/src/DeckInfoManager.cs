@@ -143,9 +143,9 @@ public class DeckInfoManager : MonoBehaviour
     private void PlungerPlungeComplete()
     {
         
-        foreach(var obj in _displayOrbs)
+        foreach(var displayOrb in _displayOrbs)
         {
-            Destroy(obj);
+            Destroy(displayOrb);
         }
         _displayOrbs.Clear();
 
