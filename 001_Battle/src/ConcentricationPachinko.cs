@@ -10,7 +10,7 @@ public class ConcentricationPachinko : PierceBehavior
     protected override void OnEnable()
     {
         base.OnEnable();
-        gameObject.layer = 21; //collidable
+        gameObject.layer = PACHINKO_SPECIAL_COLLISION_LAYER; //collidable
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
