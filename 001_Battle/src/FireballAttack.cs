@@ -103,17 +103,17 @@ public class FireballAttack : Attack
             // For an overflow shot, the damage used up is the enemy's health before the hit,
             // adjusted for its damage modifier. Example: 10 health with mod 0.5 uses 20. With mod
             // 0, the shot is fully used.
-            float num = currentHealth;
+            float damageUsed = currentHealth;
             if (enemy.projectileAttackDamageMod < 1f && enemy.projectileAttackDamageMod > 0f)
             {
-                num /= enemy.projectileAttackDamageMod;
+                damageUsed /= enemy.projectileAttackDamageMod;
             }
             else if (enemy.projectileAttackDamageMod == 0f)
             {
-                num = _hitDamage;
+                damageUsed = _hitDamage;
             }
 
-            _hitDamage -= num;
+            _hitDamage -= damageUsed;
             if (_hitDamage <= 0f)
             {
                 shot.DisableShot();
@@ -142,7 +142,7 @@ public class FireballAttack : Attack
             shot.gameObject.SetActive(value: false);
             _attackManager.AttackAnimationEnded();
             // Destroying this object triggers OnDisable, which destroys both shot instances.
-            UnityEngine.Object.Destroy(base.gameObject);
+            UnityEngine.Object.Destroy(gameObject);
         }
     }
 

@@ -17,7 +17,7 @@ public class GhostOrbPachinko : PierceBehavior, IUpdateableBySimulation
     protected override void OnEnable()
     {
         base.OnEnable();
-        gameObject.layer = 13; //ball
+        gameObject.layer = PACHINKO_COLLISION_LAYER; //ball
         _rigid = GetComponent<Rigidbody2D>();
         _renderer = GetComponentInChildren<SpriteRenderer>();
         _regularColour = _renderer.color;
@@ -53,7 +53,7 @@ public class GhostOrbPachinko : PierceBehavior, IUpdateableBySimulation
         if (_rigid.velocity.y > .2f && !_onAscent)
         {
             //going up
-            gameObject.layer = 18; //ghost
+            gameObject.layer = PACHINKO_TRIGGER_LAYER; //ghost
             _onAscent = true;
             CanPierce = true;
             _renderer.color = _ghostColour;
@@ -61,7 +61,7 @@ public class GhostOrbPachinko : PierceBehavior, IUpdateableBySimulation
         else if (_rigid.velocity.y < 0 && _onAscent)
         {
             //going down
-            gameObject.layer = 13; //ball
+            gameObject.layer = PACHINKO_COLLISION_LAYER; //ball
             _onAscent = false;
             CanPierce = false;
             _renderer.color = _regularColour;
