@@ -315,8 +315,8 @@ public class EnemyManager : MonoBehaviour
                 {
                     if (!GetStationaryEnemyAtSlot(slot.Index))
                     {
-                        GameObject s = Instantiate(spawner.enemyPrefabToSpawn, slot.Position, Quaternion.identity);
-                        Enemy newEnemy = s.GetComponent<Enemy>();
+                        GameObject spawnedObject = Instantiate(spawner.enemyPrefabToSpawn, slot.Position, Quaternion.identity);
+                        Enemy newEnemy = spawnedObject.GetComponent<Enemy>();
                         newEnemy.Initialize(enemy.GetComponentInChildren<StatusEffectIconManager>().EffectData, this,
                             enemy.relicManager);
                         // Placed in the stationary lane at the dead enemy's index, but
@@ -599,15 +599,15 @@ public class EnemyManager : MonoBehaviour
                 else
                 {
                     bool moveAndShoot = false;
-                    WalkEnemy w = enemyToActThisSlot as WalkEnemy;
-                    if (w != null)
+                    WalkEnemy walkEnemy = enemyToActThisSlot as WalkEnemy;
+                    if (walkEnemy != null)
                     {
-                        moveAndShoot = w.MoveAndShoot;
+                        moveAndShoot = walkEnemy.MoveAndShoot;
                     }
                     
                     if (moveAndShoot)
                     {
-                        w.DoMoveAndShootAttack();
+                        walkEnemy.DoMoveAndShootAttack();
                     }
                 }
             }

@@ -241,8 +241,8 @@ public class LongPeg : Peg
         {
             CreateChildSpriteHolder();
 
-            GameObject t = Instantiate(pegTextPrefab, _resetAndCritSpriteHolder.transform, false);
-            _pegText = t.GetComponentInChildren<TMPro.TMP_Text>();
+            GameObject textObject = Instantiate(pegTextPrefab, _resetAndCritSpriteHolder.transform, false);
+            _pegText = textObject.GetComponentInChildren<TMPro.TMP_Text>();
         }
     }
 
@@ -829,12 +829,12 @@ public class LongPeg : Peg
                 
                 if (relicManager.AttemptUseRelic(Relics.RelicEffect.LEGACY_METEORITE))
                 {
-                    Vector2 direction = (Vector2)(pachinko.transform.position - GetCenterOfPeg());
+                    Vector2 direction = pachinko.transform.position - GetCenterOfPeg();
                     pachinko.gameObject.GetComponent<Rigidbody2D>().AddForce(direction.normalized * _bombRelicFlingForce);
                 }
                 else if (pachinko.meteoriteEnabled && relicManager.AttemptUseRelic(Relics.RelicEffect.BOMB_FORCE_ALWAYS))
                 {
-                    Vector2 direction = (Vector2)(pachinko.transform.position - GetCenterOfPeg());
+                    Vector2 direction = pachinko.transform.position - GetCenterOfPeg();
                     pachinko.gameObject.GetComponent<Rigidbody2D>().AddForce(direction.normalized * _bombRelicFlingForce);
                 }
             }
