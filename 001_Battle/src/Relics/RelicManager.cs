@@ -284,10 +284,10 @@ namespace Relics {
             // rare left with 3 asked gives that rare plus 2 from the next lower rarity. A short
             // common pool has nothing lower and gives what is left.
             if (relicsOfRarity.Count < number && fallback) {
-                List<Relic> list = relicsOfRarity.ToList();
-                if (rarity > RelicRarity.COMMON) list.AddRange(GetMultipleRelicsOfRarity(number - relicsOfRarity.Count, (RelicRarity)((int)rarity - 1)));
+                List<Relic> relicsWithFallback = relicsOfRarity.ToList();
+                if (rarity > RelicRarity.COMMON) relicsWithFallback.AddRange(GetMultipleRelicsOfRarity(number - relicsOfRarity.Count, (RelicRarity)((int)rarity - 1)));
 
-                return list.ToArray();
+                return relicsWithFallback.ToArray();
             } else {
                 // Reached when the pool holds more than asked, or fewer with fallback off, which
                 // gives what is left.
@@ -373,9 +373,9 @@ namespace Relics {
         /// <summary>
         /// -1 means the effect has no per-battle count stored.
         /// </summary>
-        public int RemainingUsesPerBattle(RelicEffect re) {
-            if (_relicRemainingUsesPerBattle.ContainsKey(re)) {
-                return _relicRemainingUsesPerBattle[re];
+        public int RemainingUsesPerBattle(RelicEffect effect) {
+            if (_relicRemainingUsesPerBattle.ContainsKey(effect)) {
+                return _relicRemainingUsesPerBattle[effect];
             }
             return -1;
         }
@@ -462,15 +462,15 @@ namespace Relics {
         /// <summary>
         /// Only owned effects are handled; other effects are ignored.
         /// </summary>
-        public void RemoveRelic(RelicEffect re) {
-            if (_ownedRelics.ContainsKey(re)) {
-                Relic r = _ownedRelics[re];
-                _ownedRelics.Remove(re);
-                _orderOfRelicsObtained.Remove(re);
+        public void RemoveRelic(RelicEffect effect) {
+            if (_ownedRelics.ContainsKey(effect)) {
+                Relic relic = _ownedRelics[effect];
+                _ownedRelics.Remove(effect);
+                _orderOfRelicsObtained.Remove(effect);
 
-                OnRelicRemoved.Invoke(r);
+                OnRelicRemoved.Invoke(relic);
 
-                switch (r.effect) {
+                switch (relic.effect) {
                     case RelicEffect.MAX_HEALTH_SMALL:
                         _maxPlayerHealth.Subtract(MAX_HP_SMALL_AMOUNT);
                         // Adding zero leaves health unchanged; its only effect is whatever
@@ -489,15 +489,15 @@ namespace Relics {
             }
         }
 
-        public bool RelicEffectActive(RelicEffect re) {
-            return _ownedRelics != null && _ownedRelics.ContainsKey(re);
+        public bool RelicEffectActive(RelicEffect effect) {
+            return _ownedRelics != null && _ownedRelics.ContainsKey(effect);
         }
 
         /// <summary>
         /// The owned relic with this effect, or null when none is owned.
         /// </summary>
-        public Relic GetFirstRelicWithEffect(RelicEffect re) {
-            if (_ownedRelics != null && _ownedRelics.TryGetValue(re, out Relic relic)) {
+        public Relic GetFirstRelicWithEffect(RelicEffect effect) {
+            if (_ownedRelics != null && _ownedRelics.TryGetValue(effect, out Relic relic)) {
                 return relic;
             }
             return null;
@@ -507,48 +507,48 @@ namespace Relics {
         /// Countdown relics return true only on the trigger that reaches zero, then rearm.
         /// Per-battle relics return true while uses remain. Other owned relics always return true.
         /// </summary>
-        public bool AttemptUseRelic(RelicEffect re) {
+        public bool AttemptUseRelic(RelicEffect effect) {
             if (_ownedRelics == null) {
                 Reset();
             }
 
-            if (_ownedRelics.ContainsKey(re)) {
-                if (relicCountdownValues.ContainsKey(re)) {
+            if (_ownedRelics.ContainsKey(effect)) {
+                if (relicCountdownValues.ContainsKey(effect)) {
                     // An effect with no stored countdown starts from the full value, so a
                     // countdown of 5 fires on its fifth use.
-                    int currentRemainingCounts = _relicRemainingCountdowns.ContainsKey(re) ? _relicRemainingCountdowns[re] : relicCountdownValues[re];
+                    int currentRemainingCounts = _relicRemainingCountdowns.ContainsKey(effect) ? _relicRemainingCountdowns[effect] : relicCountdownValues[effect];
 
                     currentRemainingCounts--;
 
                     if (currentRemainingCounts <= 0) {
-                        OnRelicUsed?.Invoke(_ownedRelics[re]);
-                        _relicRemainingCountdowns[re] = relicCountdownValues[re];
+                        OnRelicUsed?.Invoke(_ownedRelics[effect]);
+                        _relicRemainingCountdowns[effect] = relicCountdownValues[effect];
                         return true;
                     } else {
-                        _relicRemainingCountdowns[re] = currentRemainingCounts;
-                        OnCountdownDecremented(_ownedRelics[re], currentRemainingCounts);
+                        _relicRemainingCountdowns[effect] = currentRemainingCounts;
+                        OnCountdownDecremented(_ownedRelics[effect], currentRemainingCounts);
                         return false;
                     }
 
-                } else if (relicUsesPerBattleCounts.ContainsKey(re)) {
-                    int currentRemainingCounts = _relicRemainingUsesPerBattle.ContainsKey(re) ? _relicRemainingUsesPerBattle[re] : relicUsesPerBattleCounts[re];
+                } else if (relicUsesPerBattleCounts.ContainsKey(effect)) {
+                    int currentRemainingCounts = _relicRemainingUsesPerBattle.ContainsKey(effect) ? _relicRemainingUsesPerBattle[effect] : relicUsesPerBattleCounts[effect];
 
                     currentRemainingCounts--;
 
                     if (currentRemainingCounts >= 0) {
-                        OnRelicUsed?.Invoke(_ownedRelics[re]);
-                        _relicRemainingUsesPerBattle[re] = currentRemainingCounts;
+                        OnRelicUsed?.Invoke(_ownedRelics[effect]);
+                        _relicRemainingUsesPerBattle[effect] = currentRemainingCounts;
                         // The last use disables the relic until ResetBattleRelics.
                         if (currentRemainingCounts == 0) {
-                            OnRelicDisabled?.Invoke(_ownedRelics[re]);
+                            OnRelicDisabled?.Invoke(_ownedRelics[effect]);
                         }
                         return true;
                     } else {
                         return false;
                     }
                 } else {
-                    Relic r = _ownedRelics[re];
-                    OnRelicUsed.Invoke(r);
+                    Relic relic = _ownedRelics[effect];
+                    OnRelicUsed.Invoke(relic);
                     return true;
                 }
             }
@@ -566,9 +566,9 @@ namespace Relics {
 
             List<Relic> allRelics = _availableCommonRelics.Union(_availableRareRelics).Union(_availableBossRelics).ToList();
 
-            foreach (Relic r in allRelics) {
-                if (effect == r.effect) {
-                    return r;
+            foreach (Relic relic in allRelics) {
+                if (effect == relic.effect) {
+                    return relic;
                 }
             }
 
@@ -616,9 +616,9 @@ namespace Relics {
 
                 for (int i = 0; i < loadedRelics.Count; i++) {
                     foreach (RelicSet set in relicPools) {
-                        foreach (Relic r in set.relics) {
-                            if (r.effect == (RelicEffect)loadedRelics[i].RelicEffect) {
-                                LoadRelicFromSaveFile(r);
+                        foreach (Relic relic in set.relics) {
+                            if (relic.effect == (RelicEffect)loadedRelics[i].RelicEffect) {
+                                LoadRelicFromSaveFile(relic);
                             }
                         }
                     }
@@ -637,16 +637,16 @@ namespace Relics {
         }
 
         private List<RelicCountdownStatus> CreateRelicCountdownsForSave() {
-            List<RelicCountdownStatus> list = new();
+            List<RelicCountdownStatus> countdowns = new();
 
             // Holds countdowns only; per-battle uses are not saved and are restored when the next
             // battle starts.
             foreach (KeyValuePair<RelicEffect, int> kvp in _relicRemainingCountdowns) {
                 RelicCountdownStatus status = new((int)kvp.Key, kvp.Value);
-                list.Add(status);
+                countdowns.Add(status);
             }
 
-            return list;
+            return countdowns;
         }
         #region Save Class
 
