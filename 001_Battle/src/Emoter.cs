@@ -22,11 +22,11 @@ public class Emoter : MonoBehaviour
     /// <summary>
     /// A duration of zero or less keeps the emote up until HideEmote.
     /// </summary>
-    public void ShowEmote(Emote e, float duration = 0f)
+    public void ShowEmote(Emote emote, float duration = 0f)
     {
         if (_emoteText != null)
         {
-            _emoteText.text = e == Emote.QUESTION ? "?" : "!";
+            _emoteText.text = emote == Emote.QUESTION ? "?" : "!";
         }
 
         if (Bubble != null)

@@ -27,22 +27,22 @@ public class FloatVariable : ScriptableObject {
         get { return _value; }
     }
 
-    public float Add(float val) {
+    public float Add(float amount) {
         var oldVal = _value;
         // With no max variable the value only has a lower bound.
         float max = _maxVariable == null ? float.MaxValue : _maxVariable.Value;
         // Clamped to [min, max]; e.g. min 0, max 10, value 8, Add(5) gives 10.
-        _value = Mathf.Clamp(_value + val, min, max);
+        _value = Mathf.Clamp(_value + amount, min, max);
         onValueChanged?.Invoke(_value, oldVal);
         return _value;
     }
 
-    public void AddVoid(float val) {
-        Add(val);
+    public void AddVoid(float amount) {
+        Add(amount);
     }
 
-    public float Subtract(float val) {
-        return Add(-val);
+    public float Subtract(float amount) {
+        return Add(-amount);
     }
     
     // reset

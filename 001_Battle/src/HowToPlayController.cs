@@ -16,9 +16,9 @@ public class HowToPlayController : MonoBehaviour
     public void ShowModal()
     {
         howToPlayContainer.SetActive(true);
-        foreach (var obj in pages)
+        foreach (var page in pages)
         {
-            obj.SetActive(false);
+            page.SetActive(false);
         }
 
         pages[0].SetActive(true);

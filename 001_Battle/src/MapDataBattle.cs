@@ -50,9 +50,9 @@ public class WaveGroup
     public WaveData[] waveData;
     public GameObject spawnPoint;
 
-    public WaveGroup(WaveData[] array)
+    public WaveGroup(WaveData[] waves)
     {
-        waveData = array;
+        waveData = waves;
     }
 }
 
