@@ -10,20 +10,20 @@ public class FindOverwrittenAssets : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Dictionary<string, string> d = new Dictionary<string, string>();
-        d.Add("EntryEncounter", "148116e3b21ec604a913250e38a98868");
-        d.Add("Everything","d59cd5d045c7cac40bce5360f4fe6a44");
-        d.Add("MuchoSlimeEncounter","488d10627de768744bffb7dd27bcfc99");
-        d.Add("MuchoSlimeEncounterHARD","c60a36986ea7e74439baf9c0e6b612cf");
-        d.Add("PlantEncounter1","c66bc8456999cf042a3699297bf2f3de");
-        d.Add("PlantEncounter2","cfefaf4a6d254fb48817492510661ac2");
-        d.Add("SlimeEncounter2","cc04ee1970f90d441b98608595274386");
-        d.Add("SlimeEncounter3","d519a24d2ee3fff44a0358863f17e0ff");
-        d.Add("SlimeEncounter4","2d833e48c50a8f944bcfe0b596ce0f73");
-        d.Add("SlimeFinalBoss","37afe0ba98504c04ba8c3f2ae36a17ff");
+        Dictionary<string, string> guidsByEncounter = new Dictionary<string, string>();
+        guidsByEncounter.Add("EntryEncounter", "148116e3b21ec604a913250e38a98868");
+        guidsByEncounter.Add("Everything","d59cd5d045c7cac40bce5360f4fe6a44");
+        guidsByEncounter.Add("MuchoSlimeEncounter","488d10627de768744bffb7dd27bcfc99");
+        guidsByEncounter.Add("MuchoSlimeEncounterHARD","c60a36986ea7e74439baf9c0e6b612cf");
+        guidsByEncounter.Add("PlantEncounter1","c66bc8456999cf042a3699297bf2f3de");
+        guidsByEncounter.Add("PlantEncounter2","cfefaf4a6d254fb48817492510661ac2");
+        guidsByEncounter.Add("SlimeEncounter2","cc04ee1970f90d441b98608595274386");
+        guidsByEncounter.Add("SlimeEncounter3","d519a24d2ee3fff44a0358863f17e0ff");
+        guidsByEncounter.Add("SlimeEncounter4","2d833e48c50a8f944bcfe0b596ce0f73");
+        guidsByEncounter.Add("SlimeFinalBoss","37afe0ba98504c04ba8c3f2ae36a17ff");
         // This GUID also appears under SlimeEncounter4; Add throws only on duplicate keys, not on
         // duplicate values.
-        d.Add("SlimeMiniBossEncounter_HARD","2d833e48c50a8f944bcfe0b596ce0f73");
+        guidsByEncounter.Add("SlimeMiniBossEncounter_HARD","2d833e48c50a8f944bcfe0b596ce0f73");
     }
 
     // Update is called once per frame
