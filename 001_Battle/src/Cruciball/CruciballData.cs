@@ -61,10 +61,10 @@ namespace Cruciball
         private bool _cruciballVictoryThisRun = false;
         public bool CruciballVictoryThisRun => _cruciballVictoryThisRun;
 
-        public void SetRunCruciballLevelAndClass(int level, Class c)
+        public void SetRunCruciballLevelAndClass(int level, Class playerClass)
         {
             currentCruciballLevel = level;
-            currentClass = c;
+            currentClass = playerClass;
 
             // Clear the flag for each new run so an earlier run's victory isn't reported again.
             _cruciballVictoryThisRun = false;
@@ -211,12 +211,12 @@ namespace Cruciball
 
         public override string Name => KEY;
 
-        public CruciballManagerSaveData(int level, Class cls) : base(true)
+        public CruciballManagerSaveData(int level, Class playerClass) : base(true)
         {
             _cruciballLevel = level;
             // Stored as its integer value, so reordering Class members would load old saves as
             // different classes.
-            _class = (int)cls;
+            _class = (int)playerClass;
         }
     }
 }

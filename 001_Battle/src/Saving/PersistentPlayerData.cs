@@ -44,10 +44,10 @@ namespace Saving
 		{
             //Ensure we read all values if the classes list has been updated
             CruciballLevels.Clear();
-            foreach (Class item in System.Enum.GetValues(typeof(Class)))
+            foreach (Class playerClass in System.Enum.GetValues(typeof(Class)))
             {
                 // Every class starts at -1.
-                CruciballLevels.Add(item, -1);
+                CruciballLevels.Add(playerClass, -1);
             }
 
             //Create a fresh save file so it doesn't keep being generated
@@ -90,9 +90,9 @@ namespace Saving
 				cruciballLevels[i] = CruciballLevels[(Class)i];
 			}
 
-			PersistentSaveData runSave = new PersistentSaveData(cruciballLevels);
+			PersistentSaveData saveData = new PersistentSaveData(cruciballLevels);
 
-            runSave.Save();
+            saveData.Save();
 		}
 	}
 }

@@ -20,9 +20,9 @@ namespace Saving
 
         public int[] CruciballLevels => _cruciballLevels;
 
-        public PersistentSaveData(int[] maxCruciballLevel) : base(false)
+        public PersistentSaveData(int[] cruciballLevels) : base(false)
         {
-            _cruciballLevels = maxCruciballLevel;
+            _cruciballLevels = cruciballLevels;
         }
 	}
 }
