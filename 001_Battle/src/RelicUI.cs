@@ -89,21 +89,21 @@ public class RelicUI : MonoBehaviour
 	private void AddRelic(Relic toAdd)
 	{
 		// The in-flight damage relic uses the clock icon prefab.
-		GameObject gameObject = UnityEngine.Object.Instantiate(toAdd.effect switch
+		GameObject iconObject = UnityEngine.Object.Instantiate(toAdd.effect switch
 		{
 			RelicEffect.INFLIGHT_DAMAGE => clockIconPrefab, 
 			_ => relicIconPrefab, 
 		});
-		RelicIcon component = gameObject.GetComponent<RelicIcon>();
-		component.SetRelic(toAdd);
+		RelicIcon icon = iconObject.GetComponent<RelicIcon>();
+		icon.SetRelic(toAdd);
 		// An icon is created for every add, but only the first per effect is tracked. Extra icons
 		// are never reached by RemoveAll or RemoveRelic.
 		if (!icons.ContainsKey(toAdd.effect))
 		{
-			icons.Add(toAdd.effect, component);
+			icons.Add(toAdd.effect, icon);
 		}
-		gameObject.transform.SetParent(base.gameObject.transform, worldPositionStays: false);
-		gameObject.GetComponent<Image>().DOFade(1f, 0.5f).From(0f);
+		iconObject.transform.SetParent(gameObject.transform, worldPositionStays: false);
+		iconObject.GetComponent<Image>().DOFade(1f, 0.5f).From(0f);
 	}
 
 	private void RemoveRelic(Relic toRemove)
@@ -157,8 +157,8 @@ public class RelicUI : MonoBehaviour
 		{
 			// The echo counter shows the floored share of the last attack's damage, for example 37
 			// damage at 0.5 shows 18.
-			int num = Mathf.FloorToInt(AttackManager.PreviousAttackDamage * RelicManager.ECHO_CHAMBER_PERCENT);
-			icons[RelicEffect.ALL_ATTACKS_ECHO].SetCountdownText(num.ToString());
+			int echoDamage = Mathf.FloorToInt(AttackManager.PreviousAttackDamage * RelicManager.ECHO_CHAMBER_PERCENT);
+			icons[RelicEffect.ALL_ATTACKS_ECHO].SetCountdownText(echoDamage.ToString());
 		}
 		if (relicDescParams != null)
 		{
@@ -217,63 +217,62 @@ public class RelicUI : MonoBehaviour
 	private void ShowTooltip(Relic relic, RectTransform iconRect, Vector2 anchorPoint)
 	{
 		relicTooltip.gameObject.SetActive(value: true);
-		Rect rect = GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect;
-		RectTransform component = relicTooltip.GetComponent<RectTransform>();
-		Rect rect2 = component.rect;
-		Vector3 position = iconRect.transform.position;
-		Rect rect3 = iconRect.rect;
-		component.position = position;
-		Vector2 anchoredPosition = component.anchoredPosition;
-		Vector2 zero = Vector2.zero;
+		Rect canvasArea = GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect;
+		RectTransform tooltipTransform = relicTooltip.GetComponent<RectTransform>();
+		Rect tooltipArea = tooltipTransform.rect;
+		Rect iconArea = iconRect.rect;
+		tooltipTransform.position = iconRect.transform.position;
+		Vector2 anchoredPosition = tooltipTransform.anchoredPosition;
+		Vector2 offset = Vector2.zero;
 		Vector2 pivot = iconRect.pivot;
 		if (anchorPoint.x < 0.5f)
 		{
-			zero.x = 0f - (rect3.width * pivot.x + rect2.width * component.pivot.x);
+			offset.x = -(iconArea.width * pivot.x + tooltipArea.width * tooltipTransform.pivot.x);
 		}
 		else if (anchorPoint.x > 0.5f)
 		{
-			zero.x = rect3.width * pivot.x + rect2.width * component.pivot.x;
+			offset.x = iconArea.width * pivot.x + tooltipArea.width * tooltipTransform.pivot.x;
 		}
 		if (anchorPoint.y < 0.5f)
 		{
-			zero.y = 0f - (rect3.height * pivot.y + rect2.height * component.pivot.y);
+			offset.y = -(iconArea.height * pivot.y + tooltipArea.height * tooltipTransform.pivot.y);
 		}
 		else if (anchorPoint.y > 0.5f)
 		{
-			zero.y = rect3.height * pivot.y + rect2.height * component.pivot.y;
+			offset.y = iconArea.height * pivot.y + tooltipArea.height * tooltipTransform.pivot.y;
 		}
-		component.anchoredPosition += zero;
-		float num = rect2.width * component.pivot.x;
-		float num2 = rect.width - component.sizeDelta.x * (1f - component.pivot.x);
-		float num3 = 0f - (rect.height - component.sizeDelta.y * component.pivot.y);
-		float num4 = (0f - component.sizeDelta.y) * (1f - component.pivot.y);
-		Vector2 anchoredPosition2 = component.anchoredPosition;
-		Vector2 zero2 = zero;
-		if (anchoredPosition2.x < num)
+		tooltipTransform.anchoredPosition += offset;
+		float minX = tooltipArea.width * tooltipTransform.pivot.x;
+		float maxX = canvasArea.width - tooltipTransform.sizeDelta.x * (1f - tooltipTransform.pivot.x);
+		float minY = -(canvasArea.height - tooltipTransform.sizeDelta.y * tooltipTransform.pivot.y);
+		float maxY = -tooltipTransform.sizeDelta.y * (1f - tooltipTransform.pivot.y);
+		Vector2 shiftedPosition = tooltipTransform.anchoredPosition;
+		Vector2 overflowOffset = offset;
+		if (shiftedPosition.x < minX)
 		{
-			zero2.x = 0f - (rect3.width * pivot.x + rect2.width * component.pivot.x);
+			overflowOffset.x = -(iconArea.width * pivot.x + tooltipArea.width * tooltipTransform.pivot.x);
 		}
-		else if (anchoredPosition2.x > num2)
+		else if (shiftedPosition.x > maxX)
 		{
-			zero2.x = rect3.width * pivot.x + rect2.width * component.pivot.x;
+			overflowOffset.x = iconArea.width * pivot.x + tooltipArea.width * tooltipTransform.pivot.x;
 		}
-		if (anchoredPosition2.y < num3)
+		if (shiftedPosition.y < minY)
 		{
-			zero2.y = 0f - (rect3.height * pivot.y + rect2.height * component.pivot.y);
+			overflowOffset.y = -(iconArea.height * pivot.y + tooltipArea.height * tooltipTransform.pivot.y);
 		}
-		else if (anchoredPosition2.y > num4)
+		else if (shiftedPosition.y > maxY)
 		{
-			zero2.y = rect3.height * pivot.y + rect2.height * component.pivot.y;
+			overflowOffset.y = iconArea.height * pivot.y + tooltipArea.height * tooltipTransform.pivot.y;
 		}
 		// If the overflow checks pick a different side, the result is reset to the first shift
 		// with the same offset, so no side actually flips. Only the clamp that follows keeps the
 		// tooltip inside the canvas.
-		if (zero2 != zero)
+		if (overflowOffset != offset)
 		{
-			component.anchoredPosition = anchoredPosition + zero;
+			tooltipTransform.anchoredPosition = anchoredPosition + offset;
 		}
-		anchoredPosition = component.anchoredPosition;
-		component.anchoredPosition = new Vector2(Mathf.Clamp(anchoredPosition.x, num, num2), Mathf.Clamp(anchoredPosition.y, num3, num4));
+		anchoredPosition = tooltipTransform.anchoredPosition;
+		tooltipTransform.anchoredPosition = new Vector2(Mathf.Clamp(anchoredPosition.x, minX, maxX), Mathf.Clamp(anchoredPosition.y, minY, maxY));
 		relicTooltip.SetupTooltip(relic);
 	}
 
@@ -284,59 +283,58 @@ public class RelicUI : MonoBehaviour
 	private void ShowTooltipWorldPos(Relic relic, Vector2 worldAnchorPosition, Vector2 anchorPoint)
 	{
 		relicTooltip.gameObject.SetActive(value: true);
-		Rect rect = GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect;
-		RectTransform component = relicTooltip.GetComponent<RectTransform>();
-		Rect rect2 = component.rect;
-		Vector2 vector = worldAnchorPosition;
-		Rect rect3 = new Rect(vector, new Vector2(12f, 12f));
-		component.position = vector;
-		Vector2 anchoredPosition = component.anchoredPosition;
-		Vector2 zero = Vector2.zero;
+		Rect canvasArea = GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect;
+		RectTransform tooltipTransform = relicTooltip.GetComponent<RectTransform>();
+		Rect tooltipArea = tooltipTransform.rect;
+		Rect iconArea = new Rect(worldAnchorPosition, new Vector2(12f, 12f));
+		tooltipTransform.position = worldAnchorPosition;
+		Vector2 anchoredPosition = tooltipTransform.anchoredPosition;
+		Vector2 offset = Vector2.zero;
 		if (anchorPoint.x < 0.5f)
 		{
-			zero.x = 0f - (rect3.width + rect2.width * component.pivot.x);
+			offset.x = -(iconArea.width + tooltipArea.width * tooltipTransform.pivot.x);
 		}
 		else if (anchorPoint.x > 0.5f)
 		{
-			zero.x = rect3.width + rect2.width * component.pivot.x;
+			offset.x = iconArea.width + tooltipArea.width * tooltipTransform.pivot.x;
 		}
 		if (anchorPoint.y < 0.5f)
 		{
-			zero.y = 0f - (rect3.height + rect2.height * component.pivot.y);
+			offset.y = -(iconArea.height + tooltipArea.height * tooltipTransform.pivot.y);
 		}
 		else if (anchorPoint.y > 0.5f)
 		{
-			zero.y = rect3.height + rect2.height * component.pivot.y;
+			offset.y = iconArea.height + tooltipArea.height * tooltipTransform.pivot.y;
 		}
-		component.anchoredPosition += zero;
-		float num = rect2.width * component.pivot.x;
-		float num2 = rect.width - component.sizeDelta.x * (1f - component.pivot.x);
-		float num3 = 0f - (rect.height - component.sizeDelta.y * component.pivot.y);
-		float num4 = (0f - component.sizeDelta.y) * (1f - component.pivot.y);
-		Vector2 anchoredPosition2 = component.anchoredPosition;
-		Vector2 zero2 = zero;
-		if (anchoredPosition2.x < num)
+		tooltipTransform.anchoredPosition += offset;
+		float minX = tooltipArea.width * tooltipTransform.pivot.x;
+		float maxX = canvasArea.width - tooltipTransform.sizeDelta.x * (1f - tooltipTransform.pivot.x);
+		float minY = -(canvasArea.height - tooltipTransform.sizeDelta.y * tooltipTransform.pivot.y);
+		float maxY = -tooltipTransform.sizeDelta.y * (1f - tooltipTransform.pivot.y);
+		Vector2 shiftedPosition = tooltipTransform.anchoredPosition;
+		Vector2 overflowOffset = offset;
+		if (shiftedPosition.x < minX)
 		{
-			zero2.x = 0f - (rect3.width + rect2.width * component.pivot.x);
+			overflowOffset.x = -(iconArea.width + tooltipArea.width * tooltipTransform.pivot.x);
 		}
-		else if (anchoredPosition2.x > num2)
+		else if (shiftedPosition.x > maxX)
 		{
-			zero2.x = rect3.width + rect2.width * component.pivot.x;
+			overflowOffset.x = iconArea.width + tooltipArea.width * tooltipTransform.pivot.x;
 		}
-		if (anchoredPosition2.y < num3)
+		if (shiftedPosition.y < minY)
 		{
-			zero2.y = 0f - (rect3.height + rect2.height * component.pivot.y);
+			overflowOffset.y = -(iconArea.height + tooltipArea.height * tooltipTransform.pivot.y);
 		}
-		else if (anchoredPosition2.y > num4)
+		else if (shiftedPosition.y > maxY)
 		{
-			zero2.y = rect3.height + rect2.height * component.pivot.y;
+			overflowOffset.y = iconArea.height + tooltipArea.height * tooltipTransform.pivot.y;
 		}
-		if (zero2 != zero)
+		if (overflowOffset != offset)
 		{
-			component.anchoredPosition = anchoredPosition + zero;
+			tooltipTransform.anchoredPosition = anchoredPosition + offset;
 		}
-		anchoredPosition = component.anchoredPosition;
-		component.anchoredPosition = new Vector2(Mathf.Clamp(anchoredPosition.x, num, num2), Mathf.Clamp(anchoredPosition.y, num3, num4));
+		anchoredPosition = tooltipTransform.anchoredPosition;
+		tooltipTransform.anchoredPosition = new Vector2(Mathf.Clamp(anchoredPosition.x, minX, maxX), Mathf.Clamp(anchoredPosition.y, minY, maxY));
 		relicTooltip.SetupTooltip(relic);
 	}
 
