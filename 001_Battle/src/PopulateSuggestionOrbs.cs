@@ -76,7 +76,7 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 		{
 			_rewiredEventSystem.SetSelectedGameObject(_viewAllButton);
 		}
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(value: false);
 	}
 
 	/// <summary>
@@ -92,73 +92,72 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 		}
 		// Calling AttemptUseRelic here also counts as a relic use, so this check has that side
 		// effect.
-		int num = (relicManager.AttemptUseRelic(RelicEffect.ADDITIONAL_ORB_RELIC_OPTIONS) ? 4 : 3);
-		Button button = null;
-		Button[] array = potentialDownButtons;
+		int optionCount = (relicManager.AttemptUseRelic(RelicEffect.ADDITIONAL_ORB_RELIC_OPTIONS) ? 4 : 3);
+		Button downButton = null;
 		// The first active button in potentialDownButtons becomes the down-navigation target for
 		// every shown option; if none is active it stays null.
-		foreach (Button button2 in array)
+		foreach (Button candidate in potentialDownButtons)
 		{
-			if (button2.gameObject.activeInHierarchy)
+			if (candidate.gameObject.activeInHierarchy)
 			{
-				button = button2;
+				downButton = candidate;
 				break;
 			}
 		}
 		for (int j = 0; j < uiObjects.Length; j++)
 		{
 			// Slots at or past the option count are hidden.
-			bool flag = j < num;
-			uiObjects[j].GetComponentInParent<UpgradeOption>().gameObject.SetActive(flag);
-			if (flag)
+			bool isShown = j < optionCount;
+			uiObjects[j].GetComponentInParent<UpgradeOption>().gameObject.SetActive(isShown);
+			if (isShown)
 			{
-				Button component = uiObjects[j].GetComponentInParent<Button>();
-				Navigation navigation = component.navigation;
-				navigation.selectOnDown = button;
-				component.navigation = navigation;
+				Button optionButton = uiObjects[j].GetComponentInParent<Button>();
+				Navigation navigation = optionButton.navigation;
+				navigation.selectOnDown = downButton;
+				optionButton.navigation = navigation;
 			}
 		}
 		_headerText.text = LocalizationManager.GetTranslation("Menu/New Orb");
 		_headerText.enabled = true;
 		_viewAllButton.SetActive(value: false);
-		int index = Random.Range(0, _orbPool.AvailableOrbs.Length);
-		_orbPool.AvailableOrbs[index].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
-		UpgradeOption componentInParent = uiObjects[0].GetComponentInParent<UpgradeOption>();
-		componentInParent.SpecifiedOrb = _orbPool.AvailableOrbs[index];
-		componentInParent.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
-		// num is always 3 or 4 here, so this branch always runs.
-		if (num > 1)
+		int firstIndex = Random.Range(0, _orbPool.AvailableOrbs.Length);
+		_orbPool.AvailableOrbs[firstIndex].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
+		UpgradeOption firstOption = uiObjects[0].GetComponentInParent<UpgradeOption>();
+		firstOption.SpecifiedOrb = _orbPool.AvailableOrbs[firstIndex];
+		firstOption.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
+		// optionCount is always 3 or 4 here, so this branch always runs.
+		if (optionCount > 1)
 		{
-			int num2 = Random.Range(0, _orbPool.AvailableOrbs.Length);
-			int num3 = Random.Range(0, _orbPool.AvailableOrbs.Length);
+			int secondIndex = Random.Range(0, _orbPool.AvailableOrbs.Length);
+			int thirdIndex = Random.Range(0, _orbPool.AvailableOrbs.Length);
 			// Rerolls until distinct from the earlier picks; a pool too small for that stops the
 			// loop and duplicates are allowed.
-			for (; _orbPool.AvailableOrbs.Length > 1 && index == num2; num2 = Random.Range(0, _orbPool.AvailableOrbs.Length))
+			for (; _orbPool.AvailableOrbs.Length > 1 && firstIndex == secondIndex; secondIndex = Random.Range(0, _orbPool.AvailableOrbs.Length))
 			{
 			}
-			for (; _orbPool.AvailableOrbs.Length > 2 && (num3 == index || num3 == num2); num3 = Random.Range(0, _orbPool.AvailableOrbs.Length))
+			for (; _orbPool.AvailableOrbs.Length > 2 && (thirdIndex == firstIndex || thirdIndex == secondIndex); thirdIndex = Random.Range(0, _orbPool.AvailableOrbs.Length))
 			{
 			}
-			UpgradeOption componentInParent2 = uiObjects[1].GetComponentInParent<UpgradeOption>();
-			componentInParent2.SpecifiedOrb = _orbPool.AvailableOrbs[num2];
-			componentInParent2.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
-			UpgradeOption componentInParent3 = uiObjects[2].GetComponentInParent<UpgradeOption>();
-			componentInParent3.SpecifiedOrb = _orbPool.AvailableOrbs[num3];
-			componentInParent3.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
-			_orbPool.AvailableOrbs[num2].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
-			_orbPool.AvailableOrbs[num3].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
-			if (num > 3 && uiObjects.Length > 3)
+			UpgradeOption secondOption = uiObjects[1].GetComponentInParent<UpgradeOption>();
+			secondOption.SpecifiedOrb = _orbPool.AvailableOrbs[secondIndex];
+			secondOption.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
+			UpgradeOption thirdOption = uiObjects[2].GetComponentInParent<UpgradeOption>();
+			thirdOption.SpecifiedOrb = _orbPool.AvailableOrbs[thirdIndex];
+			thirdOption.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
+			_orbPool.AvailableOrbs[secondIndex].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
+			_orbPool.AvailableOrbs[thirdIndex].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
+			if (optionCount > 3 && uiObjects.Length > 3)
 			{
-				int num4 = Random.Range(0, _orbPool.AvailableOrbs.Length);
+				int fourthIndex = Random.Range(0, _orbPool.AvailableOrbs.Length);
 				// Guarded like the loops above, so a pool of fewer than four orbs allows duplicates.
-				while (_orbPool.AvailableOrbs.Length > 3 && (index == num4 || num2 == num4 || num3 == num4))
+				while (_orbPool.AvailableOrbs.Length > 3 && (firstIndex == fourthIndex || secondIndex == fourthIndex || thirdIndex == fourthIndex))
 				{
-					num4 = Random.Range(0, _orbPool.AvailableOrbs.Length);
+					fourthIndex = Random.Range(0, _orbPool.AvailableOrbs.Length);
 				}
-				_orbPool.AvailableOrbs[num4].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
-				UpgradeOption componentInParent4 = uiObjects[3].GetComponentInParent<UpgradeOption>();
-				componentInParent4.SpecifiedOrb = _orbPool.AvailableOrbs[num4];
-				componentInParent4.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
+				_orbPool.AvailableOrbs[fourthIndex].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
+				UpgradeOption fourthOption = uiObjects[3].GetComponentInParent<UpgradeOption>();
+				fourthOption.SpecifiedOrb = _orbPool.AvailableOrbs[fourthIndex];
+				fourthOption.upgradeType = UpgradeOption.UpgradeType.INSPECT_NEW_ORB;
 			}
 		}
 		if (ControllerInputManager.IsPointerBased)
@@ -179,14 +178,14 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 	/// </summary>
 	private void RollForUpgradeOrNewOrb()
 	{
-		float num = 50f / (float)DeckManager.DeckSize;
-		float num2 = 6f;
-		IntRange upgradeRange = new IntRange(0, 6, num);
-		IntRange newOrbRange = new IntRange(6, 11, num2);
-		float num3 = RandomRange.Range(new IntRange[2] { upgradeRange, newOrbRange });
+		float upgradeWeight = 50f / DeckManager.DeckSize;
+		float newOrbWeight = 6f;
+		IntRange upgradeRange = new IntRange(0, 6, upgradeWeight);
+		IntRange newOrbRange = new IntRange(6, 11, newOrbWeight);
+		float roll = RandomRange.Range(new IntRange[2] { upgradeRange, newOrbRange });
 		// Upgrades are offered only when the roll lands at 6 or above and some orb is upgradeable,
 		// or when the debug override is set in a debug build.
-		if (num3 >= 6f && deckManager.GetUpgradeableOrbs().Count > 0 || (Debug.isDebugBuild && _debugForceOrbUpgrade))
+		if (roll >= 6f && deckManager.GetUpgradeableOrbs().Count > 0 || (Debug.isDebugBuild && _debugForceOrbUpgrade))
 		{
 			CreateUpgradeOptions();
 		}
