@@ -18,11 +18,11 @@ public class RelicTooltip : MonoBehaviour
 	{
 		headerText.text = LocalizationManager.GetTranslation(relic.nameKey);
 		descriptionText.GetComponent<Localize>().Term = relic.descKey;
-		TooltipKeywordDescriptions componentInChildren = GetComponentInChildren<TooltipKeywordDescriptions>();
-		if (componentInChildren != null)
+		TooltipKeywordDescriptions keywordDescriptions = GetComponentInChildren<TooltipKeywordDescriptions>();
+		if (keywordDescriptions != null)
 		{
 			string translation = LocalizationManager.GetTranslation(relic.descKey, true, 0, true, true, null, "English");
-			componentInChildren.UpdateString(translation);
+			keywordDescriptions.UpdateString(translation);
 		}
 	}
 
@@ -33,39 +33,39 @@ public class RelicTooltip : MonoBehaviour
 	/// </summary>
 	public void MoveToPosition(Vector3 targetPos, Vector2 offset)
 	{
-		RectTransform component = GetComponent<RectTransform>();
-		Rect rect = component.rect;
-		Vector2 pivot = component.pivot;
-		Vector2 normalized = offset.normalized;
-		Vector3 vector = new Vector3(normalized.x * rect.width * pivot.x, normalized.y * rect.height * pivot.y);
-		base.transform.position = targetPos + (Vector3)offset + vector;
+		RectTransform rectTransform = GetComponent<RectTransform>();
+		Rect rect = rectTransform.rect;
+		Vector2 pivot = rectTransform.pivot;
+		Vector2 direction = offset.normalized;
+		Vector3 sizeShift = new Vector3(direction.x * rect.width * pivot.x, direction.y * rect.height * pivot.y);
+		transform.position = targetPos + (Vector3)offset + sizeShift;
 		Camera main = Camera.main;
 		if ((bool)main)
 		{
-			Vector2 vector2 = main.transform.position;
+			Vector2 cameraPosition = main.transform.position;
 			float orthographicSize = main.orthographicSize;
-			// Half the view width, as orthographicSize times aspect; vector3 is the top-left
-			// corner of the view and vector4 the bottom-right.
-			float num = orthographicSize * main.aspect;
-			Vector2 vector3 = vector2 + new Vector2(0f - num, orthographicSize);
-			Vector2 vector4 = vector2 + new Vector2(num, 0f - orthographicSize);
-			bool flag = false;
-			Vector3 position = base.transform.position;
-			if (position.x + rect.width * (1f - pivot.x) > vector4.x || position.x - rect.width * pivot.x < vector3.x)
+			// Half the view width, as orthographicSize times aspect; topLeft is the top-left
+			// corner of the view and bottomRight the bottom-right.
+			float halfWidth = orthographicSize * main.aspect;
+			Vector2 topLeft = cameraPosition + new Vector2(-halfWidth, orthographicSize);
+			Vector2 bottomRight = cameraPosition + new Vector2(halfWidth, -orthographicSize);
+			bool overflows = false;
+			Vector3 position = transform.position;
+			if (position.x + rect.width * (1f - pivot.x) > bottomRight.x || position.x - rect.width * pivot.x < topLeft.x)
 			{
-				flag = true;
+				overflows = true;
 				offset.x *= -1f;
 			}
-			if (position.y + rect.height * (1f - pivot.y) > vector3.y || position.y - rect.height * pivot.y < vector4.y)
+			if (position.y + rect.height * (1f - pivot.y) > topLeft.y || position.y - rect.height * pivot.y < bottomRight.y)
 			{
-				flag = true;
+				overflows = true;
 				offset.y *= -1f;
 			}
-			if (flag)
+			if (overflows)
 			{
-				normalized = offset.normalized;
-				vector = new Vector3(normalized.x * rect.width * pivot.x, normalized.y * rect.height * pivot.y);
-				base.transform.position = targetPos + (Vector3)offset + vector;
+				direction = offset.normalized;
+				sizeShift = new Vector3(direction.x * rect.width * pivot.x, direction.y * rect.height * pivot.y);
+				transform.position = targetPos + (Vector3)offset + sizeShift;
 			}
 		}
 	}
