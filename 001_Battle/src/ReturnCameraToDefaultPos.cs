@@ -20,12 +20,12 @@ public class ReturnCameraToDefaultPos : MonoBehaviour
 
 	private void Awake()
 	{
-		_initialPosition = base.transform.position;
+		_initialPosition = transform.position;
 	}
 
 	public void SetNewDefaultPosition()
 	{
-		_initialPosition = base.transform.position;
+		_initialPosition = transform.position;
 	}
 
 	/// <summary>
@@ -39,22 +39,22 @@ public class ReturnCameraToDefaultPos : MonoBehaviour
 		{
 			freeCameraMoving = false;
 		}
-		Vector3 initialPosition = this.initialPosition;
-		initialPosition.z = base.transform.position.z;
+		Vector3 targetPosition = initialPosition;
+		targetPosition.z = transform.position.z;
 		if (Mathf.Approximately(duration, 0f))
 		{
-			base.transform.position = initialPosition;
+			transform.position = targetPosition;
 			LerpComplete();
 		}
 		else
 		{
 			if (duration < 0f)
 			{
-				duration = Mathf.Min(1f, (base.transform.position - initialPosition).magnitude / 2f);
+				duration = Mathf.Min(1f, (transform.position - targetPosition).magnitude / 2f);
 			}
 			if (!freeCameraMoving)
 			{
-				base.transform.DOMove(initialPosition, duration).onComplete += LerpComplete;
+				transform.DOMove(targetPosition, duration).onComplete += LerpComplete;
 			}
 		}
 	}
