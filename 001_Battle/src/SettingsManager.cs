@@ -106,7 +106,7 @@ public class SettingsManager : MonoBehaviour
         // maps to a valid level.
         int vignetteIntensity = Mathf.Clamp(PlayerPrefs.GetInt(KEY_VIGNETTE_INTENSITY, (int)IntensityLevel.HIGH), (int)IntensityLevel.OFF, (int)IntensityLevel.HIGH);
         float speedupLevel = PlayerPrefs.GetFloat(KEY_SPEEDUP_LEVEL, 1.5f);
-        float speepupToggle = PlayerPrefs.GetInt(KEY_SPEEDUP_TOGGLE, 1);
+        float speedupToggle = PlayerPrefs.GetInt(KEY_SPEEDUP_TOGGLE, 1);
 
         // 0 by 0 means nothing was saved, so it falls back to the last listed resolution in
         // full-screen window.
@@ -123,9 +123,9 @@ public class SettingsManager : MonoBehaviour
             _screenMode = (FullScreenMode)screenMode;
             // Full-screen window takes the highest rounded-up rate for that size; other modes keep
             // the monitor's current rate.
-            int rr = _screenMode == FullScreenMode.FullScreenWindow ? GetMaxRefreshRateForResolution(_resolution, true)
+            int refreshRate = _screenMode == FullScreenMode.FullScreenWindow ? GetMaxRefreshRateForResolution(_resolution, true)
                                                                     : Screen.currentResolution.refreshRate;
-            _resolution.refreshRate = rr;
+            _resolution.refreshRate = refreshRate;
         }
 
         SetResolutionIfNeeded();
@@ -139,7 +139,7 @@ public class SettingsManager : MonoBehaviour
         VignetteIntensity = (IntensityLevel)vignetteIntensity;
         Language = LocalizationManager.CurrentLanguage;
         SpeedupLevel = speedupLevel;
-        SpeedupToggle = speepupToggle == 1;
+        SpeedupToggle = speedupToggle == 1;
     }
 
     /// <summary>
@@ -253,7 +253,7 @@ public class SettingsManager : MonoBehaviour
         PlayerPrefs.SetFloat(KEY_SCREENSHAKE_INTENSITY, ScreenshakeInstensity);
         PlayerPrefs.SetInt(KEY_VIGNETTE_INTENSITY, (int)VignetteIntensity);
         PlayerPrefs.SetFloat(KEY_SPEEDUP_LEVEL, SpeedupLevel);
-        PlayerPrefs.SetInt(KEY_SPEEDUP_TOGGLE, (int)(SpeedupToggle ? 1 : 0));
+        PlayerPrefs.SetInt(KEY_SPEEDUP_TOGGLE, SpeedupToggle ? 1 : 0);
         
         PlayerPrefs.Save();
         
