@@ -54,16 +54,16 @@ public class ScrollBarContentScroller : MonoBehaviour
             RectTransform rectTransform = selected.GetComponent<RectTransform>();
             // Bottom edge of the item measured downward from the content top, e.g. y -120 and
             // height 40 gives 160.
-            float objectTop = Mathf.Abs(rectTransform.anchoredPosition.y) + rectTransform.rect.height;
+            float objectBottom = Mathf.Abs(rectTransform.anchoredPosition.y) + rectTransform.rect.height;
             float top = ContentPanel.anchoredPosition.y;
             // Visible window in content space runs from the current scroll offset down by one
             // viewport height.
             float bottom = ContentPanel.anchoredPosition.y + ScrollRectTransform.rect.height;
-            if (objectTop > bottom)
+            if (objectBottom > bottom)
             {
                 // Scrolls just far enough that the item's bottom sits on the viewport's bottom
                 // edge, e.g. 160 - 100 = 60.
-                float diff = objectTop - ScrollRectTransform.rect.height;
+                float diff = objectBottom - ScrollRectTransform.rect.height;
                 ContentPanel.anchoredPosition = new Vector2(ContentPanel.anchoredPosition.x, diff);
             }
             else if (Mathf.Abs(rectTransform.anchoredPosition.y) < top)
