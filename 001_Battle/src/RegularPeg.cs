@@ -264,12 +264,12 @@ public class RegularPeg : Peg
 
         // Keeps horizontal mirroring. A localScale.x of -1 scales to -1.5 and then to -0.3.
         var sign = Mathf.Sign(transform.localScale.x);
-        var v1 = 1.5f * sign;
-        var v2 = 0.3f * sign;
+        var swellX = 1.5f * sign;
+        var shrinkX = 0.3f * sign;
         // Swells to 1.5 over 0.1 s, then shrinks to 0.3 over 0.3 s. OnDestroyAnimationEnded then
         // restores the scale captured in OnEnable and shows the destroyed sprite.
-        _destructionSequence.Append(transform.DOScale(new Vector3(v1, 1.5f), 0.1f))
-                            .Append(transform.DOScale(new Vector3(v2, 0.3f), 0.3f))
+        _destructionSequence.Append(transform.DOScale(new Vector3(swellX, 1.5f), 0.1f))
+                            .Append(transform.DOScale(new Vector3(shrinkX, 0.3f), 0.3f))
                             .OnComplete(OnDestroyAnimationEnded);
     }
 
