@@ -235,9 +235,9 @@ public class PachinkoBall : MonoBehaviour, IUpdateableBySimulation
             case FireballState.AIMING:
                 // Confusion spins the aimer continuously and ignores mouse and stick input. It
                 // also blocks the click-to-aim path below.
-                bool pachinkringing = _playerStatusEffectController != null &&
+                bool isConfused = _playerStatusEffectController != null &&
                                       _playerStatusEffectController.HasEffect(StatusEffectType.Confusion);
-                if (pachinkringing)
+                if (isConfused)
                 {
                     transform.Rotate(0, 0, confusionRotateSpeed * Time.unscaledDeltaTime);
                     _aimVector = transform.right;
@@ -315,7 +315,7 @@ public class PachinkoBall : MonoBehaviour, IUpdateableBySimulation
                             Fire();
                         }
                     }
-                    else if (!pachinkringing)
+                    else if (!isConfused)
                     {
                         _aimVector =(_mainCamera.ScreenToWorldPoint(Input.mousePosition) -
                                                   transform.position).normalized;
@@ -642,25 +642,25 @@ public class PachinkoBall : MonoBehaviour, IUpdateableBySimulation
                     spawnPos.y = 4;
                 }
 
-                float magnitudeOfDontKnow = 0;
+                float splitForce = 0;
                 foreach (var contact in collision.contacts)
                 {
-                    magnitudeOfDontKnow += contact.normalImpulse;
+                    splitForce += contact.normalImpulse;
                 }
 
                 // The summed contact impulse divided by the fixed timestep becomes a force-like
                 // value for AddForce. Bomb or relic fling force is then added, and the total is
                 // scaled by MultiballForceMod.
-                magnitudeOfDontKnow /= Time.fixedDeltaTime;
+                splitForce /= Time.fixedDeltaTime;
 
                 if (peg is RegularPeg && !_refreshPegHitThisTurn && _relicManager != null && _relicManager.RelicEffectActive(RelicEffect.BOMB_FORCE_ALWAYS))
                 {
                     RegularPeg regularPeg = peg as RegularPeg;
-                    magnitudeOfDontKnow += regularPeg.bombRelicFlingForce;
+                    splitForce += regularPeg.bombRelicFlingForce;
                 }
                 else if (bomb != null && bomb.ShouldExplode())
                 {
-                    magnitudeOfDontKnow += collision.collider.GetComponent<Bomb>().bombFlingForce;
+                    splitForce += collision.collider.GetComponent<Bomb>().bombFlingForce;
                 }
 
                 // Instantiate copies this ball, including its current state. Init and SetFiring
@@ -670,7 +670,7 @@ public class PachinkoBall : MonoBehaviour, IUpdateableBySimulation
                 mbPachinko.Init(_relicManager, _aimVector, _predictionManager, _playerStatusEffectController);
                 mbPachinko.multiballLevel = multiballLevel;
                 mbPachinko.SetFiring();
-                mb.GetComponent<Rigidbody2D>().AddForce(perpendicular * (magnitudeOfDontKnow * MultiballForceMod));
+                mb.GetComponent<Rigidbody2D>().AddForce(perpendicular * (splitForce * MultiballForceMod));
 
                 // The ice orb behaviour is disabled on copies, and the copy shows this ball's
                 // current sprite.
