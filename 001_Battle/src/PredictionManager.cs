@@ -229,14 +229,14 @@ public class PredictionManager : MonoBehaviour
         // Renderers and UI graphics are destroyed after the move, leaving only colliders and
         // logic. DOKill stops tweens on a renderer before it is destroyed.
         SceneManager.MoveGameObjectToScene(newObject, _predictionScene);
-        foreach (var obj in newObject.GetComponentsInChildren<Renderer>(true))
+        foreach (var childRenderer in newObject.GetComponentsInChildren<Renderer>(true))
         {
-            obj.DOKill();
-            Destroy(obj);
+            childRenderer.DOKill();
+            Destroy(childRenderer);
         }
-        foreach (var obj in newObject.GetComponentsInChildren<UnityEngine.UI.Graphic>(true))
+        foreach (var graphic in newObject.GetComponentsInChildren<UnityEngine.UI.Graphic>(true))
         {
-            Destroy(obj);
+            Destroy(graphic);
         }
         _dummyPegs.Add(newObject);
     }
@@ -285,9 +285,9 @@ public class PredictionManager : MonoBehaviour
     /// </summary>
     public void KillAllPegs()
     {
-        foreach (GameObject obj in _dummyPegs)
+        foreach (GameObject dummyPeg in _dummyPegs)
         {
-            Destroy(obj);
+            Destroy(dummyPeg);
         }
         _dummyPegs.Clear();
         _movingPegs.Clear();
@@ -338,14 +338,14 @@ public class PredictionManager : MonoBehaviour
             _lineRenderer.positionCount = _maxIterations;
             for (var i = 0; i < _maxIterations && _dummy != null; i++)
             {
-                foreach (IUpdateableBySimulation obj in simulatedObjs)
+                foreach (IUpdateableBySimulation simulatedObj in simulatedObjs)
                 {
-                    obj.DoUpdate(_predictionPhysicsScene);
+                    simulatedObj.DoUpdate(_predictionPhysicsScene);
                 }
 
-                foreach (IUpdateableBySimulation obj in _updateableSceneObjs)
+                foreach (IUpdateableBySimulation sceneObj in _updateableSceneObjs)
                 {
-                    obj.DoUpdate(_predictionPhysicsScene);
+                    sceneObj.DoUpdate(_predictionPhysicsScene);
                 }
                 
                 UpdatePredictionPegs();
@@ -399,9 +399,9 @@ public class PredictionManager : MonoBehaviour
         _lineRenderer.enabled = status;
         if (!status)
         {
-            foreach (GameObject obj in _bounceIndicatorList)
+            foreach (GameObject indicator in _bounceIndicatorList)
             {
-                obj.SetActive(false);
+                indicator.SetActive(false);
             }
         }
     }
@@ -415,26 +415,26 @@ public class PredictionManager : MonoBehaviour
     public void PlayerFired()
     {
         SetLineRendererStatus(false);
-        foreach (IUpdateableBySimulation item in _updateableSceneObjs)
+        foreach (IUpdateableBySimulation sceneObj in _updateableSceneObjs)
         {
-            item.Disable();
+            sceneObj.Disable();
         }
     }
 
 
     private void CreateBounceIndicator(Vector3 collisionPoint, Vector3 collisionOrbPosition)
     {
-        GameObject obj = _bounceIndicatorObjectPool.GetPooledObject();
-        float radius = obj.transform.localScale.x + _additionalBounceOffset;
+        GameObject indicator = _bounceIndicatorObjectPool.GetPooledObject();
+        float radius = indicator.transform.localScale.x + _additionalBounceOffset;
         
         // Moves the marker from the contact point toward the ball's centre, by the marker's scale
         // plus the extra offset. With a scale of 0.5 and an offset of 0.15, it goes 65% of the
         // way.
-        obj.transform.position = (collisionPoint) + ((collisionOrbPosition - collisionPoint) * (radius));
-        obj.SetActive(true);
-        if (!_bounceIndicatorList.Contains(obj))
+        indicator.transform.position = (collisionPoint) + ((collisionOrbPosition - collisionPoint) * (radius));
+        indicator.SetActive(true);
+        if (!_bounceIndicatorList.Contains(indicator))
         {
-            _bounceIndicatorList.Add(obj);
+            _bounceIndicatorList.Add(indicator);
         }
         
     }
