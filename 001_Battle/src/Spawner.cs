@@ -58,7 +58,7 @@ public class Spawner : MonoBehaviour
         // Tracks the earliest future wave so a forced spawn can pull it forward when no wave is
         // due yet.
         int spawnsSoonestTurn = int.MaxValue;
-        WaveData spawnData = null;
+        WaveData soonestWave = null;
         foreach (WaveData spawn in _upcomingSpawns)
         {
             if (_currentTurn >= spawn.turnNumber)
@@ -81,7 +81,7 @@ public class Spawner : MonoBehaviour
             else if (spawn.turnNumber < spawnsSoonestTurn)
             {
                 spawnsSoonestTurn = spawn.turnNumber;
-                spawnData = spawn;
+                soonestWave = spawn;
             }
         }
 
@@ -96,14 +96,14 @@ public class Spawner : MonoBehaviour
         // A forced spawn jumps the turn counter to the soonest wave's turn, e.g. turn 2 with waves
         // at 5 and 7 sets it to 5; the counter is not incremented afterwards, unlike the normal
         // path.
-        if (_currentSpawnData == null && spawnData != null && force == true)
+        if (_currentSpawnData == null && soonestWave != null && force == true)
         {
-            if (CanSpawn(spawnData.spawnData))
+            if (CanSpawn(soonestWave.spawnData))
             {
                 _currentTurn = spawnsSoonestTurn;
-                _currentSpawnData = spawnData.spawnData;
+                _currentSpawnData = soonestWave.spawnData;
                 PlayAnimation(_currentSpawnData.SpawnPointInitialAnimationTrigger);
-                _upcomingSpawns.Remove(spawnData);
+                _upcomingSpawns.Remove(soonestWave);
                 _spawnerState = SpawnerState.SPAWNING_START;
             }
         }
