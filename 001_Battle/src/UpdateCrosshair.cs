@@ -10,7 +10,7 @@ public class UpdateCrosshair : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Stored but not used by the shown code.
+        // Stored but never read.
         _initialDistance = this.transform.localPosition.x;
         _fireball = this.transform.parent.GetComponent<PachinkoBall>();
         _renderer = this.GetComponent<SpriteRenderer>();
