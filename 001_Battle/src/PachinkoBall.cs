@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Battle.Pachinko;
 using Battle.StatusEffects;
-using MoreMountains.Feedbacks;
 using PeglinUI;
 using Relics;
 using UI;

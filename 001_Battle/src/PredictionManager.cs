@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using Battle.PegBehaviour;
 using DG.Tweening;
-using MoreMountains.Feedbacks;
 using PeglinUtils;
 using Relics;
 using UnityEngine;
-using Random = UnityEngine.Random;
-using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -1,7 +1,4 @@
-using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
-using DG.Tweening;
 using Battle.Enemies;
 
 /// <summary>

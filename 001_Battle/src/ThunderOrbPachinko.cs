@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// On hitting a peg, the ball chains up to numZaps zaps. Each zap goes to a peg within zapDistance
