@@ -30,7 +30,7 @@ public class TrajectorySimulation : MonoBehaviour
     // define values for old velocity and updated velocity according to value for mass and applied force (fireForce)
     Vector3[] perp1;
     Vector3[] perp2;
-    Vector3[] segVel;
+    Vector3[] segmentStarts;
 
     void OnEnable()
     {
@@ -44,7 +44,7 @@ public class TrajectorySimulation : MonoBehaviour
         // re-enabling.
         perp1 = new Vector3[segmentCount];
         perp2 = new Vector3[segmentCount];
-        segVel = new Vector3[segmentCount];
+        segmentStarts = new Vector3[segmentCount];
         // The line is drawn at 60% of the ball's diameter, e.g. radius 0.25 gives a width of 0.3.
         sightLine.startWidth = radius * 2 * .6f;
         sightLine.endWidth = radius * 2 * .6f;
@@ -90,7 +90,7 @@ public class TrajectorySimulation : MonoBehaviour
             Vector3 perpendicularB = Vector3.Cross(nextPos, Vector3.forward * -1).normalized * radius + prev;
             perp1[i] = perpendicularA;
             perp2[i] = perpendicularB;
-            segVel[i] = prev;
+            segmentStarts[i] = prev;
             // Casting from both edges and the centre catches obstacles a single centre ray would
             // miss by up to the ball's radius.
             Vector3[] perpAndCenter = { perpendicularB, perpendicularA, prev };
