@@ -119,8 +119,8 @@ public class UpgradeOption : MonoBehaviour, ISelectHandler, IDeselectHandler, IP
     {
         if (_orbInfoWidgetPool == null)
         {
-            GameObject managers = new GameObject();
-            _orbInfoWidgetPool = managers.AddComponent<ObjectPoolerDict>();
+            GameObject poolObject = new GameObject();
+            _orbInfoWidgetPool = poolObject.AddComponent<ObjectPoolerDict>();
         }
         
     }
