@@ -17,56 +17,56 @@ namespace Battle.Attacks.DamageModifiers
                 return 0f;
             }
 
-            var num = 0f;
-            List<GameObject> list;
-            var flag = true;
+            var stoneDamage = 0f;
+            List<GameObject> deck;
+            var useBattleDeck = true;
             // Uses the battle deck only when it is non-empty and holds no destroyed entries;
             // otherwise it falls back to the complete deck.
             if (deckManager.battleDeck == null || deckManager.battleDeck.Count == 0)
             {
-                flag = false;
+                useBattleDeck = false;
             }
             else
             {
-                foreach (var gameObject in deckManager.battleDeck)
+                foreach (var orb in deckManager.battleDeck)
                 {
-                    if (gameObject == null)
+                    if (orb == null)
                     {
-                        flag = false;
+                        useBattleDeck = false;
                         break;
                     }
                 }
             }
 
-            if (flag)
+            if (useBattleDeck)
             {
-                list = deckManager.battleDeck;
+                deck = deckManager.battleDeck;
             }
             else
             {
-                list = DeckManager.completeDeck;
+                deck = DeckManager.completeDeck;
             }
 
-            if (list != null)
+            if (deck != null)
             {
-                foreach (var gameObject2 in list)
+                foreach (var orb in deck)
                 {
-                    if (gameObject2 != null)
+                    if (orb != null)
                     {
-                        var component = gameObject2.GetComponent<Attack>();
+                        var attack = orb.GetComponent<Attack>();
                         // Boulders and orbelisks count only when their flags are set; a match on
                         // any one of the three counts once.
-                        if (component != null && (component.IsStone ||
-                                                  (includeBoulder && component.IsBoulder) ||
-                                                  ((includeOrbelisk && component.IsOrbelisk))))
+                        if (attack != null && (attack.IsStone ||
+                                               (includeBoulder && attack.IsBoulder) ||
+                                               (includeOrbelisk && attack.IsOrbelisk)))
                         {
-                            num += critCount == 0 ? damagePerStone : critPerStone;
+                            stoneDamage += critCount == 0 ? damagePerStone : critPerStone;
                         }
                     }
                 }
             }
 
-            return num;
+            return stoneDamage;
         }
 
         private void SetLocParams()
