@@ -22,16 +22,16 @@ namespace Battle.Attacks
         public override void UpdateBattleParameters()
         {
             base.UpdateBattleParameters();
-            var s = "";
+            var bonusText = "";
             // Floors half, by default, of the previous attack's damage; example: 7 with 0.5 gives
             // 3. Below 1, ECHO_DMG is set empty so no bonus text shows.
-            var i = Mathf.FloorToInt(AttackManager.PreviousAttackDamage * prevAttackDmgMod);
-            if (i >= 1)
+            var echoDamage = Mathf.FloorToInt(AttackManager.PreviousAttackDamage * prevAttackDmgMod);
+            if (echoDamage >= 1)
             {
-                s = "(<style=dmg_bonus>+" + i.ToString() + "</style>)";
+                bonusText = "(<style=dmg_bonus>+" + echoDamage.ToString() + "</style>)";
             }
 
-            paramsManager.SetParameterValue("ECHO_DMG", s, true);
+            paramsManager.SetParameterValue("ECHO_DMG", bonusText, true);
         }
 
         public override void ClearBattleParameters()
