@@ -48,7 +48,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                 _currentRotation = 0;
                 // The z offset for each state matches the one StartSpecialMove uses for the same
                 // state: -0.5 for 0, -1 for 1.
-                float num = -0.5f;
+                float flyingZOffset = -0.5f;
                 // If the slot to the left already holds a RotatingSquareEnemy, this one takes the
                 // right-hand corner of the pair.
                 if (flyingSlotIndex > 0)
@@ -57,10 +57,10 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                     if (flyingEnemyAtSlot != null && flyingEnemyAtSlot is RotatingSquareEnemy)
                     {
                         _currentRotation = 1;
-                        num = -1f;
+                        flyingZOffset = -1f;
                     }
                 }
-                base.transform.position += new Vector3(0f, FlyingYOffset, num);
+                transform.position += new Vector3(0f, FlyingYOffset, flyingZOffset);
             }
             else
             {
@@ -73,17 +73,17 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                     // On the ground, 3 is the left corner and 2 the right, with z offsets 0 and
                     // -0.1.
                     _currentRotation = 3;
-                    float num2 = 0f;
+                    float groundZOffset = 0f;
                     if (groundSlotIndex > 0)
                     {
                         Enemy groundEnemyAtSlot = _enemyManager.GetGroundEnemyAtSlot(groundSlotIndex - 1);
                         if (groundEnemyAtSlot != null && groundEnemyAtSlot is RotatingSquareEnemy)
                         {
                             _currentRotation = 2;
-                            num2 = -0.1f;
+                            groundZOffset = -0.1f;
                         }
                     }
-                    base.transform.position += new Vector3(0f, 0f, num2);
+                    transform.position += new Vector3(0f, 0f, groundZOffset);
                 }
             }
         }
@@ -105,7 +105,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
             return;
         }
         isMoving = true;
-        Vector3 vector = Vector3.zero;
+        Vector3 targetPosition = Vector3.zero;
         switch (_currentRotation)
         {
             case 0:
@@ -119,7 +119,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                 // State 0 relies on a flying slot existing one index to the right.
                 _previousSlotIndex++;
                 flyingSlots[_previousSlotIndex].Enemy = this;
-                vector = flyingSlots[_previousSlotIndex].Position + new Vector3(0f, FlyingYOffset, -1f);
+                targetPosition = flyingSlots[_previousSlotIndex].Position + new Vector3(0f, FlyingYOffset, -1f);
                 IsFlying = true;
                 enemyTypes |= EnemyType.Flying;
                 _currentRotation = 1;
@@ -131,7 +131,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                 }
 
                 groundSlots[_previousSlotIndex].Enemy = this;
-                vector = groundSlots[_previousSlotIndex].Position + new Vector3(0f, 0f, -0.1f);
+                targetPosition = groundSlots[_previousSlotIndex].Position + new Vector3(0f, 0f, -0.1f);
                 IsFlying = false;
                 enemyTypes &= ~EnemyType.Flying;
                 _currentRotation = 2;
@@ -145,7 +145,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                 // State 2 relies on the index being at least 1.
                 _previousSlotIndex--;
                 groundSlots[_previousSlotIndex].Enemy = this;
-                vector = groundSlots[_previousSlotIndex].Position + new Vector3(0f, 0f, 0f);
+                targetPosition = groundSlots[_previousSlotIndex].Position + new Vector3(0f, 0f, 0f);
                 IsFlying = false;
                 enemyTypes &= ~EnemyType.Flying;
                 _currentRotation = 3;
@@ -157,7 +157,7 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
                 }
 
                 flyingSlots[_previousSlotIndex].Enemy = this;
-                vector = flyingSlots[_previousSlotIndex].Position + new Vector3(0f, FlyingYOffset, -0.5f);
+                targetPosition = flyingSlots[_previousSlotIndex].Position + new Vector3(0f, FlyingYOffset, -0.5f);
                 IsFlying = true;
                 enemyTypes |= EnemyType.Flying;
                 _currentRotation = 0;
@@ -165,8 +165,8 @@ public class RotatingSquareEnemy : SpecialMovementEnemy
         }
         _anim.SetBool(_moveAnim, value: true);
         // Vector2.Distance drops z. Moving from (0,1) to (2,1) at speed 1 takes 2 seconds.
-        var time = Mathf.Abs(Vector2.Distance(vector, transform.position)) / MoveSpeed;
-        transform.DOMove(vector, time).onComplete += SpecialMoveComplete;
+        var time = Mathf.Abs(Vector2.Distance(targetPosition, transform.position)) / MoveSpeed;
+        transform.DOMove(targetPosition, time).onComplete += SpecialMoveComplete;
     }
 
     private void SpecialMoveComplete()
