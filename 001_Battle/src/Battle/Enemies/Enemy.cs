@@ -672,9 +672,9 @@ _renderer = GetComponent<SpriteRenderer>();
             EndAction();
         }
 
-        public void IncrementAttackCharge(int num)
+        public void IncrementAttackCharge(int amount)
         {
-            currentChargeTime += num;
+            currentChargeTime += amount;
         }
 
         public virtual void Attack(int range, Vector3 targetPos)

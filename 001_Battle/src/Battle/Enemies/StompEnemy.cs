@@ -206,13 +206,13 @@ namespace Battle.Enemies
             }
         }
 
-        protected override IEnumerator RangedAttack(Vector3 vector3)
+        protected override IEnumerator RangedAttack(Vector3 targetPos)
         {
             CurrentlyActing = true;
             // Saves the start position so the enemy can jump back after striking.
             _returnToPos = transform.position;
             _stompState = StompState.JumpingToAttack;
-            StartMove(vector3);
+            StartMove(targetPos);
             yield return null;
         }
 

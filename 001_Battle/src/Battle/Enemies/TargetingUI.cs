@@ -21,13 +21,13 @@ namespace Battle.Enemies
         private void OnEnable()
         {
             var boxCollider = GetComponent<BoxCollider2D>();
-            var rect = GetComponent<RectTransform>();
+            var rectTransform = GetComponent<RectTransform>();
 
             if (boxCollider != null)
             {
                 // Shrinks the hit area to 60% of the rect width and 75% of its height, shifted
                 // down by 0.3. For example, a 2×4 rect gives a 1.2×3 box.
-                boxCollider.size = new Vector2(rect.rect.size.x * 0.6f, rect.rect.size.y * 0.75f);
+                boxCollider.size = new Vector2(rectTransform.rect.size.x * 0.6f, rectTransform.rect.size.y * 0.75f);
                 boxCollider.offset = new Vector2(0, -0.3f);
             }
         }
