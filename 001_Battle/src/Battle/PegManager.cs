@@ -395,9 +395,9 @@ namespace Battle
             } 
             else if (peg.IsDelayedDeath() && peg.pegType != Peg.PegType.CRIT && peg.pegType != Peg.PegType.RESET)
             {
-                bool ret = peg.pegType != Peg.PegType.DESTROYED && peg.pegType != Peg.PegType.DULL && peg.IsWaitingForDeath();
+                bool revived = peg.pegType != Peg.PegType.DESTROYED && peg.pegType != Peg.PegType.DULL && peg.IsWaitingForDeath();
                 peg.Reset(crit);
-                return ret;
+                return revived;
             }
 
             return false;
@@ -434,16 +434,16 @@ namespace Battle
         /// </summary>
         public int CountSpecialPegsOnBoard(Peg.PegType pegType)
         {
-            int num = 0;
+            int count = 0;
             foreach (Peg peg in _allPegs)
             {
                 if (peg.pegType == pegType && !peg.IsDisabled())
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
         
         // Called when a peg is destroyed and used to keep the peg lists up to date.

@@ -83,13 +83,13 @@ namespace Battle.PegBehaviour
         {
             // fromInvis fades toward 1 and otherwise toward 0, so the first fade moves away from
             // the starting alpha.
-            float startAlpha = fromInvis ? 1f : 0f;
+            float targetAlpha = fromInvis ? 1f : 0f;
             
 
             _fadeSeq = DOTween.Sequence();
             _fadeSeq.AppendInterval(Random.Range(minDelay, maxDelay));
             _fadeSeq
-                .Append(_spriteRenderer.DOFade(startAlpha, fadeTime)
+                .Append(_spriteRenderer.DOFade(targetAlpha, fadeTime)
                     .SetEase(Ease.InOutSine));
             _fadeSeq.AppendInterval((Random.Range(minDelay, maxDelay)));
             // With Yoyo, the whole sequence plays backwards on alternate loops, so the peg fades

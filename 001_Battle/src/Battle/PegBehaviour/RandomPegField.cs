@@ -77,7 +77,7 @@ namespace Battle.PegBehaviour
             }
 
             _pegs = new List<Peg>();
-            List<Peg> bombs = new List<Peg>();
+            List<Peg> nonBombPegs = new List<Peg>();
             //The spawn point we're taking the radius from is the empty's center
             _bottomLeft = transform.position - (_spriteRenderer.bounds.size * .5f);
             generatedPoints = FindSpawnPoints();
@@ -100,7 +100,7 @@ namespace Battle.PegBehaviour
                         //We'll let Bomb instance add itself
                         if (newPeg.GetComponent<Bomb>() == null)
                         {
-                            bombs.Add(newPeg);
+                            nonBombPegs.Add(newPeg);
                         }
                         break;
                     }
@@ -113,7 +113,7 @@ namespace Battle.PegBehaviour
                 var controller = GameObject.FindWithTag("GameController")?.GetComponent<BattleController>();
                 if (controller != null)
                 {
-                    controller.AddPegs(bombs);
+                    controller.AddPegs(nonBombPegs);
                 }
             }
         }
@@ -380,13 +380,13 @@ namespace Battle.PegBehaviour
             //Iterate over all our spawn points until we find an enabled peg
             for (int i = _pegs.Count; i > 0; i--)
             {
-                var pegToConvert = _pegs[pegIndex];
+                var candidatePeg = _pegs[pegIndex];
 
                 //If it's NOT disabled
-                if (!pegToConvert.IsDisabled())
+                if (!candidatePeg.IsDisabled())
                 {
                     //get the position, and return it!
-                    return pegToConvert.transform.position;
+                    return candidatePeg.transform.position;
                 }
                 else
                 {
