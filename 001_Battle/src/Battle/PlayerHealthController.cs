@@ -376,19 +376,19 @@ namespace Battle
             _nextVignetteTarget = Mathf.Lerp(0.0f, _maxVignetteIntensity, vignetteModifier);
         }
 
-        private void PlayerHealthChanged(float oldVal, float newVal)
+        private void PlayerHealthChanged(float newVal, float oldVal)
         {
             _relicManager.UpdateHealthDependentRelics();
         }
 
-        private void MaxHealthChanged(float oldVal, float newVal)
+        private void MaxHealthChanged(float newVal, float oldVal)
         {
             UpdateHealthBar();
         }
 
         private void UpdateHealthBar()
         {
-            _barScript.UpdateSize(_playerHealth.Value / (float)_maxPlayerHealth.Value);
+            _barScript.UpdateSize(_playerHealth.Value / _maxPlayerHealth.Value);
             _healthText.text = _playerHealth.Value + "/" + _maxPlayerHealth.Value;
         }
 
