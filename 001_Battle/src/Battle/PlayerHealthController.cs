@@ -82,7 +82,7 @@ namespace Battle
 
                 if (_relicManager.RelicEffectActive(Relics.RelicEffect.ADDITIONAL_END_BATTLE_HEAL))
                 {
-                    percent += DeckManager.completeDeck.Count * 0.01f;
+                    percent += DeckManager.completeDeck.Count * Relics.RelicManager.ADDITIONAL_END_BATTLE_HEAL_PER_ORB;
                 }
 
                 return percent;
@@ -453,7 +453,7 @@ namespace Battle
             //If this is our first reload, skip. We know what's in our pouch.
             if (_reloadCount > 0 && _relicManager.AttemptUseRelic(Relics.RelicEffect.HEAL_ON_RELOAD))
             {
-                Heal(6);
+                Heal(Relics.RelicManager.HEAL_ON_RELOAD_AMOUNT);
             }
 
             _reloadCount++;
