@@ -295,8 +295,8 @@ _renderer = GetComponent<SpriteRenderer>();
                 // Hide the Boss 2 icon behind the minimap.
                 if (BossHealthBarIndex == 1)
                 {
-                    UpcomingEnemyViewLocator v = FindObjectOfType<UpcomingEnemyViewLocator>();
-                    if (v != null) v.gameObject.SetActive(false);
+                    UpcomingEnemyViewLocator upcomingEnemyView = FindObjectOfType<UpcomingEnemyViewLocator>();
+                    if (upcomingEnemyView != null) upcomingEnemyView.gameObject.SetActive(false);
                 }
             }
 
@@ -440,18 +440,18 @@ _renderer = GetComponent<SpriteRenderer>();
                 }
             }
 
-            Enemy e = other.GetComponent<Enemy>();
-            if (HasEffect(StatusEffectType.Thorned) && e != null)
+            Enemy otherEnemy = other.GetComponent<Enemy>();
+            if (HasEffect(StatusEffectType.Thorned) && otherEnemy != null)
             {
                 int brambleAmount = GetEffect(StatusEffectType.Thorned)?.Intensity ?? 0;
-                e.Damage(brambleAmount * brambleDamage, true, 1, 1);
+                otherEnemy.Damage(brambleAmount * brambleDamage, true, 1, 1);
             }
 
             int reflectStacks = GetEffect(StatusEffectType.Reflect)?.Intensity ?? 0;
-            ShotBehavior sb = other.gameObject.GetComponent<ShotBehavior>();
-            if (sb != null && reflectStacks > 0 && CurrentHealth > 0f)
+            ShotBehavior shot = other.gameObject.GetComponent<ShotBehavior>();
+            if (shot != null && reflectStacks > 0 && CurrentHealth > 0f)
             {
-                StartCoroutine(SimpleProjectileAttack(enemyManager.playerPosition, Mathf.FloorToInt(sb.shotDamage * reflectStacks * 0.01f)));
+                StartCoroutine(SimpleProjectileAttack(enemyManager.playerPosition, Mathf.FloorToInt(shot.shotDamage * reflectStacks * 0.01f)));
             }
         }
 
@@ -624,12 +624,12 @@ _renderer = GetComponent<SpriteRenderer>();
 
         public void PreMoveTurnAction()
         {
-            EnemyReflectProjectile er = GetComponent<EnemyReflectProjectile>();
-            if (er != null)
+            EnemyReflectProjectile reflectProjectile = GetComponent<EnemyReflectProjectile>();
+            if (reflectProjectile != null)
             {
-                if (er.reflectIncrease > 0)
+                if (reflectProjectile.reflectIncrease > 0)
                 {
-                    ApplyStatusEffect(new StatusEffect(StatusEffectType.Reflect, er.reflectIncrease));
+                    ApplyStatusEffect(new StatusEffect(StatusEffectType.Reflect, reflectProjectile.reflectIncrease));
                 }
             }
         }
