@@ -1,7 +1,5 @@
 using UnityEngine;
 using Battle.StatusEffects;
-using MoreMountains.Feedbacks;
-using NaughtyAttributes;
 
 namespace Battle.Enemies
 {

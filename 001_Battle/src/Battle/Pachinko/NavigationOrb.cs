@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using NaughtyAttributes;
 
 namespace Battle.Pachinko
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using I2.Loc;
-using NaughtyAttributes;
 
 
 namespace Battle.PegBehaviour

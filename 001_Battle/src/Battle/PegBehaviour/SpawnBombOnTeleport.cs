@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using MoreMountains.Feedbacks;
 using Battle.Enemies;
 
 namespace Battle.PegBehaviour
