@@ -64,7 +64,7 @@ namespace Battle.Enemies
         [SerializeField] protected Cruciball.CruciballManager _cruciballManager;
         public GameObject HealthBarObj;
         public int BossHealthBarIndex;
-        private UpdateSlider HealthBarBarSprite;
+        private UpdateSlider _healthBarSlider;
         public GameObject Projectile;
         public Vector3 ProjectileStartOffset;
 
@@ -320,7 +320,7 @@ _renderer = GetComponent<SpriteRenderer>();
 
             CurrentHealth = maxHealth;
             _previousHealth = CurrentHealth;
-            HealthBarBarSprite = HealthBarObj.GetComponentInChildren<UpdateSlider>();
+            _healthBarSlider = HealthBarObj.GetComponentInChildren<UpdateSlider>();
 
             _targetingUI.SetTargeting(false);
             OnEnemySpawned?.Invoke(this);
@@ -901,9 +901,9 @@ _renderer = GetComponent<SpriteRenderer>();
 
         private void UpdateHealthBar()
         {
-            if (HealthBarBarSprite != null)
+            if (_healthBarSlider != null)
             {
-                HealthBarBarSprite.UpdateSize(Mathf.Max(CurrentHealth / maxHealth, 0));
+                _healthBarSlider.UpdateSize(Mathf.Max(CurrentHealth / maxHealth, 0));
                 _healthText.text = CurrentHealth.ToString() + "/" + maxHealth.ToString();
             }
         }

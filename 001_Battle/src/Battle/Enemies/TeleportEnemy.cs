@@ -11,7 +11,7 @@ namespace Battle.Enemies
         /// The teleporter always targets slot 0 through free movement with a speed of 99. The jump
         /// takes two turns: one turn to charge and the next to vanish and reappear.
         /// </summary>
-        private int _targetSlot = -1;
+        private int _vacatedSlot = -1;
         private bool _chargingMove;
         private bool _meleeAttackedThisTurn;
         private bool _preMoveVanishFinished;
@@ -54,7 +54,7 @@ namespace Battle.Enemies
             }
             
             // This is the slot it leaves from, reported through TeleportingForward.
-            _targetSlot = _enemyManager.GetSlotIndexForGroundEnemy(this);
+            _vacatedSlot = _enemyManager.GetSlotIndexForGroundEnemy(this);
             _chargingMove = false;
             _anim.SetTrigger("vanish");
             _anim.SetBool("move_charge", false);
@@ -113,7 +113,7 @@ namespace Battle.Enemies
                 yield return new WaitForEndOfFrame();
             }
             
-            TeleportingForward?.Invoke(_targetSlot);
+            TeleportingForward?.Invoke(_vacatedSlot);
             transform.position = targetPos;
             
             // Checks to see if we are coming out of this position with a 'down' animation and
