@@ -39,28 +39,28 @@ namespace UI.ControllerSupport
         private void Update()
         {
             GameObject currentSelectedGameObject = _eventSystem.currentSelectedGameObject;
-            if (currentSelectedGameObject != null && currentSelectedGameObject != prevSelected && !ControllerInputManager.IsPointerBased && ObjectUtils.IsTransformAChildOfTransformRecursive(currentSelectedGameObject.transform, base.transform))
+            if (currentSelectedGameObject != null && currentSelectedGameObject != prevSelected && !ControllerInputManager.IsPointerBased && ObjectUtils.IsTransformAChildOfTransformRecursive(currentSelectedGameObject.transform, transform))
             {
                 // Stops any running scroll tween without jumping to its end, so the new tween
                 // starts from the current position.
                 _scrollRect.DOKill(complete: false);
-                RectTransform component = currentSelectedGameObject.GetComponent<RectTransform>();
+                RectTransform selectedRect = currentSelectedGameObject.GetComponent<RectTransform>();
                 float height = GetComponent<RectTransform>().rect.height;
-                float num = Mathf.Abs(component.anchoredPosition.y);
-                float height2 = component.rect.height;
+                float itemDepth = Mathf.Abs(selectedRect.anchoredPosition.y);
+                float itemHeight = selectedRect.rect.height;
                 // Maps item depth to a scroll position, for example 200 deep in a 1000-tall grid
                 // gives 0.8.
-                float num2 = 1f - num / height;
+                float scrollPosition = 1f - itemDepth / height;
                 // Items within one item height of either end snap fully to the top or bottom.
-                if (num <= height2)
+                if (itemDepth <= itemHeight)
                 {
-                    num2 = 1f;
+                    scrollPosition = 1f;
                 }
-                else if (num >= height - height2)
+                else if (itemDepth >= height - itemHeight)
                 {
-                    num2 = 0f;
+                    scrollPosition = 0f;
                 }
-                _scrollRect.DOVerticalNormalizedPos(num2, 0.35f);
+                _scrollRect.DOVerticalNormalizedPos(scrollPosition, 0.35f);
             }
             prevSelected = currentSelectedGameObject;
         }

@@ -40,10 +40,10 @@ namespace UI.PostBattle
 
         public void PopulateDataForOrbUpgrade(GameObject orb)
         {
-            Attack component = orb.GetComponent<Attack>();
+            Attack currentAttack = orb.GetComponent<Attack>();
             // A maximum-level orb has no next prefab, so the confirm button is hidden and only the
             // details show.
-            if (component.NextLevelPrefab == null)
+            if (currentAttack.NextLevelPrefab == null)
             {
                 _confirmationButton.SetActive(value: false);
             }
@@ -51,28 +51,28 @@ namespace UI.PostBattle
             {
                 _confirmationButton.SetActive(value: true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Upgrade");
-                UpgradeOption component2 = _confirmationButton.GetComponent<UpgradeOption>();
-                component2.upgradeType = UpgradeOption.UpgradeType.UPGRADE_CONFIRMED;
+                UpgradeOption upgradeOption = _confirmationButton.GetComponent<UpgradeOption>();
+                upgradeOption.upgradeType = UpgradeOption.UpgradeType.UPGRADE_CONFIRMED;
                 // The orb is stored on the button so the confirm handler knows which deck orb to
                 // upgrade.
-                component2.SpecifiedOrb = orb;
+                upgradeOption.SpecifiedOrb = orb;
             }
             // Unlike the other flows, this path does not check for null, so the orb must carry
             // both PachinkoBall and Attack.
-            PachinkoBall component3 = orb.GetComponent<PachinkoBall>();
-            _orbImage.sprite = component3.sprite;
-            _orbImage.color = component3.color;
-            PopulateOrbLevelDisplay(component);
+            PachinkoBall ball = orb.GetComponent<PachinkoBall>();
+            _orbImage.sprite = ball.sprite;
+            _orbImage.color = ball.color;
+            PopulateOrbLevelDisplay(currentAttack);
             Attack orbAttack = orb.GetComponent<Attack>();
             Attack nextOrbAttack = orb.GetComponent<Attack>();
-            Attack attack = null;
+            Attack nextLevelAttack = null;
             // Next-level attack stays null at maximum level; the details manager is then given
             // only the current attack.
             if (nextOrbAttack.NextLevelPrefab != null)
             {
-                attack = nextOrbAttack.NextLevelPrefab.GetComponent<Attack>();
+                nextLevelAttack = nextOrbAttack.NextLevelPrefab.GetComponent<Attack>();
             }
-            _upgradeDetailsManager.PopulateUpgradeDetails(orbAttack, attack);
+            _upgradeDetailsManager.PopulateUpgradeDetails(orbAttack, nextLevelAttack);
         }
 
         public void PopulateDataForNewOrb(GameObject orb)
@@ -96,9 +96,9 @@ namespace UI.PostBattle
             {
                 _confirmationButton.SetActive(value: true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Remove");
-                UpgradeOption component = _confirmationButton.GetComponent<UpgradeOption>();
-                component.upgradeType = UpgradeOption.UpgradeType.REMOVE_ORB_CONFIRMED;
-                component.SpecifiedOrb = orb;
+                UpgradeOption upgradeOption = _confirmationButton.GetComponent<UpgradeOption>();
+                upgradeOption.upgradeType = UpgradeOption.UpgradeType.REMOVE_ORB_CONFIRMED;
+                upgradeOption.SpecifiedOrb = orb;
             }
             PopulateSingleOrbDetails(orb);
         }
@@ -109,9 +109,9 @@ namespace UI.PostBattle
             {
                 _confirmationButton.SetActive(value: true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Duplicate");
-                UpgradeOption component = _confirmationButton.GetComponent<UpgradeOption>();
-                component.upgradeType = UpgradeOption.UpgradeType.DUPLICATE_ORB_CONFIRMED;
-                component.SpecifiedOrb = orb;
+                UpgradeOption upgradeOption = _confirmationButton.GetComponent<UpgradeOption>();
+                upgradeOption.upgradeType = UpgradeOption.UpgradeType.DUPLICATE_ORB_CONFIRMED;
+                upgradeOption.SpecifiedOrb = orb;
             }
             PopulateSingleOrbDetails(orb);
         }
@@ -165,9 +165,9 @@ namespace UI.PostBattle
         {
             if (orb != null)
             {
-                PachinkoBall component = orb.GetComponent<PachinkoBall>();
-                _orbImage.sprite = component.sprite;
-                _orbImage.color = component.color;
+                PachinkoBall ball = orb.GetComponent<PachinkoBall>();
+                _orbImage.sprite = ball.sprite;
+                _orbImage.color = ball.color;
                 Attack attack = orb.GetComponent<Attack>();
                 if (attack != null)
                 {
@@ -186,13 +186,13 @@ namespace UI.PostBattle
             if (attack != null && (attack.Level > 1 || attack.NextLevelPrefab != null))
             {
                 _levelTextHolder.gameObject.SetActive(value: true);
-                string text = "";
+                string tally = "";
                 // Level is drawn as Roman-style tally marks, for example Level 3 gives "III".
                 for (int i = 0; i < attack.Level; i++)
                 {
-                    text += "I";
+                    tally += "I";
                 }
-                _levelText.text = text;
+                _levelText.text = tally;
             }
             else
             {
