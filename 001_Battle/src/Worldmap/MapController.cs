@@ -451,8 +451,8 @@ namespace Worldmap
             // start-to-player distance, floored at 20% of initialCameraPanTime. With
             // initialCameraPanTime 8 and half the distance left, the pan takes 4 seconds; with
             // almost none left it still takes 1.6 seconds.
-            float persianDistance = initialCameraPanTime *  Mathf.Max(0.2f, currentDistance / maxDistance);
-            Camera.main.transform.DOMove(destination, persianDistance).SetEase(Ease.InOutSine).onComplete += PostFadeInit;
+            float panTime = initialCameraPanTime *  Mathf.Max(0.2f, currentDistance / maxDistance);
+            Camera.main.transform.DOMove(destination, panTime).SetEase(Ease.InOutSine).onComplete += PostFadeInit;
         }
 
         void PostFadeInit()

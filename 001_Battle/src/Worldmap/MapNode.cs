@@ -23,9 +23,9 @@ namespace Worldmap
             {
                 if (RoomType == RoomType.BOSS && _potentialMapData.Length > 0)
                 {
-                    if (_potentialMapData[_selectedBossIndex] is MapDataBattle box && box.mapIconOverride != null)
+                    if (_potentialMapData[_selectedBossIndex] is MapDataBattle bossBattle && bossBattle.mapIconOverride != null)
                     {
-                        return box.mapIconOverride;
+                        return bossBattle.mapIconOverride;
                     }
                 }
                 return _activeIcon;
@@ -438,16 +438,16 @@ namespace Worldmap
                 return;
             }
 
-            MapNodeSaveData _data = (MapNodeSaveData)DataSerializer.Load<SaveObjectData>(gameObject.name);
+            MapNodeSaveData nodeData = (MapNodeSaveData)DataSerializer.Load<SaveObjectData>(gameObject.name);
             // Only logs; a null result still fails on the next line.
-            if (_data == null)
+            if (nodeData == null)
             {
                 Debug.LogError("Null mapdata");
             }
 
-            RoomType = _data.RoomType;
-            _roomStatus = _data.RoomStatus;
-            _mapDataType = _data.MapDataType;
+            RoomType = nodeData.RoomType;
+            _roomStatus = nodeData.RoomStatus;
+            _mapDataType = nodeData.MapDataType;
 
             // Hand-picked data is matched by asset name; if nothing matches, _mapData keeps its
             // old value.
@@ -455,18 +455,18 @@ namespace Worldmap
             {
                 for (int i = 0; i < _potentialMapData.Length; i++)
                 {
-                    if (_potentialMapData[i].name == _data.MapDataName)
+                    if (_potentialMapData[i].name == nodeData.MapDataName)
                     {
                         _mapData = _potentialMapData[i];
                     }
                 }
             }
-            else if (_data.MapDataName != null && _mapDataType != MapDataType.SPECIFIED)
+            else if (nodeData.MapDataName != null && _mapDataType != MapDataType.SPECIFIED)
             {
-                _mapData = _mapController.GetMapDataByName(_data.MapDataName, _mapDataType);
+                _mapData = _mapController.GetMapDataByName(nodeData.MapDataName, _mapDataType);
             }
 
-            _selectedBossIndex = _data.SelectedBossIndex;
+            _selectedBossIndex = nodeData.SelectedBossIndex;
 
             // Not recursive, so each node restores only its own saved state and does not overwrite
             // its children's.
