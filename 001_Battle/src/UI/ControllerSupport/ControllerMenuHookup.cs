@@ -37,7 +37,7 @@ namespace UI.ControllerSupport
         private void Start()
         {
             _rewired = GetComponent<RewiredEventSystem>();
-            _player = ReInput.players.GetPlayer(0);
+            _player = ReInput.players.GetPlayer(REWIRED_PLAYER_ID);
             // For mouse or keyboard players the initial highlight is removed but remembered, so a
             // later gamepad input can restore it.
             if (ControllerInputManager.primaryInputType != InputType.Controller && !firstSelectedWithMouse)

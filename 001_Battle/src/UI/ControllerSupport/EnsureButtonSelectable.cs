@@ -16,18 +16,18 @@ namespace UI.ControllerSupport
 
         private void Awake()
         {
-            GameObject gameObject = GameObject.FindWithTag("InputSystem");
-            _rewiredEventSystem = gameObject.GetComponent<RewiredEventSystem>();
-            _controllerMenuHookup = gameObject.GetComponent<ControllerMenuHookup>();
+            GameObject inputSystem = GameObject.FindWithTag("InputSystem");
+            _rewiredEventSystem = inputSystem.GetComponent<RewiredEventSystem>();
+            _controllerMenuHookup = inputSystem.GetComponent<ControllerMenuHookup>();
         }
 
         private void Update()
         {
             if (_rewiredEventSystem != null && _rewiredEventSystem.currentSelectedGameObject == null && ControllerInputManager.primaryInputType == InputType.Controller)
             {
-                _rewiredEventSystem.SetSelectedGameObject(base.gameObject);
+                _rewiredEventSystem.SetSelectedGameObject(gameObject);
                 // Also records it in the hookup, so that it is not overwritten in the same frame.
-                _controllerMenuHookup.LastSelected = base.gameObject;
+                _controllerMenuHookup.LastSelected = gameObject;
             }
         }
     }
