@@ -84,7 +84,7 @@ namespace PeglinUI.MainMenu.Cruciball
 
             // Starts at one past the completed level for the first class, capped at 7; a completed
             // level of -1 gives 0.
-            _selectedCruciballLevel = cruciballManager.currentCruciballLevel = Mathf.Min(PersistentPlayerData.Instance.CruciballLevels[characterSelectController.currentlySelectedClass] + 1, 7);
+            _selectedCruciballLevel = cruciballManager.currentCruciballLevel = Mathf.Min(PersistentPlayerData.Instance.CruciballLevels[characterSelectController.currentlySelectedClass] + 1, CruciballManager.AVAILABLE_CRUCIBALL_LEVELS);
             ClassChanged(characterSelectController.currentlySelectedClass);
         }
 
@@ -154,7 +154,7 @@ namespace PeglinUI.MainMenu.Cruciball
             {
                 bool inCompletedRange = i < currentClassCompletedCruciballLevel;
                 // Slice indices 7 and above are always shown as filled.
-                bool maxCruciball = i >= 7;
+                bool maxCruciball = i >= CruciballManager.AVAILABLE_CRUCIBALL_LEVELS;
                 
                 float opacity = (inCompletedRange || maxCruciball) ? 1f : 0f;
                 cruciballCompletedSlices[i].DOFade(opacity, fadeTime);
@@ -183,7 +183,7 @@ namespace PeglinUI.MainMenu.Cruciball
             int newLevel = prev - 1;
 
             //wrap - available cruciball level is always one above currentClassCompletedCruciballLevel, up to the max level
-            if (newLevel <= 0) newLevel = Mathf.Min(currentClassCompletedCruciballLevel + 1, 7);
+            if (newLevel <= 0) newLevel = Mathf.Min(currentClassCompletedCruciballLevel + 1, CruciballManager.AVAILABLE_CRUCIBALL_LEVELS);
 
             _selectedCruciballLevel = newLevel;
             cruciballManager.currentCruciballLevel = newLevel;
@@ -197,7 +197,7 @@ namespace PeglinUI.MainMenu.Cruciball
             int newLevel = prev + 1;
 
             //wrap
-            int maxAvailableCruciball = Mathf.Min(currentClassCompletedCruciballLevel + 1, 7);
+            int maxAvailableCruciball = Mathf.Min(currentClassCompletedCruciballLevel + 1, CruciballManager.AVAILABLE_CRUCIBALL_LEVELS);
             // Going past the highest available level wraps to 1; e.g. completed 2 with level 3
             // selected goes back to 1.
             if (newLevel > maxAvailableCruciball) newLevel = 1;
