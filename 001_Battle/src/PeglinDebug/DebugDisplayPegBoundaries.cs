@@ -54,9 +54,8 @@ namespace PeglinDebug
         private void CountPegs()
         {
             numPegs = 0;
-            RotatingPegCircle[] componentsInChildren = GetComponentsInChildren<RotatingPegCircle>();
-            RotatingPegCircle[] array = componentsInChildren;
-            foreach (RotatingPegCircle rotatingPegCircle in array)
+            RotatingPegCircle[] pegCircles = GetComponentsInChildren<RotatingPegCircle>();
+            foreach (RotatingPegCircle rotatingPegCircle in pegCircles)
             {
                 // A rotating circle holds several pegs, so its numPegs is added rather than one
                 // per component.
@@ -70,35 +69,33 @@ namespace PeglinDebug
         {
             // The box is centred yOffset below the transform and extends xBoundary and yBoundary
             // to each side, so the defaults draw a 16 by 11.2 box.
-            Vector3 vector = base.transform.position + Vector3.up * yOffset;
-            Vector3 vector2 = vector + new Vector3(-xBoundary, -yBoundary);
-            Vector3 vector3 = vector + new Vector3(xBoundary, -yBoundary);
-            Vector3 vector4 = vector + new Vector3(xBoundary, yBoundary);
-            Vector3 vector5 = vector + new Vector3(-xBoundary, yBoundary);
-            Gizmos.DrawLine(vector2, vector3);
-            Gizmos.DrawLine(vector3, vector4);
-            Gizmos.DrawLine(vector4, vector5);
-            Gizmos.DrawLine(vector5, vector2);
+            Vector3 center = transform.position + Vector3.up * yOffset;
+            Vector3 bottomLeft = center + new Vector3(-xBoundary, -yBoundary);
+            Vector3 bottomRight = center + new Vector3(xBoundary, -yBoundary);
+            Vector3 topRight = center + new Vector3(xBoundary, yBoundary);
+            Vector3 topLeft = center + new Vector3(-xBoundary, yBoundary);
+            Gizmos.DrawLine(bottomLeft, bottomRight);
+            Gizmos.DrawLine(bottomRight, topRight);
+            Gizmos.DrawLine(topRight, topLeft);
+            Gizmos.DrawLine(topLeft, bottomLeft);
             if (bottomBumperPositions != null)
             {
-                Vector2[] array = bottomBumperPositions;
-                foreach (Vector2 vector6 in array)
+                foreach (Vector2 bumperPosition in bottomBumperPositions)
                 {
-                    Gizmos.DrawSphere(base.transform.position + (Vector3)vector6, bottomBumperSize);
+                    Gizmos.DrawSphere(transform.position + (Vector3)bumperPosition, bottomBumperSize);
                 }
             }
             // The colour is set after the box and bumpers are drawn, so only the spawn markers are
             // green.
             Gizmos.color = Color.green;
-            Gizmos.DrawSphere(base.transform.position + orbSpawnPoint + spawnPointOffset, 0.2f);
+            Gizmos.DrawSphere(transform.position + orbSpawnPoint + spawnPointOffset, 0.2f);
             if (alternateSpawns != null)
             {
-                Vector3[] array2 = alternateSpawns;
-                foreach (Vector3 vector7 in array2)
+                foreach (Vector3 alternateSpawn in alternateSpawns)
                 {
                     // Alternate spawns are cast to Vector2, so their z value is dropped.
-                    Vector2 v = vector7;
-                    Gizmos.DrawSphere(base.transform.position + (Vector3)v + spawnPointOffset, 0.2f);
+                    Vector2 spawn2D = alternateSpawn;
+                    Gizmos.DrawSphere(transform.position + (Vector3)spawn2D + spawnPointOffset, 0.2f);
                 }
             }
         }

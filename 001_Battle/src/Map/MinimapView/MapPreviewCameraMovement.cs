@@ -79,21 +79,21 @@ namespace Map.MinimapView
 				disabled = true;
 				return;
 			}
-			Canvas componentInChildren = _mapController.GetComponentInChildren<Canvas>();
-			if (componentInChildren != null)
+			Canvas parchmentCanvas = _mapController.GetComponentInChildren<Canvas>();
+			if (parchmentCanvas != null)
 			{
-				_parchmentXPos = componentInChildren.transform.position.x;
+				_parchmentXPos = parchmentCanvas.transform.position.x;
 			}
 			_mapPreviewOpenClose = _mapController.GetComponent<MapPreviewOpenClose>();
 			_returnCamera = GetComponent<ReturnCameraToDefaultPos>();
 			_returnCamera.onCameraFinishedLerp += CloseLerpComplete;
 			_player = ReInput.players.GetPlayer(0);
-			CameraFollowPoint component = _mapController.GetComponent<CameraFollowPoint>();
+			CameraFollowPoint followPoint = _mapController.GetComponent<CameraFollowPoint>();
 			// The scroll range runs from bossIconOffset above the boss icon up to the camera's
 			// starting height.
-			_minY = component.bossIconTransform.position.y + bossIconOffset;
+			_minY = followPoint.bossIconTransform.position.y + bossIconOffset;
 			_maxY = _returnCamera.initialPosition.y;
-			_peglinTransform = component.targetTransform;
+			_peglinTransform = followPoint.targetTransform;
 		}
 
 		private void OnDisable()
@@ -133,21 +133,21 @@ namespace Map.MinimapView
 			}
 			if (_instantPan)
 			{
-				Vector3 position = base.transform.position;
+				Vector3 position = transform.position;
 				position.x = _parchmentXPos;
 				position.y = Mathf.Clamp(_peglinTransform.position.y, _minY, _maxY);
-				base.transform.position = position;
+				transform.position = position;
 				StartFreeMove();
 			}
 			else
 			{
 				_state = MapPreviewState.Panning;
-				Vector3 position2 = base.transform.position;
-				position2.y = Mathf.Clamp(_peglinTransform.position.y, _minY, _maxY);
+				Vector3 targetPosition = transform.position;
+				targetPosition.y = Mathf.Clamp(_peglinTransform.position.y, _minY, _maxY);
 				// The duration grows with distance and is capped at one second. A 0.5 gap takes
 				// 0.4s; a gap of 2.5 or more takes 1s.
-				float duration = Mathf.Min(1f, Mathf.Abs((base.transform.position.y - position2.y) / 1.25f));
-				base.transform.DOMove(position2, duration, snapping: false).SetDelay(0.1f).onComplete += StartFreeMove;
+				float duration = Mathf.Min(1f, Mathf.Abs((transform.position.y - targetPosition.y) / 1.25f));
+				transform.DOMove(targetPosition, duration, snapping: false).SetDelay(0.1f).onComplete += StartFreeMove;
 			}
 		}
 
@@ -198,54 +198,54 @@ namespace Map.MinimapView
 			{
 				return;
 			}
-			float num = 0f;
+			float verticalInput = 0f;
 			if (Input.GetMouseButton(0))
 			{
-				num = (0f - _camera.ScreenToViewportPoint(Input.mousePosition - _mouseDragOrigin).y) * mouseDragMult;
+				verticalInput = -_camera.ScreenToViewportPoint(Input.mousePosition - _mouseDragOrigin).y * mouseDragMult;
 				// The origin creeps toward the cursor, so holding the mouse still fades the drag
 				// force to zero.
 				_mouseDragOrigin = Vector3.MoveTowards(_mouseDragOrigin, Input.mousePosition, mouseDragDecaySpeed * Time.unscaledDeltaTime);
 			}
 			else if (Input.mouseScrollDelta.magnitude > 0.02f)
 			{
-				num = Input.mouseScrollDelta.y * mouseScrollMult;
+				verticalInput = Input.mouseScrollDelta.y * mouseScrollMult;
 			}
 			else
 			{
-				num = _player.GetAxis("UIVertical");
+				verticalInput = _player.GetAxis("UIVertical");
 			}
-			float y = _cameraRigidbody.velocity.y;
+			float velocityY = _cameraRigidbody.velocity.y;
 			// Past either end, outward velocity is reversed and scaled: at 0.6, a speed of 5
 			// becomes -3. That step ignores input; after that, only input pointing back inside is
 			// kept.
-			if (base.transform.position.y > _maxY)
+			if (transform.position.y > _maxY)
 			{
-				if (y > 0f)
+				if (velocityY > 0f)
 				{
-					_cameraRigidbody.velocity *= 0f - cameraBounceAmount;
+					_cameraRigidbody.velocity *= -cameraBounceAmount;
 					return;
 				}
-				if (num > 0f)
+				if (verticalInput > 0f)
 				{
-					num = 0f;
+					verticalInput = 0f;
 				}
 			}
-			else if (base.transform.position.y < _minY)
+			else if (transform.position.y < _minY)
 			{
-				if (y < 0f)
+				if (velocityY < 0f)
 				{
-					_cameraRigidbody.velocity *= 0f - cameraBounceAmount;
+					_cameraRigidbody.velocity *= -cameraBounceAmount;
 					return;
 				}
-				if (num < 0f)
+				if (verticalInput < 0f)
 				{
-					num = 0f;
+					verticalInput = 0f;
 				}
 			}
 			// Input of 0.02 or less is treated as zero, so stick drift adds no force.
-			if (Mathf.Abs(num) > 0.02f)
+			if (Mathf.Abs(verticalInput) > 0.02f)
 			{
-				_cameraRigidbody.AddForce(Vector2.up * (num * cameraMoveSpeed));
+				_cameraRigidbody.AddForce(Vector2.up * (verticalInput * cameraMoveSpeed));
 			}
 		}
 

@@ -47,10 +47,10 @@ namespace Map.MinimapView
 
 		public void CloseButtonPressed()
 		{
-			MapPreviewCameraMovement component = Camera.main.GetComponent<MapPreviewCameraMovement>();
-			if (component != null)
+			MapPreviewCameraMovement cameraMovement = Camera.main.GetComponent<MapPreviewCameraMovement>();
+			if (cameraMovement != null)
 			{
-				component.MapButtonPressed();
+				cameraMovement.MapButtonPressed();
 			}
 		}
 
