@@ -188,7 +188,7 @@ namespace Peglin.PegMinigame
                 if (i > 0)
                 {
                     var bouncerLocation = new Vector2(_bouncerOffset * i + _minBoundaryX, _boundaryY + _bouncerVerticalOffset);
-                    var _bouncer = Instantiate(mapData.bouncerPrefab, bouncerLocation, Quaternion.identity);
+                    var bouncer = Instantiate(mapData.bouncerPrefab, bouncerLocation, Quaternion.identity);
                 }
 
                 var slotLocation = new Vector2(_bouncerOffset * i + _minBoundaryX + _slotOffset, _boundaryY);
@@ -261,8 +261,8 @@ namespace Peglin.PegMinigame
             for (int i = 1; i < numberOfSlots; i++)
             {
                 var bouncerLocation = new Vector2(_bouncerOffset * i + _minBoundaryX, _boundaryY + _bouncerVerticalOffset);
-                var _bouncer = Instantiate(_mapData.bouncerPrefab, bouncerLocation, Quaternion.identity);
-                _fadeList.Add(_bouncer.GetComponent<FadeInOut>());
+                var bouncer = Instantiate(_mapData.bouncerPrefab, bouncerLocation, Quaternion.identity);
+                _fadeList.Add(bouncer.GetComponent<FadeInOut>());
             }
         }
 
