@@ -40,7 +40,7 @@ namespace PeglinDebug
             // Editor-only helper, so it switches itself off in play mode.
             if (Application.isPlaying)
             {
-                base.enabled = false;
+                enabled = false;
             }
         }
 
