@@ -64,18 +64,18 @@ namespace Utils
             const float THRESHOLD = 0.15f;
 
             float currentScalar = 1.0f;
-            float means = objectLengthMax;
-            float reminainder = TotalArcLength % means;
+            float objectLength = objectLengthMax;
+            float remainder = TotalArcLength % objectLength;
 
-            while (reminainder > THRESHOLD && currentScalar > 0.0f) 
+            while (remainder > THRESHOLD && currentScalar > 0.0f) 
             {
-                means = Mathf.Lerp(objectLengthMin, objectLengthMax, currentScalar);
-                reminainder = TotalArcLength % means;
+                objectLength = Mathf.Lerp(objectLengthMin, objectLengthMax, currentScalar);
+                remainder = TotalArcLength % objectLength;
                 currentScalar -= SCALAR;
             }
 
             // Rounded down, so any leftover length stays empty at the end of the curve.
-            int objectCount = Mathf.FloorToInt(TotalArcLength / means);
+            int objectCount = Mathf.FloorToInt(TotalArcLength / objectLength);
 
             var objectPositions = new System.Collections.Generic.List<Vector3>();
             var objectNormals = new System.Collections.Generic.List<Vector3>();
@@ -85,8 +85,8 @@ namespace Utils
             {
                 // Centered puts each object mid-slot. For arc length 9 and length 3, the targets
                 // are 1.5, 4.5 and 7.5, rather than 0, 3 and 6.
-                float offset = centered ? means / 2.0f : 0.0f;
-                float targetArcLength = means * i + offset;
+                float offset = centered ? objectLength / 2.0f : 0.0f;
+                float targetArcLength = objectLength * i + offset;
 
                 float t = Bezier.GetParametricValueForTargetLength(targetArcLength, this.arcLengths);
 
