@@ -65,7 +65,7 @@ public class DamageCountDisplay : MonoBehaviour
         FloatingText pooledObject = _damageLabelPool.GetPooledObject<FloatingText>();
         if (pooledObject != null)
         {
-            pooledObject.gameObject.SetActive(value: true);
+            pooledObject.gameObject.SetActive(true);
             // Fading applies only when the fade lasts longer than the full-opacity time. For
             // example, with timeToFade 1 and hold 0.25, it fades over 0.75s after a 0.25s delay.
             if (pooledObject.timeToFade > textFullOpacityTime) {

@@ -46,8 +46,8 @@ public class FireballAttack : Attack
             }
             else
             {
-                _shot.gameObject.SetActive(value: false);
-                _criticalShot.gameObject.SetActive(value: false);
+                _shot.gameObject.SetActive(false);
+                _criticalShot.gameObject.SetActive(false);
             }
         }
     }
@@ -76,7 +76,7 @@ public class FireballAttack : Attack
             shotBehavior.transform.position = position;
         }
 
-        shotBehavior.gameObject.SetActive(value: true);
+        shotBehavior.gameObject.SetActive(true);
         shotBehavior.OnShotHit += OnEnemyHit;
         if (_hitDamage > 0f)
         {
@@ -139,7 +139,7 @@ public class FireballAttack : Attack
         if (attackFinished)
         {
             shot.OnShotHit -= OnEnemyHit;
-            shot.gameObject.SetActive(value: false);
+            shot.gameObject.SetActive(false);
             _attackManager.AttackAnimationEnded();
             // Destroying this object triggers OnDisable, which destroys both shot instances.
             UnityEngine.Object.Destroy(gameObject);

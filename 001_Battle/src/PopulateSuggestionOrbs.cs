@@ -76,7 +76,7 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 		{
 			_rewiredEventSystem.SetSelectedGameObject(_viewAllButton);
 		}
-		gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -119,7 +119,7 @@ public class PopulateSuggestionOrbs : MonoBehaviour
 		}
 		_headerText.text = LocalizationManager.GetTranslation("Menu/New Orb");
 		_headerText.enabled = true;
-		_viewAllButton.SetActive(value: false);
+		_viewAllButton.SetActive(false);
 		int firstIndex = Random.Range(0, _orbPool.AvailableOrbs.Length);
 		_orbPool.AvailableOrbs[firstIndex].GetComponent<Attack>().SoftInit(deckManager, relicManager, cruciballManager);
 		UpgradeOption firstOption = uiObjects[0].GetComponentInParent<UpgradeOption>();

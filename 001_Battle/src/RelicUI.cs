@@ -216,7 +216,7 @@ public class RelicUI : MonoBehaviour
 	/// </summary>
 	private void ShowTooltip(Relic relic, RectTransform iconRect, Vector2 anchorPoint)
 	{
-		relicTooltip.gameObject.SetActive(value: true);
+		relicTooltip.gameObject.SetActive(true);
 		Rect canvasArea = GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect;
 		RectTransform tooltipTransform = relicTooltip.GetComponent<RectTransform>();
 		Rect tooltipArea = tooltipTransform.rect;
@@ -282,7 +282,7 @@ public class RelicUI : MonoBehaviour
 	/// </summary>
 	private void ShowTooltipWorldPos(Relic relic, Vector2 worldAnchorPosition, Vector2 anchorPoint)
 	{
-		relicTooltip.gameObject.SetActive(value: true);
+		relicTooltip.gameObject.SetActive(true);
 		Rect canvasArea = GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect;
 		RectTransform tooltipTransform = relicTooltip.GetComponent<RectTransform>();
 		Rect tooltipArea = tooltipTransform.rect;
@@ -345,7 +345,7 @@ public class RelicUI : MonoBehaviour
 	{
 		if (relicTooltip != null)
 		{
-			relicTooltip.gameObject.SetActive(value: false);
+			relicTooltip.gameObject.SetActive(false);
 		}
 	}
 }

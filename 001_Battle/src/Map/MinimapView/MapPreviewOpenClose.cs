@@ -65,8 +65,8 @@ namespace Map.MinimapView
 				// The current selection is remembered so it can be restored after the map closes.
 				_previouslySelected = _rewiredEventSystem.currentSelectedGameObject;
 				_rewiredEventSystem.SetSelectedGameObject(closeButton);
-				mapContents.SetActive(value: true);
-				mapPreviewBackground.SetActive(value: true);
+				mapContents.SetActive(true);
+				mapPreviewBackground.SetActive(true);
 			}
 		}
 
@@ -75,8 +75,8 @@ namespace Map.MinimapView
 			isOpen = false;
 			onMapPreviewToggled?.Invoke(isOpen);
 			StartCoroutine(MarkClosedAtEndOfFrame());
-			mapContents.SetActive(value: false);
-			mapPreviewBackground.SetActive(value: false);
+			mapContents.SetActive(false);
+			mapPreviewBackground.SetActive(false);
 		}
 
 		private IEnumerator MarkClosedAtEndOfFrame()
@@ -94,7 +94,7 @@ namespace Map.MinimapView
 		public void CloseMapUI()
 		{
 			isOpen = false;
-			mapPreviewBackground.SetActive(value: false);
+			mapPreviewBackground.SetActive(false);
 		}
 	}
 }

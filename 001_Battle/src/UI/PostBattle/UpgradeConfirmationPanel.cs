@@ -45,11 +45,11 @@ namespace UI.PostBattle
             // details show.
             if (currentAttack.NextLevelPrefab == null)
             {
-                _confirmationButton.SetActive(value: false);
+                _confirmationButton.SetActive(false);
             }
             else
             {
-                _confirmationButton.SetActive(value: true);
+                _confirmationButton.SetActive(true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Upgrade");
                 UpgradeOption upgradeOption = _confirmationButton.GetComponent<UpgradeOption>();
                 upgradeOption.upgradeType = UpgradeOption.UpgradeType.UPGRADE_CONFIRMED;
@@ -81,7 +81,7 @@ namespace UI.PostBattle
             // checks it first.
             if (_confirmationButton != null)
             {
-                _confirmationButton.SetActive(value: true);
+                _confirmationButton.SetActive(true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Add");
                 // SpecifiedOrb is not set for new orbs, so the button keeps whatever orb an
                 // earlier flow left on it.
@@ -94,7 +94,7 @@ namespace UI.PostBattle
         {
             if (_confirmationButton != null)
             {
-                _confirmationButton.SetActive(value: true);
+                _confirmationButton.SetActive(true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Remove");
                 UpgradeOption upgradeOption = _confirmationButton.GetComponent<UpgradeOption>();
                 upgradeOption.upgradeType = UpgradeOption.UpgradeType.REMOVE_ORB_CONFIRMED;
@@ -107,7 +107,7 @@ namespace UI.PostBattle
         {
             if (_confirmationButton != null)
             {
-                _confirmationButton.SetActive(value: true);
+                _confirmationButton.SetActive(true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Duplicate");
                 UpgradeOption upgradeOption = _confirmationButton.GetComponent<UpgradeOption>();
                 upgradeOption.upgradeType = UpgradeOption.UpgradeType.DUPLICATE_ORB_CONFIRMED;
@@ -123,7 +123,7 @@ namespace UI.PostBattle
         {
             if (_confirmationButton != null)
             {
-                _confirmationButton.SetActive(value: false);
+                _confirmationButton.SetActive(false);
             }
             PopulateSingleOrbDetails(orb);
         }
@@ -132,7 +132,7 @@ namespace UI.PostBattle
         {
             if (_confirmationButton != null)
             {
-                _confirmationButton.SetActive(value: true);
+                _confirmationButton.SetActive(true);
                 _confirmationText.text = LocalizationManager.GetTranslation("Menu/Add");
                 _confirmationButton.GetComponent<UpgradeOption>().upgradeType = UpgradeOption.UpgradeType.ACCEPT_RELIC;
             }
@@ -141,7 +141,7 @@ namespace UI.PostBattle
             _orbImage.color = Color.white;
             // Relics have no level, so the level strip is hidden; the orb flows turn it back on
             // when needed.
-            _levelTextHolder.gameObject.SetActive(value: false);
+            _levelTextHolder.gameObject.SetActive(false);
             _upgradeDetailsManager.PopulateRelicDetails(relic);
         }
 
@@ -185,7 +185,7 @@ namespace UI.PostBattle
             // single-level orb shows none.
             if (attack != null && (attack.Level > 1 || attack.NextLevelPrefab != null))
             {
-                _levelTextHolder.gameObject.SetActive(value: true);
+                _levelTextHolder.gameObject.SetActive(true);
                 string tally = "";
                 // Level is drawn as Roman-style tally marks, for example Level 3 gives "III".
                 for (int i = 0; i < attack.Level; i++)
@@ -197,7 +197,7 @@ namespace UI.PostBattle
             else
             {
                 // Null-conditional covers a holder that is missing from the panel.
-                _levelTextHolder?.gameObject.SetActive(value: false);
+                _levelTextHolder?.gameObject.SetActive(false);
             }
         }
     }
